@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PlayerBrainstormManager : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
