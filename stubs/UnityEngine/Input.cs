@@ -1,0 +1,39 @@
+// Stand-in for the Input System package: actions that the host or a test starts, cancels and gives values to.
+using System;
+
+namespace UnityEngine.InputSystem
+{
+    public class InputAction
+    {
+        object value;
+        public string name { get; }
+        public bool enabled { get; private set; }
+        public event Action<CallbackContext> started, performed, canceled;
+
+        public InputAction(string name = null) { this.name = name; }
+
+        public struct CallbackContext
+        {
+            public InputAction action { get; internal set; }
+            public T ReadValue<T>() where T : struct => action.ReadValue<T>();
+        }
+
+        public void Enable() => enabled = true;
+        public void Disable() => enabled = false;
+        public T ReadValue<T>() where T : struct => value is T v ? v : default;
+
+        /// <summary>The host's or a test's input: the action's value.</summary>
+        public void SetValue<T>(T newValue) where T : struct
+        {
+            value = newValue;
+            if (enabled) performed?.Invoke(new CallbackContext { action = this });
+        }
+
+        /// <summary>The host's or a test's input: the control is pressed (started) or released (canceled).</summary>
+        public void Press(bool down)
+        {
+            if (!enabled) return;
+            (down ? started : canceled)?.Invoke(new CallbackContext { action = this });
+        }
+    }
+}
