@@ -47,13 +47,27 @@ public class AutoUpdater : MonoBehaviour
     {
         currentVersion = new System.Version(Application.version);
 
-        if(isUWP)
+        switch (Application.platform)
         {
-            StartCoroutine(CherckForWindowsStoreUpdate());
-        }
-        else
-        {
-            StartCoroutine(CheckForWinUpdate());
+            case RuntimePlatform.Android:
+                StartCoroutine(CheckForAndroidUpdate());
+                break;
+            case RuntimePlatform.IPhonePlayer:
+                StartCoroutine(CheckForAppleUpdate());
+                break;
+            case RuntimePlatform.LinuxPlayer:
+                StartCoroutine(CheckForLinuxUpdate());
+                break;
+            default:
+                if(isUWP)
+                {
+                    StartCoroutine(CherckForWindowsStoreUpdate());
+                }
+                else
+                {
+                    StartCoroutine(CheckForWinUpdate());
+                }
+                break;
         }
     }
 
@@ -239,7 +253,7 @@ public class AutoUpdater : MonoBehaviour
             if (request.result == UnityWebRequest.Result.Success)
             {
                 var json = request.downloadHandler.text;
-                var newVersion = new System.Version("0.0.12");
+                var newVersion = new System.Version(ExtractVersionFromJson(json));
 
                 isTheVersionOK = newVersion > currentVersion;
 

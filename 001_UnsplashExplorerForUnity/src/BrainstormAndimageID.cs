@@ -1,4 +1,3 @@
-using CommunicationAPI;
 using UnityEngine;
 
 

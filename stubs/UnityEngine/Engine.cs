@@ -180,6 +180,30 @@ namespace UnityEngine
             co.done = true;
         }
 
+        // Unity's serializer leaves no serialized field null: strings are empty, lists and arrays empty, [Serializable] classes built.
+        internal static void InitSerialized(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized) continue;
+                    var t = f.FieldType;
+                    var value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        if (t == typeof(string)) value = "";
+                        else if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
+                        else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                        else if (t.IsClass && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                                 && !typeof(IEnumerable).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(t);
+                        else continue;
+                        f.SetValue(target, value);
+                    }
+                    if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t)) InitSerialized(value, depth + 1);
+                }
+        }
+
         // Field-by-field copy of a component, with references inside the copied hierarchy pointing at their copies.
         internal static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {

@@ -51,6 +51,7 @@ namespace UnityEngine
             if (typeof(RectTransform).IsAssignableFrom(type)) { if (!(transform is RectTransform)) MakeRect(); return transform; }
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
+            Engine.InitSerialized(c);
             components.Add(c);
             if (awaken) Engine.Awaken(c);
             return c;
@@ -103,6 +104,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
+        public void SendMessage(string methodName) { foreach (var c in gameObject.components.ToList()) Engine.Send(c, methodName); }
     }
 
     public class Behaviour : Component

@@ -1,5 +1,7 @@
 // Stand-in for the Input System package: actions that the host or a test starts, cancels and gives values to.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
@@ -10,7 +12,12 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public event Action<CallbackContext> started, performed, canceled;
 
-        public InputAction(string name = null) { this.name = name; }
+        static readonly List<InputAction> actions = new List<InputAction>();
+
+        public InputAction(string name = null) { this.name = name; actions.Add(this); }
+
+        /// <summary>The enabled actions of that name, for the host or a test to drive.</summary>
+        public static IEnumerable<InputAction> Enabled(string name) => actions.Where(a => a.enabled && a.name == name).ToList();
 
         public struct CallbackContext
         {

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The list view of the board's notes, with one note opened in full. Hidden notes stay listed for
+/// those who keep them, marked as hidden.
+/// </summary>
+public class NoteViewManager : MonoBehaviour
+{
+    public List<NewNoteProperties> noteViewNotesList = new List<NewNoteProperties>();
+    public FlexibleAnimationController flexibleAnimationController;
+    public GameObject noteEntryPrefab;
+    public Transform noteEntryParent;
+    public TextMeshProUGUI openNoteText;
+    public string openNoteId = "";
+
+    /// <summary>
+    /// Rebuilds the list, one entry per note in list order.
+    /// </summary>
+    public void UpdateNoteViewState()
+    {
+        foreach (Transform entry in noteEntryParent) Destroy(entry.gameObject);
+        foreach (var note in noteViewNotesList)
+        {
+            var entry = Instantiate(noteEntryPrefab, noteEntryParent);
+            entry.name = note.id;
+            entry.GetComponentInChildren<TextMeshProUGUI>().text = note.isVisible ? note.text : "(hidden) " + note.text;
+            var shown = note;
+            entry.GetComponent<Button>().onClick.AddListener(() => OpenNote(shown));
+        }
+    }
+
+    public void OpenNote(NewNoteProperties note)
+    {
+        openNoteId = note.id;
+        openNoteText.text = note.text;
+    }
+
+    public void UpdateNoteInList(NewNoteProperties note)
+    {
+        int index = noteViewNotesList.FindIndex(n => n.id == note.id);
+        if (index >= 0) noteViewNotesList[index] = note;
+    }
+
+    public void RemoveNoteInList(NewNoteProperties note)
+    {
+        noteViewNotesList.RemoveAll(n => n.id == note.id);
+        UpdateNoteViewState();
+    }
+
+    /// <summary>
+    /// Refreshes the entry's visibility option from the note.
+    /// </summary>
+    public void UpdateOptionsFromServer(NewNoteProperties note)
+    {
+        var listed = noteViewNotesList.Find(n => n.id == note.id);
+        if (listed != null) listed.isVisible = note.isVisible;
+        UpdateNoteViewState();
+    }
+
+    public void UpdateNoteInViewOpen(NewNoteProperties note)
+    {
+        if (openNoteId == note.id) openNoteText.text = note.text;
+    }
+}

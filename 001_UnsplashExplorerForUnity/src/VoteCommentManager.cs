@@ -1,0 +1,56 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// A member's comment on their vote, sent as an AskingComment; the organiser can ask for them.
+/// </summary>
+public class VoteCommentManager : MonoBehaviour
+{
+    public VoteManager voteManager;
+    public GameObject commentInputPanel;
+    public TMP_InputField commentInput;
+    public TextMeshProUGUI commentShown;
+
+    public void ShowCommentInput() => commentInputPanel.SetActive(true);
+
+    public void HideCommentInput() => commentInputPanel.SetActive(false);
+
+    public void ResetAll()
+    {
+        commentInput.text = "";
+        commentShown.text = "";
+        HideCommentInput();
+    }
+
+    public void SendComment()
+    {
+        var data = voteManager.voteManagerData;
+        var comment = new AskingComment
+        {
+            idUser = voteManager.gameManager.idMember,
+            idSubject = voteManager.votePanel.currentSubject.id,
+            remakePhase = data.phase.remakeVotePhase,
+            comment = commentInput.text
+        };
+        voteManager.wsClient.CreateRequest("voteComment", JsonUtility.ToJson(comment));
+        HideCommentInput();
+    }
+
+    /// <summary>
+    /// The organiser asks every participant for a comment on their vote.
+    /// </summary>
+    public void AskComment()
+    {
+        voteManager.wsClient.CreateRequest("askVoteComment", "");
+    }
+
+    /// <summary>
+    /// Shows the comment of the highlighted member's vote.
+    /// </summary>
+    public void ShowHighlightedComment()
+    {
+        var bubble = voteManager.votePanel.userBubbleManager.FindLastHighlight();
+        if (!bubble) return;
+        commentShown.text = voteManager.voteManagerData.votes.Find(v => v.idUser == bubble.idUser)?.comment ?? "";
+    }
+}

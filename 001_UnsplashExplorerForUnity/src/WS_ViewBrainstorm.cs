@@ -1,0 +1,132 @@
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Socket client of every scene after the connection scene: hands each server action to the
+/// method that handles it. Handlers missing from the current scene are skipped.
+/// </summary>
+public class WS_ViewBrainstorm : WS_Client
+{
+    NewNoteSystemManager noteSystemManager;
+    BrainstormCommentsManager commentsManager;
+    GuestManager guestManager;
+    Administrator administrator;
+    VotePhase votePhase;
+    VotePanel votePanel;
+    VoteViewerCollector voteViewerCollector;
+
+    protected override void Start()
+    {
+        base.Start();
+        noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>(FindObjectsInactive.Include);
+        commentsManager = FindFirstObjectByType<BrainstormCommentsManager>(FindObjectsInactive.Include);
+        guestManager = FindFirstObjectByType<GuestManager>(FindObjectsInactive.Include);
+        administrator = FindFirstObjectByType<Administrator>(FindObjectsInactive.Include);
+        votePhase = FindFirstObjectByType<VotePhase>(FindObjectsInactive.Include);
+        votePanel = FindFirstObjectByType<VotePanel>(FindObjectsInactive.Include);
+        voteViewerCollector = FindFirstObjectByType<VoteViewerCollector>(FindObjectsInactive.Include);
+        if (guestManager) guestManager.ws = this;
+    }
+
+    public override void ReceiveServerMessage(byte[] bytes)
+    {
+        if (bytes.Length == 0) return;
+        DataEmit data = JsonUtility.FromJson<DataEmit>(Encoding.UTF8.GetString(bytes));
+        string properties = data.properties;
+
+        switch (data.action)
+        {
+            case "new note":
+            case "create note":
+                noteSystemManager.SetNewNoteProperties(JsonUtility.FromJson<NewNoteProperties>(properties), true);
+                noteSystemManager.CreateNote(true);
+                break;
+            case "update note":
+                noteSystemManager.CheckIfNoteExists(properties);
+                noteSystemManager.SetNotePropertiesFromUpdate(properties, true);
+                break;
+            case "hide note":
+                noteSystemManager.CheckIfNoteExists(properties);
+                noteSystemManager.HideNote(true);
+                break;
+            case "new notification":
+                var notification = JObject.Parse(properties);
+                NotificationManager.Instance.NewNotification((int)notification["id"], (int)notification["type"], notification["data"].ToString());
+                break;
+            case "guest id":
+                guestManager.SendGuestNotification(properties);
+                break;
+            case "guest status":
+                guestManager.CheckAcceptDecline(properties);
+                break;
+            case "full json":
+                administrator.SaveBrainstormInfo(properties);
+                break;
+            case "new brainstorm comment":
+                commentsManager.CheckNewCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
+                break;
+            case "update brainstorm comment":
+                commentsManager.CheckUpdateCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
+                break;
+            case "delete brainstorm comment":
+                commentsManager.CheckCommentToDelete(properties);
+                break;
+            case "new comment reaction":
+                var reaction = JObject.Parse(properties);
+                // One row per member and reaction, folded by id_react as CommentsReceived does.
+                var wrapper = new ReactionWrapper
+                {
+                    reactionList = reaction["reaction"].GroupBy(row => (int)row["id_react"]).Select(rows => new ReactionProperties
+                    {
+                        reactionIndex = rows.Key - 1,
+                        usersId = rows.Select(row => row["id_mb"]?.ToString()).Distinct().ToList()
+                    }).ToList()
+                };
+                commentsManager.CheckNewReactionReceived(new BrainstormCommentProperties
+                {
+                    idComment = reaction["idComment"]?.ToString(),
+                    brainstormCode = reaction["brainstormCode"]?.ToString()
+                }, wrapper);
+                break;
+            case "roomVoteData":
+                switch ((VoteModelType)(int)JObject.Parse(properties)["modelType"])
+                {
+                    case VoteModelType.KANO: votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<PositionVote>>(properties)); break;
+                    case VoteModelType.SWOT: votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<MultipleVote>>(properties)); break;
+                    case VoteModelType.YN: votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<BoolVote>>(properties)); break;
+                    case VoteModelType.POID_TOP: votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<SingleVote>>(properties)); break;
+                }
+                break;
+            case "voter":
+                votePanel.SetStillVotingText(JsonUtility.FromJson<Voter>(properties).nbVoted);
+                break;
+            case "voteComment":
+                votePhase.UpdateVoteComment(JsonUtility.FromJson<AskingComment>(properties));
+                break;
+            case "askVoteComment":
+                votePanel.commentManager.ShowCommentInput();
+                break;
+            case "voteViewers":
+                voteViewerCollector.GetVoteViewers(properties);
+                break;
+            case "newVoteViewer":
+                voteViewerCollector.NewVoteViewer(properties);
+                break;
+            case "moveVoteViewer":
+                voteViewerCollector.MoveVoteViewer(properties);
+                break;
+            case "removeVoteViewer":
+                voteViewerCollector.RemoveVoteViewer(properties);
+                break;
+            case "voteViewerTitle":
+                voteViewerCollector.SetNewTitle(properties);
+                break;
+            default:
+                UserLogManager.Instance.AddLog("Action not recognized : " + data.action);
+                break;
+        }
+    }
+}
