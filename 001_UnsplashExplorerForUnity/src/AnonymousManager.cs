@@ -9,6 +9,14 @@ public class AnonymousManager : MonoBehaviour
     public NotificationObject anonymousNotification;
     public WS_Client ws;
 
+    /// <summary>
+    /// The review panel stays closed until a note is shown.
+    /// </summary>
+    void Start()
+    {
+        gameObject.SetActive(false);
+    }
+
     public void AcceptNote()
     {
         ws.CreateRequest("new note", JsonUtility.ToJson(actualNoteInPanel));

@@ -42,6 +42,9 @@ public class ApiManager : MonoBehaviour
         // The form is built before the first yield, as callers reuse and clear their dictionary.
         WWWForm form = new WWWForm();
         foreach (var pair in argument) form.AddField(pair.Key, pair.Value);
+        // The API knows the caller by the signed-in member's id.
+        var gameManager = FindFirstObjectByType<GameManager>();
+        if (gameManager && !argument.ContainsKey("idMember")) form.AddField("idMember", gameManager.idMember);
 
         using (UnityWebRequest request = UnityWebRequest.Post(apiUrl + url, form))
         {

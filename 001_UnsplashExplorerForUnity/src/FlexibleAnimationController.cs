@@ -9,6 +9,10 @@ public class FlexibleAnimationController : MonoBehaviour
 {
     public GameObject panel;
     public int animationFrames = 3;
+    /// <summary>
+    /// For a hide animation: playing it (true) takes the panel away.
+    /// </summary>
+    public bool hidesPanel;
 
     bool state;
     bool startState;
@@ -19,13 +23,13 @@ public class FlexibleAnimationController : MonoBehaviour
 
     void Awake()
     {
-        state = startState = Panel.activeSelf;
+        state = startState = Panel.activeSelf != hidesPanel;
     }
 
     void Update()
     {
         if (framesLeft == 0 || --framesLeft > 0) return;
-        Panel.SetActive(state);
+        Panel.SetActive(state != hidesPanel);
         onAnimationEnd?.Invoke(state);
         onAnimationEnd = null;
     }
@@ -43,7 +47,7 @@ public class FlexibleAnimationController : MonoBehaviour
     {
         state = show;
         onAnimationEnd = callback;
-        if (show) Panel.SetActive(true);
+        if (show != hidesPanel) Panel.SetActive(true);
         framesLeft = Math.Max(1, animationFrames);
     }
 
@@ -54,6 +58,6 @@ public class FlexibleAnimationController : MonoBehaviour
         framesLeft = 0;
         onAnimationEnd = null;
         state = startState;
-        Panel.SetActive(startState);
+        Panel.SetActive(startState != hidesPanel);
     }
 }

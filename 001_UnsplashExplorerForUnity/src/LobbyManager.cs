@@ -39,7 +39,6 @@ public class LobbyManager : MonoBehaviour
     void Start()
     {
         argument.Clear();
-        argument.Add("idMember", GetGameManager().idMember);
         argument.Add("idEntity", GetGameManager().entityID);
         // Permissions first: each entry checks them when it is filled.
         ApiManager.Instance.SendRequest("/v1/entity/permissions/list.php", PermissionsReceived, argument);
@@ -102,7 +101,7 @@ public class LobbyManager : MonoBehaviour
         foreach (var participant in JArray.Parse(participants))
         {
             var properties = JsonUtility.FromJson<BrainstormParticipantsProperties>(participant.ToString());
-            Instantiate(participantPrefab, participantParent).GetComponentInChildren<TextMeshProUGUI>().text =
+            Instantiate(participantPrefab, participantParent).GetComponentInChildren<TextMeshProUGUI>(true).text =
                 properties.firstName + " " + properties.lastName + " - " + properties.libBrainstormRole;
         }
     }

@@ -26,7 +26,7 @@ public class NoteViewManager : MonoBehaviour
         {
             var entry = Instantiate(noteEntryPrefab, noteEntryParent);
             entry.name = note.id;
-            entry.GetComponentInChildren<TextMeshProUGUI>().text = note.isVisible ? note.text : "(hidden) " + note.text;
+            entry.GetComponentInChildren<TextMeshProUGUI>(true).text = note.isVisible ? note.text : "(hidden) " + note.text;
             var shown = note;
             entry.GetComponent<Button>().onClick.AddListener(() => OpenNote(shown));
         }

@@ -20,6 +20,16 @@ public class SectionManager : MonoBehaviour
     SectionObject section;
 
     /// <summary>
+    /// Opens the modify panel on that section.
+    /// </summary>
+    public void EditSection(GameObject sectionObject)
+    {
+        instance = sectionObject;
+        ActiveSectionVariable();
+        modifySectionPanel.SetActive(true);
+    }
+
+    /// <summary>
     /// Makes instance the section being edited and fills the panel with its name and colour.
     /// </summary>
     public void ActiveSectionVariable()

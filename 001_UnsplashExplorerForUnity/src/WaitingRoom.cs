@@ -20,7 +20,7 @@ public class WaitingRoom : MonoBehaviour
         voteManager.voteManagerData.participants = participants;
         foreach (Transform child in participantParent) Destroy(child.gameObject);
         foreach (var participant in participants)
-            Instantiate(participantPrefab, participantParent).GetComponentInChildren<TextMeshProUGUI>().text = participant.name;
+            Instantiate(participantPrefab, participantParent).GetComponentInChildren<TextMeshProUGUI>(true).text = participant.name;
     }
 
     public void TurnOnButtonUser()

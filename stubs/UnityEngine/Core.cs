@@ -152,7 +152,7 @@ namespace UnityEngine
         static void Write(LogType type, object message, string stack = "")
         {
             var text = message?.ToString() ?? "Null";
-            (type == LogType.Log ? Console.Out : Console.Error).WriteLine(type == LogType.Log ? text : type + ": " + text);
+            (type == LogType.Log ? Console.Out : Console.Error).WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stack : ""));
             Application.RaiseLog(text, stack ?? "", type);
         }
     }

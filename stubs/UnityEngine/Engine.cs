@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly MainThreadContext context = new MainThreadContext();
         public const float FrameTime = 0.05f;
+        internal static bool loadingScene;
 
         /// <summary>Runs one frame: posted continuations, pending Starts, Updates, coroutines, end of frame, destroys, then a pending scene load.</summary>
         public static void Frame()

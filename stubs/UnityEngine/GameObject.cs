@@ -9,7 +9,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool keepOnLoad, awaken = true;
+        internal bool keepOnLoad, awaken = !Engine.loadingScene;
         public bool activeSelf { get; internal set; } = true;
         public string tag = "Untagged";
         public int layer;
@@ -27,9 +27,11 @@ namespace UnityEngine
             foreach (var t in components) AddComponent(t);
         }
 
+        // The RectTransform takes the Transform's place in the hierarchy.
         internal void MakeRect()
         {
             var rt = new RectTransform { gameObject = this };
+            rt.TakePlaceOf(transform);
             components[0] = rt;
             transform = rt;
         }
@@ -192,6 +194,15 @@ namespace UnityEngine
         public void Rotate(float x, float y, float z) => rotation = Quaternion.Euler(rotation.eulerAngles.x + x, rotation.eulerAngles.y + y, rotation.eulerAngles.z + z);
 
         internal IEnumerable<Transform> Children() => children;
+
+        internal void TakePlaceOf(Transform old)
+        {
+            localPosition = old.localPosition; localScale = old.localScale; rotation = old.rotation;
+            parentTransform = old.parentTransform;
+            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(old)] = this;
+            children.AddRange(old.children);
+            foreach (var child in children) child.parentTransform = this;
+        }
         internal IEnumerable<Transform> Descendants(bool self)
         {
             if (self) yield return this;

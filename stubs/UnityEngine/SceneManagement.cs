@@ -52,8 +52,18 @@ namespace UnityEngine.SceneManagement
             pending = null;
             foreach (var root in Engine.roots.ToList().Where(r => !r.keepOnLoad)) Object.DestroyNow(root);
             active = name;
-            builders[name]();
+            Build(builders[name]);
             op.Complete();
+        }
+
+        // As Unity loads a scene: every object is built with its fields set, then woken up.
+        static void Build(Action builder)
+        {
+            var before = Engine.roots.ToList();
+            Engine.loadingScene = true;
+            try { builder(); }
+            finally { Engine.loadingScene = false; }
+            foreach (var root in Engine.roots.Except(before).ToList()) Engine.Awaken(root);
         }
 
         internal static void Clear() { pending = null; active = ""; }

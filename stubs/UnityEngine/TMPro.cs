@@ -74,7 +74,9 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
+        [System.Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
+        [System.Serializable]
         public class SubmitEvent : UnityEvent<string> { }
         string value = "";
         public TMP_Text textComponent;
@@ -99,12 +101,14 @@ namespace TMPro
 
     public class TMP_Dropdown : Selectable
     {
+        [System.Serializable]
         public class OptionData
         {
             public string text;
             public OptionData(string text) { this.text = text; }
         }
 
+        [System.Serializable]
         public class DropdownEvent : UnityEvent<int> { }
         int selected;
         public List<OptionData> options = new List<OptionData>();

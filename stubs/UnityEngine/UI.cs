@@ -9,22 +9,57 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public class UnityEvent
+    // A listener saved with the scene: a target object and a method name, pointed at the copy when the object is instantiated.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public object[] arguments;
+
+        internal void Invoke(object eventArgument)
+        {
+            if (!target) return;
+            var methods = target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .Where(m => m.Name == methodName).ToList();
+            // Saved arguments first; with none, the event's argument when the method takes one.
+            var args = arguments.Length == 0 && eventArgument != null && methods.Any(m => m.GetParameters().Length == 1) ? new[] { eventArgument } : arguments;
+            var method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Length);
+            if (method == null) { Debug.LogError("Missing method " + target.GetType().Name + "." + methodName); return; }
+            method.Invoke(target, args);
+        }
+    }
+
+    [Serializable]
+    public class UnityEventBase
+    {
+        readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        /// <summary>As a scene saves it: on Invoke, target.methodName(arguments), or (event argument) when none are given.</summary>
+        public void AddPersistentListener(Object target, string methodName, params object[] arguments) =>
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, arguments = arguments });
+
+        protected void InvokePersistent(object eventArgument) { foreach (var call in persistentCalls.ToList()) call.Invoke(eventArgument); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+        public void Invoke() { InvokePersistent(null); foreach (var l in listeners.ToList()) l(); }
     }
 
-    public class UnityEvent<T0>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0) { foreach (var l in listeners.ToList()) l(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var l in listeners.ToList()) l(arg0); }
     }
 }
 
@@ -71,8 +106,10 @@ namespace UnityEngine.EventSystems
 
     public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerDownHandler
     {
+        [Serializable]
         public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
 
+        [Serializable]
         public class Entry
         {
             public EventTriggerType eventID = EventTriggerType.PointerClick;
@@ -122,6 +159,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [Serializable]
         public class ButtonClickedEvent : Events.UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
         public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
