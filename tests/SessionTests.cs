@@ -1,0 +1,155 @@
+using System.IO;
+using Host;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ZXing;
+
+namespace Tests
+{
+    /// <summary>Jobs 1 to 7: launch, connection, guests, join link, log, loading screen, export.</summary>
+    public class SessionTests : World
+    {
+        [Fact]
+        public void Job01_LaunchOnLinuxGoesStraightToTheConnectionScene()
+        {
+            Scenes.Register(Settings());
+            SceneManager.LoadScene(Scenes.Launch);
+            Frames(3);
+            Assert.Equal(Scenes.Connection, Scene);
+        }
+
+        [Theory]
+        [InlineData("0.9.0", "NotLegitVersionScreen")]
+        [InlineData("1.0.0", "NewUpdateScreen")]
+        [InlineData("1.2.0", null)]
+        public void AutoUpdaterReadsTheStoreVersions(string appVersion, string screen)
+        {
+            server = new Server("--min_version", "1.0.0", "--current_version", "1.2.0");
+            var settings = Settings();
+            settings.version = appVersion;
+            Scenes.Register(settings);
+            Application.platform = RuntimePlatform.WindowsPlayer;
+            SceneManager.LoadScene(Scenes.Launch);
+            Frames(1);
+            Find<AutoUpdater>().isUWP = true;
+            Until(() => screen == null ? Scene == Scenes.Connection : Obj("Canvas/" + screen), "the update check ends on " + (screen ?? "the next scene"));
+        }
+
+        [Fact]
+        public void Job02_ConnectSetsTheMemberIdAndOpensTheDashboardForThePlatform()
+        {
+            Screen.width = 1080; Screen.height = 1920;
+            StartProgram();
+            Assert.Equal("Dashboard - Mobile", Scene);
+            Assert.Equal("1", Find<GameManager>().idMember);
+            Assert.Equal("Mobile", Find<GameManager>().plateforme);
+        }
+
+        [Fact]
+        public void Job03_GuestJoinsByLinkOnceTheOrganiserAccepts()
+        {
+            server = new Server();
+            using var organiser = new Peer(server, "alice");
+            organiser.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            var settings = Settings("", "");
+            settings.link = "https://app.example/redirection.html?idRoom=KICKOFF-" + new CryptManager { key = settings.key }.EncryptString("10");
+            Scenes.Register(settings);
+            SceneManager.LoadScene(Scenes.Launch);
+            Until(() => Scene == Scenes.Guest, "the guest scene opens");
+            Frames(2);
+            Find<GuestManager>().guestNameTMP.text = "Gina";
+            Click("Canvas/Join");
+            var request = JObject.Parse(organiser.WaitFor("new notification"));
+            Assert.Equal(1, (int)request["type"]);
+            Assert.Equal("Gina", (string)JObject.Parse((string)request["data"])["name"]);
+            organiser.Send("notification answer", new JObject { ["id"] = request["id"], ["type"] = 1, ["data"] = request["data"], ["accept"] = true });
+            Until(() => Scene == "Brainstorm-View", "the accepted guest opens the board");
+            Assert.Equal("10", Find<GameManager>().entityID);
+        }
+
+        [Fact]
+        public void GuestLinkWhoseEntityDoesNotDecryptSendsNothing()
+        {
+            server = new Server();
+            using var organiser = new Peer(server, "alice");
+            organiser.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            var settings = Settings("", "");
+            settings.link = "https://app.example/redirection.html?idRoom=KICKOFF-" + new CryptManager { key = "another key" }.EncryptString("10");
+            Scenes.Register(settings);
+            SceneManager.LoadScene(Scenes.Launch);
+            Until(() => Scene == Scenes.Guest, "the guest scene opens");
+            Frames(2);
+            Click("Canvas/Join");
+            Assert.False(Engine.RunUntil(() => organiser.Received.Any(m => m.action == "new notification"), 40));
+            Assert.Null(new CryptManager().DecryptString("not hex"));
+        }
+
+        [Fact]
+        public void Job04_JoinLinkQrCodeReadsBackToTheRoomAndEntity()
+        {
+            JoinBoard();
+            var texture = (Texture2D)Obj("Share/QrCode").GetComponent<RawImage>().texture;
+            var pixels = texture.GetPixels32();
+            var luminance = new byte[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++) luminance[i] = pixels[i].r;
+            var url = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(luminance, texture.width, texture.height, RGBLuminanceSource.BitmapFormat.Gray8)).Text;
+            var link = url.Substring(url.IndexOf("idRoom=") + 7).Split('-');
+            Assert.Equal("KICKOFF", link[0]);
+            Assert.Equal("10", Find<GameManager>().cryptManager.DecryptString(link[1]));
+        }
+
+        [Fact]
+        public void Job05_UserLogKeepsEntriesAndOpensThePopUpOnErrors()
+        {
+            StartProgram();
+            UserLogManager.Instance.AddLog("hello log");
+            Debug.LogError("something failed");
+            var file = System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt");
+            Assert.Contains("hello log", File.ReadAllText(file));
+            Assert.Contains("[Error] something failed", File.ReadAllText(file));
+            Assert.True(UserLogManager.errorPopUp[0].GetAnimationState());
+        }
+
+        [Fact]
+        public void UserLogIsTrimmedToTheNewest50KiB()
+        {
+            StartProgram();
+            for (int i = 0; i < 600; i++) UserLogManager.Instance.AddLog("entry " + i + new string('x', 100));
+            var text = File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt"));
+            Assert.True(new FileInfo(System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt")).Length <= 50 * 1024 + 300);
+            Assert.Contains("entry 599", text);
+            Assert.DoesNotContain("entry 0x", text);
+        }
+
+        [Fact]
+        public void Job06_LoadingScreenHoldsTheSceneASecondThenLoadsIt()
+        {
+            StartProgram();
+            var loader = Find<SceneLoader>();
+            loader.StartLoadingScene("Dashboard");
+            Frames(10);
+            Assert.True(loader.loadingScreen.activeSelf);
+            Assert.NotNull(Find<SceneLoader>());
+            Until(() => Find<SceneLoader>() != loader, "the scene is loaded again after the hold");
+        }
+
+        [Fact]
+        public void Job07_ExportSavesTheBoardsNotes()
+        {
+            JoinBoard();
+            var notes = Find<NewNoteSystemManager>();
+            notes.NewText("exported");
+            notes.ConfirmNote("create");
+            Until(() => notes.notesDictionary.Count == 1, "the note comes back");
+            Find<Administrator>().GetFullBrainstormInfo();
+            Until(() => PlayerPrefs.GetString("brainstorm QUADARIA") != "", "the board is saved");
+            Assert.Equal("exported", Administrator.FromJson<NewNoteProperties>(PlayerPrefs.GetString("brainstorm QUADARIA"))[0].text);
+            Click("Canvas/BeAdministrator");
+            Assert.True(Obj("Canvas/SaveBoard").activeSelf);
+        }
+    }
+}
