@@ -101,7 +101,7 @@ namespace Tests
         protected readonly string PlayerPrefsFolder;
 
         protected Settings Settings(string login = "alice", string name = "Alice Martin") =>
-            new Settings { server = server?.Url ?? "http://127.0.0.1:9", login = login, name = name, data = PlayerPrefsFolder };
+            new Settings { server = (server ??= new Server()).Url, login = login, name = name, data = PlayerPrefsFolder };
 
         protected static void Frames(int count) { for (int i = 0; i < count; i++) Engine.Frame(); }
 
@@ -118,10 +118,9 @@ namespace Tests
         /// <summary>From the first scene through the connection to the dashboard, as the program starts.</summary>
         protected void StartProgram(Settings settings = null)
         {
-            server ??= new Server();
             Scenes.Register(settings ?? Settings());
             SceneManager.LoadScene(Scenes.Launch);
-            Until(() => Scene.StartsWith("Dashboard") && Obj("Sessions")?.transform.childCount > 0, "the dashboard shows the sessions");
+            Until(() => Scene.StartsWith("Dashboard") && Obj("Sessions")?.transform.childCount + Obj("Invitations")?.transform.childCount > 0, "the dashboard shows the sessions");
             Frames(2);
         }
 

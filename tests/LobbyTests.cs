@@ -1,0 +1,234 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 8 to 15: the lobby.</summary>
+    public class LobbyTests : World
+    {
+        BrainstormInfo Entry(string name) => Object.FindObjectsOfType<BrainstormInfo>().First(b => b.properties.name == name);
+
+        [Fact]
+        public void Job08_SessionListShowsTheMembersSessionsWithTheirToolsAndPhoto()
+        {
+            StartProgram(Settings("bob", "Bob Durand"));
+            var kickoff = Entry("Kick-off");
+            Assert.Equal("12/20/2026", kickoff.dateText.text);
+            Assert.Equal("10:00", kickoff.hourText.text);
+            Assert.Equal("Alice Martin", kickoff.organisatorName.text);
+            // Bob is a participant with MAN_BR only: the options, not the delete tool.
+            Assert.True(kickoff.tool.activeSelf);
+            Assert.Equal("Bob Durand", Entry("Roadmap 2027").organisatorName.text);
+            Until(() => kickoff.brainstormImage.texture != null, "the background photo is loaded");
+            Assert.Equal(64, kickoff.brainstormImage.texture.width);
+        }
+
+        [Fact]
+        public void PermissionInvokerChecksTheAttributeAndFallsBack()
+        {
+            StartProgram(Settings("chloe", "Chloe Petit"));
+            var entry = Entry("Kick-off");
+            Assert.False(entry.tool.activeSelf);
+            PermissionManager.Instance.SetEntityPermissions("10", new Dictionary<string, bool> { ["D_ALL_BR"] = true });
+            Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10"));
+            Assert.True(entry.tool.activeSelf);
+            PermissionInvoker.InvokeIfPermitted(entry, "ActiveOptions", null, "10");
+            Assert.False(entry.tool.activeSelf);
+            entry.tool.SetActive(true);
+            PermissionInvoker.InvokeIfPermitted(entry, "ActiveOptions", null, "11");
+            Assert.False(entry.tool.activeSelf);
+            PermissionManager.Instance.ClearEntityPermissions();
+            entry.tool.SetActive(true);
+            PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10");
+            PermissionInvoker.InvokeIfPermitted(entry, "DeactivateOptions", null, "10");
+            Assert.False(entry.tool.activeSelf);
+            Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "NoSuchMethod", null, "10"));
+        }
+
+        [Fact]
+        public void Job09_SelectingASessionOpensTheRightPanelOnItsParticipants()
+        {
+            StartProgram();
+            Click("Sessions/Brainstorm(Clone)");
+            Assert.True(Obj("Canvas/RightPanel/Tabs").activeSelf);
+            Until(() => Obj("RightPanel/Tabs/Participants")?.transform.childCount == 3, "the participants are loaded");
+            Assert.True(Find<LobbyManager>().dashboardRotationManager.isInParticipantsPanel);
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Click("Sessions/Brainstorm(Clone)/Tool");
+            var options = Find<BrainstormOptionsManager>();
+            Assert.True(options.brainstormOptions.activeSelf && options.updateOption.activeSelf && options.deleteOption.activeSelf);
+            Until(() => Find<BrainstormCommentsManager>().commentParent.transform.childCount == 2, "the open tab, comments, is reloaded");
+        }
+
+        [Fact]
+        public void Job10_CommentsAreListedSentEditedAndDeleted()
+        {
+            StartProgram();
+            using var bob = new Peer(server, "bob");
+            var comments = Find<BrainstormCommentsManager>();
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            var folded = Entry("Kick-off").commentsList[0].reactionListWrapper.reactionList;
+            Assert.Equal(new[] { "1", "3" }, folded[0].usersId);
+            Assert.Equal(new[] { "1" }, folded[1].usersId);
+            Assert.Equal("BobDurand \"Looking forward ...\"", comments.commentParent.transform.GetChild(1).GetComponent<BrainstormCommentObject>().textToAnswer.text);
+
+            comments.CommentInteraction();
+            comments.commentsInputField.text = "A new idea";
+            comments.CommentInteraction();
+            Assert.Contains("A new idea", bob.WaitFor("new brainstorm comment"));
+            Until(() => comments.commentParent.transform.childCount == 3, "the sent comment is shown once");
+
+            var mine = comments.commentParent.transform.GetChild(2).GetComponent<BrainstormCommentObject>();
+            comments.commentAction.CheckCommentAccessibility(mine);
+            Assert.True(comments.commentAction.modifyBtn.activeSelf);
+            comments.commentAction.CommentMenuModificationInteraction();
+            comments.commentsInputField.text = "A better idea";
+            comments.CommentInteraction();
+            Assert.Contains("A better idea", bob.WaitFor("update brainstorm comment"));
+            Assert.Equal("A better idea", mine.classicCommentText.text);
+
+            comments.commentAction.CheckCommentAccessibility(mine);
+            comments.TryDeleteCommentOnBdd();
+            bob.WaitFor("delete brainstorm comment");
+            Frames(1);
+            Assert.Equal(2, comments.commentParent.transform.childCount);
+            Assert.Equal(2, Entry("Kick-off").commentsList.Count);
+        }
+
+        [Fact]
+        public void CommentsFromTheSocketAreAddedChangedAndRemoved()
+        {
+            StartProgram();
+            using var bob = new Peer(server, "bob");
+            var comments = Find<BrainstormCommentsManager>();
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            var comment = new JObject { ["idMember"] = "2", ["idComment"] = "40", ["firstname"] = "Bob", ["lastname"] = "Durand", ["brainstormCode"] = "KICKOFF", ["comment"] = "From Bob", ["idParentComment"] = "" };
+            bob.Send("new brainstorm comment", comment);
+            Until(() => comments.commentParent.transform.childCount == 3, "the new comment is shown");
+            comment["comment"] = "Edited by Bob";
+            bob.Send("update brainstorm comment", comment);
+            Until(() => comments.commentParent.transform.GetChild(2).GetComponent<BrainstormCommentObject>().classicCommentText.text == "Edited by Bob", "the edit is shown");
+            bob.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = "KICKOFF", ["comments"] = "[{\"idComment\":40}]" });
+            Until(() => comments.commentParent.transform.childCount == 2, "the deleted comment goes");
+        }
+
+        [Fact]
+        public void Job11_ReactingToACommentSendsTheWholeReactionSet()
+        {
+            StartProgram();
+            using var bob = new Peer(server, "bob");
+            var comments = Find<BrainstormCommentsManager>();
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            var first = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>();
+            first.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            Click("Comments/CommentMenu/ReactIdea");
+            var sent = JObject.Parse(bob.WaitFor("new comment reaction"));
+            Assert.Equal(4, ((JArray)sent["reaction"]).Count);
+            Assert.Equal(3, first.properties.reactionListWrapper.reactionList.Count);
+            Assert.Equal(3, first.commentReaction.transform.childCount);
+        }
+
+        [Fact]
+        public void ServerReactionsAddUpdateAndRemoveRows()
+        {
+            StartProgram();
+            using var bob = new Peer(server, "bob");
+            var comments = Find<BrainstormCommentsManager>();
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            var row = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().commentReaction.transform;
+            void Send(params (int react, int member)[] rows) => bob.Send("new comment reaction", new JObject
+            {
+                ["idComment"] = "1", ["brainstormCode"] = "KICKOFF",
+                ["reaction"] = new JArray(rows.Select(r => new JObject { ["id_react"] = r.react, ["id_mb"] = r.member }))
+            });
+            Send((1, 1), (1, 3), (1, 2), (2, 1));
+            Until(() => row.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text == "3", "an update changes the count");
+            Send((1, 1), (1, 3), (1, 2), (2, 1), (3, 2));
+            Until(() => row.childCount == 3, "an added kind gets a row");
+            Send((1, 1));
+            Until(() => row.childCount == 2, "a removed kind loses its row");
+            var reaction = row.parent.GetComponentInChildren<BrainstormCommentReaction>();
+            reaction.NewServerReaction(5, new ReactionWrapper());
+            Assert.Contains("Invalid modification state : 5", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt")));
+        }
+
+        [Fact]
+        public void Job12_InvitationsAreAcceptedOrDeclinedAfterConfirmation()
+        {
+            StartProgram();
+            Click("Invitations/Brainstorm(Clone)");
+            Assert.True(Obj("RightPanel/InvitationButtons").activeSelf);
+            Click("RightPanel/InvitationButtons/Accept");
+            Until(() => Obj("RightPanel/Join"), "join is shown once accepted");
+            Click("Invitations/Brainstorm(Clone)");
+            Click("RightPanel/InvitationButtons/Decline");
+            Assert.True(Obj("Canvas/ConfirmPanel").activeSelf);
+            Click("ConfirmPanel/Confirm");
+            Until(() => Obj("Invitations").transform.childCount == 0, "the declined session leaves the lobby");
+        }
+
+        [Fact]
+        public void Job13_MemberSelectorListsOthersAndReportsTheChanges()
+        {
+            StartProgram();
+            var members = Find<MemberSelectorManager>();
+            members.SpawnMember("[{\"idMember\":1,\"firstname\":\"Alice\",\"lastname\":\"Martin\"},{\"idMember\":2,\"firstname\":\"Bob\",\"lastname\":\"Durand\"},{\"idMember\":3,\"firstname\":\"Chloe\",\"lastname\":\"Petit\"}]");
+            Assert.Equal(new[] { 2, 3 }, members.memberSelectors.Select(m => m.idMember));
+            Assert.Equal("Bob Durand", members.memberSelectors[0].toggle.GetComponentInChildren<TextMeshProUGUI>().text);
+            members.memberSelectors[0].toggle.isOn = true;
+            members.memberSelectors[0].dropdown.value = 1;
+            var participants = new List<BrainstormParticipantsProperties> { new BrainstormParticipantsProperties { idMember = 2, idBrainstormRole = 3 }, new BrainstormParticipantsProperties { idMember = 3 } };
+            Assert.Equal("[{\"idMb\":2,\"idBrRl\":2}]", members.GetSelectedMembers());
+            Assert.Equal("[]", members.GetAddedParticipants(participants));
+            Assert.Equal("[{\"idMb\":2,\"idBrRl\":2}]", members.GetUpdatedParticipants(participants));
+            Assert.Equal("[{\"idMb\":3}]", members.GetRemovedParticipants(participants));
+            UnityEngine.Localization.Settings.LocalizationSettings.StringTables["GUI"] = new Dictionary<string, string> { ["Organiser"] = "Organisateur" };
+            members.memberSelectors[0].UpdateCaptionText();
+            Assert.Equal("Organisateur", members.memberSelectors[0].dropdown.captionText.text);
+        }
+
+        [Fact]
+        public void Job14_JoiningOpensTheBoardWithItsNotes()
+        {
+            server = new Server();
+            using var bob = new Peer(server, "bob");
+            bob.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            bob.Send("new note", new NewNoteProperties { id = "2", text = "Bob's note", isVisible = true, color = "#FFFFFFFF" });
+            bob.WaitFor("new note");
+            JoinBoard();
+            Until(() => Find<NewNoteSystemManager>().notesDictionary.ContainsKey("2#1"), "the board's notes are sent back");
+            Assert.Equal(Scenes.Roles[0], Find<GameManager>().userRole);
+        }
+
+        [Fact]
+        public void Job15_BackgroundsWrapAndPlansFillTheirRows()
+        {
+            StartProgram();
+            Click("Canvas/PreviousBackground");
+            Assert.Equal("Dots", Obj("Canvas/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
+            Click("Canvas/NextBackground");
+            Assert.Equal("Plain", Obj("Canvas/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
+            Click("Plans/Pro");
+            Assert.True(Obj("Plans/memberValue/Infinity").activeSelf);
+            Assert.True(Obj("Plans/use_vote/Yes").activeSelf);
+            Assert.True(Obj("Plans/Pro/Border").activeSelf);
+            Click("Plans/Free");
+            Assert.Equal("5", Obj("Plans/memberValue/Value").GetComponent<TextMeshProUGUI>().text);
+            Assert.Null(Obj("Plans/Pro/Border"));
+        }
+    }
+}
