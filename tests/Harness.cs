@@ -125,9 +125,9 @@ namespace Tests
         }
 
         /// <summary>On to the board of the first session, as its Join button does.</summary>
-        protected void JoinBoard()
+        protected void JoinBoard(Settings settings = null)
         {
-            StartProgram();
+            StartProgram(settings);
             Click("Sessions/Brainstorm(Clone)");
             Find<LobbyManager>().JoinBrainstorm();
             Until(() => Scene == "Brainstorm-View" && Find<NewNoteSystemManager>() && Find<GameManager>().room.code == "KICKOFF", "the board opens");

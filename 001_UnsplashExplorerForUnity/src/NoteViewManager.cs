@@ -51,12 +51,11 @@ public class NoteViewManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Refreshes the entry's visibility option from the note.
+    /// Refreshes the entry's options (shown or hidden) from the note.
     /// </summary>
     public void UpdateOptionsFromServer(NewNoteProperties note)
     {
-        var listed = noteViewNotesList.Find(n => n.id == note.id);
-        if (listed != null) listed.isVisible = note.isVisible;
+        UpdateNoteInList(note);
         UpdateNoteViewState();
     }
 

@@ -1,0 +1,326 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Host;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 16 to 23 and 26 to 28: the board.</summary>
+    public class BoardTests : World
+    {
+        NewNoteSystemManager Notes => Find<NewNoteSystemManager>();
+
+        GameObject CreateNote(string text)
+        {
+            Click("Canvas/NewNote");
+            Find<CreatorNote>().noteText.text = text;
+            Click("CreatorNote/Color2");
+            Click("CreatorNote/Shape1");
+            Click("CreatorNote/Confirm");
+            Until(() => Notes.notesDictionary.Values.Any(n => n && n.GetComponent<NoteGestion>().note.text == text), "the note comes back from the server");
+            return Notes.notesDictionary.Values.First(n => n && n.GetComponent<NoteGestion>().note.text == text);
+        }
+
+        (Peer, GameObject) BoardWithBobAndANote()
+        {
+            JoinBoard();
+            var bob = new Peer(server, "bob");
+            bob.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            var note = CreateNote("First idea");
+            bob.WaitFor("new note");
+            return (bob, note);
+        }
+
+        [Fact]
+        public void Job16_ConfirmingTheCreatorMakesTheNoteObject()
+        {
+            JoinBoard();
+            var note = CreateNote("Hello board");
+            Assert.Equal("1#1", note.GetComponent<NoteGestion>().note.id);
+            Assert.Equal("Hello board", note.transform.GetChild(2).GetComponent<TextMeshPro>().text);
+            Assert.Equal("Alice Martin", note.transform.GetChild(1).GetComponent<TextMeshPro>().text);
+            Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[2]), Find<ColorConverter>().ColorToString(note.GetComponent<SpriteRenderer>().color));
+            Assert.Equal(Color.white, note.transform.GetChild(2).GetComponent<TextMeshPro>().color);
+            Assert.Equal(Notes.noteShapes[1], note.GetComponent<SpriteRenderer>().sprite);
+            Assert.NotNull(note.GetComponent<PolygonCollider2D>());
+            Assert.False(note.transform.GetChild(5).gameObject.activeSelf);
+            Assert.InRange(note.transform.rotation.eulerAngles.z, -5, 4);
+            Assert.False(Find<CreatorNote>().gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Job17_EditingANoteSendsOnlyWhatChanged()
+        {
+            var (bob, note) = BoardWithBobAndANote();
+            using (bob)
+            {
+                Commands.Click(note);
+                Find<UpdatorNote>().noteText.text = "Better idea";
+                Click("UpdatorNote/Confirm");
+                var update = JObject.Parse(bob.WaitFor("update note"));
+                Assert.Equal(new[] { "id", "text", "color", "textColor", "creatorNameColor" }, update.Properties().Select(p => p.Name));
+                Assert.Equal("Better idea", note.transform.GetChild(2).GetComponent<TextMeshPro>().text);
+
+                Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
+                note.transform.localPosition = new Vector3(1.234f, 2.345f, 0);
+                Notes.NewPosition(note.transform.localPosition, true);
+                Notes.ConfirmNote("update");
+                Until(() => bob.Received.Count(m => m.action == "update note") == 2, "the move is sent");
+                update = JObject.Parse(bob.Received.Last().properties);
+                Assert.Equal(new[] { "id", "position", "isPicked" }, update.Properties().Select(p => p.Name));
+                Assert.Equal(1.23f, (float)update["position"]["x"]);
+
+                Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
+                Notes.ConfirmNote("update");
+                Assert.False(Engine.RunUntil(() => bob.Received.Count(m => m.action == "update note") == 3, 30));
+
+                bob.Send("update note", new JObject { ["id"] = "1#1", ["text"] = "Bob's edit", ["color"] = "#FF0000FF" });
+                Until(() => note.transform.GetChild(2).GetComponent<TextMeshPro>().text == "Bob's edit", "another member's edit is applied");
+                Assert.Equal(new Color(1, 0, 0), note.GetComponent<SpriteRenderer>().color);
+            }
+        }
+
+        [Theory]
+        [InlineData("alice", true)]
+        [InlineData("bob", false)]
+        public void Job18_AHiddenNoteStaysListedOnlyForItsCreatorAndTheOrganiser(string login, bool kept)
+        {
+            server = new Server();
+            JoinBoard(Settings(login, login));
+            using var other = new Peer(server, "chloe");
+            other.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            other.Send("new note", new NewNoteProperties { id = "3", text = "Chloe's", isVisible = true, color = "#FFFFFFFF" });
+            Until(() => Notes.notesDictionary.ContainsKey("3#1"), "the note arrives");
+            other.Send("hide note", new JObject { ["id"] = "3#1", ["isVisible"] = false });
+            Until(() => !Notes.notesDictionary["3#1"], "the hidden note's object goes");
+            Assert.Equal(kept, Notes.noteViewManager.noteViewNotesList.Any(n => n.id == "3#1"));
+
+            var mine = CreateNote("Mine");
+            Notes.SetUpdateNote(mine, mine.GetComponent<NoteGestion>());
+            Notes.HideNote(false);
+            Assert.Contains("\"isVisible\": false", other.WaitFor("hide note"));
+            Assert.Contains(Notes.noteViewManager.noteViewNotesList, n => n.text == "Mine" && !n.isVisible);
+        }
+
+        [Fact]
+        public void Job19_NoteReactionsFromTheUserAndFromTheServer()
+        {
+            var (bob, note) = BoardWithBobAndANote();
+            using (bob)
+            {
+                var reactions = note.GetComponentInChildren<NoteReaction>();
+                reactions.NewLocalReaction(Notes.noteReactions[1], new List<string> { "1" }, false);
+                Assert.Equal(1, (int)JObject.Parse(bob.WaitFor("update note"))["reactionListWrapper"]["reactionList"][0]["reactionIndex"]);
+                Assert.Equal("1", reactions.transform.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text);
+                reactions.NewLocalReaction(Notes.noteReactions[1], new List<string> { "1" }, false);
+                Frames(1);
+                Assert.Equal(0, reactions.transform.childCount);
+
+                var reacted = new NewNoteProperties { id = "2", text = "Liked", isVisible = true, color = "#FFFFFFFF" };
+                reacted.reactionListWrapper.reactionList.Add(new ReactionProperties { reactionIndex = 2, usersId = new List<string> { "1", "2" } });
+                bob.Send("new note", reacted);
+                Until(() => Notes.notesDictionary.ContainsKey("2#2"), "the note with reactions arrives");
+                var row = Notes.notesDictionary["2#2"].GetComponentInChildren<NoteReaction>().transform.GetChild(0);
+                Assert.Equal("2", row.GetComponentInChildren<TextMeshProUGUI>().text);
+                Assert.Equal(Notes.noteReactions[2], row.GetComponent<UnityEngine.UI.Image>().sprite);
+            }
+        }
+
+        [Fact]
+        public void Job20_UndoAndRedoApplyTheInverseAfterTheDebounce()
+        {
+            var (bob, note) = BoardWithBobAndANote();
+            using (bob)
+            {
+                var undo = Find<Undo_Redo>();
+                undo.SetUndoList(new UndoRedoProperties { action = "destroy note", gameObject = note, noteProperties = note.GetComponent<NoteGestion>().note });
+                undo.UndoRedo(true);
+                bob.WaitFor("hide note");
+                Frames(1);
+                Assert.False(note);
+                undo.UndoRedo(false);
+                Frames(2);
+                Assert.Empty(bob.Received.Where(m => m.action == "create note"));
+                Frames(8);
+                undo.UndoRedo(false);
+                Assert.Contains("First idea", bob.WaitFor("create note"));
+                Assert.True(Notes.notesDictionary["1#1"]);
+            }
+        }
+
+        [Fact]
+        public void UndoOfAnUpdateRestoresTheStoredNoteAndRedoesTheCurrentOne()
+        {
+            var (bob, note) = BoardWithBobAndANote();
+            using (bob)
+            {
+                var before = Notes.GetNewNoteProperties(note.GetComponent<NoteGestion>().note);
+                before.text = "Earlier text";
+                var undo = Find<Undo_Redo>();
+                undo.SetUndoList(new UndoRedoProperties { action = "update note", gameObject = note, noteProperties = before });
+                undo.UndoRedo(true);
+                Assert.Contains("Earlier text", bob.WaitFor("update note"));
+                Assert.Equal("Earlier text", note.GetComponent<NoteGestion>().note.text);
+                Frames(8);
+                undo.UndoRedo(false);
+                Until(() => bob.Received.Count(m => m.action == "update note") == 2, "the redo is sent");
+                Assert.Contains("First idea", bob.Received.Last().properties);
+            }
+        }
+
+        [Fact]
+        public void Job21_NotesJoinTheirSectionWhichIsRenamedAndRecoloured()
+        {
+            var (bob, _) = BoardWithBobAndANote();
+            using (bob)
+            {
+                bob.Send("new note", new NewNoteProperties { id = "2", text = "In section", isVisible = true, color = "#FFFFFFFF", parentId = "section-1", position = new Vector3(1, 1, 0) });
+                Until(() => Notes.notesDictionary.ContainsKey("2#2"), "the note arrives");
+                var section = Find<SectionObject>();
+                Assert.Equal(section.notesParentInSection, Notes.notesDictionary["2#2"].transform.parent);
+                Assert.Equal(new Vector3(13, 1, 0), Notes.notesDictionary["2#2"].transform.position);
+                Assert.Contains("2#2", section.sectionProperties.childrenInformation.iDList);
+                Assert.Equal(section, Find<SectionManager>().GetSectionByID("section-1", "2#2"));
+                Assert.Empty(section.sectionProperties.childrenInformation.iDList);
+
+                Click("Canvas/EditSection");
+                Assert.Equal("Ideas", Find<SectionManager>().sectionTextPanel.text);
+                Find<SectionManager>().sectionTextPanel.text = "Best ideas";
+                Click("ModifySection/Rename");
+                Click("ModifySection/Color0");
+                Click("ModifySection/ApplyColor");
+                Assert.Equal("Best ideas", section.sectionName.text);
+                Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[0]), section.sectionProperties.color);
+            }
+        }
+
+        [Fact]
+        public void Job22_AnOrganiserPublishesAnAnonymousNoteAfterReview()
+        {
+            JoinBoard();
+            Click("Canvas/NewNote");
+            Find<CreatorNote>().noteText.text = "Secret idea";
+            Click("CreatorNote/ToggleAnonymous");
+            Click("CreatorNote/Confirm");
+            var pill = Find<NotificationManager>().anonymousNotification;
+            Until(() => pill.waitingAnonymousNote.Count == 1, "the organiser is told");
+            Assert.Equal("1", pill.notifNumber.text);
+            Assert.Empty(Notes.notesDictionary);
+            Click("AnonymousNotification/Open");
+            Assert.Equal("Secret idea", Obj("AnonymousReview/Layout/Note/Text").GetComponent<TextMeshProUGUI>().text);
+            Click("AnonymousReview/Accept");
+            Until(() => Notes.notesDictionary.Count == 1, "the accepted note is published");
+            Assert.Equal("Anonymous", Notes.notesDictionary.Values.First().transform.GetChild(1).GetComponent<TextMeshPro>().text);
+            Assert.Empty(pill.waitingAnonymousNote);
+            Assert.False(Obj("AnonymousReview"));
+        }
+
+        [Fact]
+        public void Job23_AJoinRequestIsShownAndAnswered()
+        {
+            JoinBoard();
+            using var guest = new Peer(server, "");
+            var guestId = guest.WaitFor("new id");
+            UnityEngine.Localization.Settings.LocalizationSettings.StringTables["GUI"] = new Dictionary<string, string> { ["JoinRequest"] = "Demande" };
+            guest.Send("new notification", new JObject { ["type"] = 1, ["data"] = new JObject { ["guestID"] = guestId, ["name"] = "Gina", ["code"] = "KICKOFF" }.ToString() });
+            Until(() => Obj("Notifications/Notification(Clone)"), "the request is shown");
+            Assert.Equal("Gina", Obj("Notifications/Notification(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Demande", Obj("Notifications/Notification(Clone)/Title").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(1, NotificationManager.Instance.notificationNumber);
+            Click("Notifications/Notification(Clone)/Accept");
+            Assert.Contains("accept", guest.WaitFor("guest status"));
+            Frames(1);
+            Assert.Null(Obj("Notifications/Notification(Clone)"));
+        }
+
+        [DllImport("InputSourceWin")]
+        static extern void SetLastInput(int device, int gesture, float deltaX, float deltaY, float zoomDelta);
+
+        [Fact]
+        public void Job26_TouchAndTouchpadMoveAndZoomTheCameraWithinLimits()
+        {
+            JoinBoard();
+            var camera = Camera.main;
+            camera.transform.position = Vector3.zero;
+            var finger = InputAction.Enabled("Zoom/PrimaryFingerPosition").Single();
+            finger.SetValue(new Vector2(100, 100));
+            InputAction.Enabled("Move/PrimaryTouchContact").Single().Press(true);
+            finger.SetValue(new Vector2(50, 100));
+            Frames(2);
+            Assert.True(camera.transform.position.x > 0);
+            Assert.Equal(camera.transform.position, Find<ViewRotationManager>().cameraPosition);
+            InputAction.Enabled("Move/PrimaryTouchContact").Single().Press(false);
+
+            SetLastInput(2, 2, 0, 0, 100);
+            Frames(1);
+            Assert.Equal(Find<CameraController>().minZoom, camera.orthographicSize);
+            SetLastInput(2, 1, -100000, 0, 0);
+            Frames(1);
+            Assert.Equal(-100 + camera.orthographicSize * Screen.width / Screen.height, camera.transform.position.x, 3);
+            SetLastInput(0, 0, 0, 0, 0);
+
+            Click("Canvas/Settings");
+            Frames(4);
+            Assert.False(Find<CameraController>().GetCanMove());
+            Assert.True(Find<MultiRaycasterCheck>().IsPointerOverAnyUI(new Vector2(Screen.width / 2f, Screen.height / 2f)));
+        }
+
+        [Fact]
+        public void Job27_TurningTheScreenRestoresTheBoardInTheOtherScene()
+        {
+            JoinBoard();
+            Click("Canvas/NewNote");
+            Find<CreatorNote>().noteText.text = "Half written";
+            Screen.width = 1080; Screen.height = 1920;
+            Until(() => Scene == "Brainstorm-View - Mobile" && !Find<ViewRotationManager>().rotationStarted, "the mobile board is restored");
+            Assert.Single(Object.FindObjectsOfType<ViewRotationManager>());
+            Assert.Equal(15, Camera.main.orthographicSize);
+            Assert.True(Find<CreatorNote>().gameObject.activeSelf);
+            Assert.Equal("Half written", Find<CreatorNote>().noteText.text);
+        }
+
+        [Fact]
+        public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem()
+        {
+            JoinBoard();
+            Assert.Equal(SeldeRel.DarkModeDetect.DarkModeDetector.CurrentMode == SeldeRel.DarkModeDetect.Mode.Dark ? 1 : 0, PlayerPrefs.GetInt("Mode"));
+            PlayerPrefs.SetInt("Mode", 0);
+            Click("Canvas/ToggleTheme");
+            Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);
+            Click("Canvas/ToggleTheme");
+            Assert.Equal(Color.white, Camera.main.backgroundColor);
+        }
+
+        [Fact]
+        public void DarkModeDetectorReadsEachAnswerOfTheSystem()
+        {
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'prefer-dark'\n", null));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'prefer-light'\n", "Adwaita:dark"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'default'\n", "Adwaita:dark"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux(null, "Adwaita"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Unspecified, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux(null, null));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows("    AppsUseLightTheme    REG_DWORD    0x0\n"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows("    AppsUseLightTheme    REG_DWORD    0x1\n"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Unspecified, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows(null));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromMac("Dark\n"));
+            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromMac(null));
+        }
+
+        [Fact]
+        public void ColorConverterRoundTripsAndPicksReadableTexts()
+        {
+            var converter = new GameObject("Converter").AddComponent<ColorConverter>();
+            var color = new Color32(18, 52, 86, 120);
+            Assert.Equal("#12345678", converter.ColorToString(color));
+            Assert.Equal((Color)color, converter.StringToColor("#12345678"));
+            Assert.Equal(new Color(1, 0, 0), converter.StringToColor("#FF0000"));
+            Assert.Equal(Color.black, converter.ChangeTextColor(Color.white));
+            Assert.Equal(Color.white, converter.ChangeTextColor(Color.black));
+        }
+    }
+}
