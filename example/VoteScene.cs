@@ -28,8 +28,8 @@ namespace Host
             tool.cameraController = cameraController;
             var toolPanel = Ui("VoteToolPanel", tool.transform, false);
             tool.animationController = Animation("VoteToolAnimation", toolPanel, null);
-            tool.startCancelBtn = Button("StartCancel", toolPanel.transform, tool, nameof(VoteTool.OnClick));
-            tool.titleVote = Text("Title", toolPanel.transform);
+            tool.startCancelBtn = Button("StartCancel", tool.transform, tool, nameof(VoteTool.OnClick));
+            tool.titleVote = Text("Title", tool.transform);
             tool.menuDesactiveButton = Ui("MenuDesactive", canvas, false);
             tool.openVoteToolBtn = Button("OpenVoteTool", canvas, tool, nameof(VoteTool.ToggleVisibleVoteTool));
             tool.openVoteToolBtn.interactable = false;
@@ -42,11 +42,13 @@ namespace Host
             Button("ConfirmSubjects", menuBar.transform, voteManager.subjectSelector, nameof(SubjectSelector.ConfirmSelection));
 
             // The model picker opens the room.
-            phase.modelSelectionObj = Ui("ModelPicker", canvas, false);
+            // On the vote background; its animation, once played, takes it away.
+            phase.modelSelectionObj = Ui("ModelPicker", voteManager.animationControllerBackground.panel.transform);
             var picker = phase.modelSelectionObj.Add<ModelPicker>();
             voteManager.modelPicker = picker;
             picker.voteManager = voteManager;
             picker.animationController = Animation("ModelPickerAnimation", phase.modelSelectionObj, null);
+            picker.animationController.hidesPanel = true;
             picker.titleInput = Input("Title", phase.modelSelectionObj.transform, rotation, nameof(ViewRotationManager.SetVoteTitle));
             picker.modelPreview = Image("ModelPreview", phase.modelSelectionObj.transform);
             picker.TimerDd = Dropdown("Timer", phase.modelSelectionObj.transform, "60 s", "120 s");
@@ -87,6 +89,7 @@ namespace Host
             phase.buttonManager = VoteButtons("VoteButtons", canvas, phase);
             voteManager.votePanel = VotePanelUi("VotePanel", canvas, prefabs, voteManager, voteManager.voteManagerData, phase.buttonManager);
             phase.votePanelObj = voteManager.votePanel.gameObject;
+            phase.buttonManager.closeVoteBtn.onClick.AddPersistentListener(voteManager.votePanel.animationController, nameof(FlexibleAnimationController.SetAnimationState), false);
             var admin = voteManager.votePanel.adminButtons.transform;
             Button("ShowResults", admin, phase, nameof(VotePhase.ChangeVoteState), "result");
             Button("Remake", admin, phase, nameof(VotePhase.ChangeVoteState), "remake");
@@ -132,6 +135,7 @@ namespace Host
             buttons.remakeVoteBtn = Button("Remake", In(buttons.animationControllerResult), phase, nameof(VotePhase.ChangeVoteState), "remake");
             buttons.nextVoteBtn = Button("Next", In(buttons.animationControllerResult), phase, nameof(VotePhase.ChangeVoteState), "next");
             buttons.closeVoteBtn = Button("CloseVote", In(buttons.animationControllerEnd), phase, nameof(VotePhase.ChangeVoteState), "close");
+            buttons.closeVoteBtn.onClick.AddPersistentListener(phase, nameof(VotePhase.UnshowAllPanel));
             return buttons;
         }
 

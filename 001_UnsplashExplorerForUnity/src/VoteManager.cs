@@ -33,6 +33,7 @@ public class VoteManager : MonoBehaviour
         voteManagerData.subjects.Clear();
         voteManagerData.SetIdVoteViewer(-1);
         modelPicker.titleInput.text = "";
+        modelPicker.animationController.Reset();
     }
 
     /// <summary>

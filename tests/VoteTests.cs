@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 24 and 25: votes and vote viewers.</summary>
+    public class VoteTests : World
+    {
+        VoteManager Votes => Find<VoteManager>();
+
+        void Note(Peer peer, string member, string text)
+        {
+            peer.Send("new note", new NewNoteProperties { id = member, text = text, isVisible = true, color = "#FFFFFFFF" });
+            Until(() => Find<NewNoteSystemManager>().notesDictionary.Values.Any(n => n && n.GetComponent<NoteGestion>().note.text == text), "the note arrives");
+        }
+
+        Peer Bob()
+        {
+            var bob = new Peer(server, "bob");
+            bob.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            return bob;
+        }
+
+        static JObject Vote(string id, int subject, int votePhase, params int[] choices) => new JObject
+        {
+            ["idUser"] = id, ["nameUser"] = "Bob Durand", ["subject"] = new JObject { ["id"] = subject, ["name"] = subject == 0 ? "A" : "B" },
+            ["phase"] = new JObject { ["votePhase"] = votePhase, ["remakeVotePhase"] = 0 }, ["voteData"] = new JArray(choices)
+        };
+
+        [Fact]
+        public void Job24_AnOrganiserRunsASwotVoteThroughEveryPhase()
+        {
+            JoinBoard();
+            using var bob = Bob();
+            Note(bob, "2", "A");
+            Note(bob, "2", "B");
+            Until(() => Votes.voteTool.openVoteToolBtn.interactable, "the vote tool opens once there are notes");
+            Click("Canvas/OpenVoteTool");
+            Frames(4);
+            Click("VoteTool/StartCancel");
+            foreach (var note in Find<NewNoteSystemManager>().notesDictionary.Values) Host.Commands.Click(note);
+            Click("SubjectMenuBar/ConfirmSubjects");
+            Frames(4);
+            Click("ModelPicker/SWOT");
+            Votes.modelPicker.titleInput.text = "Next step";
+            Click("ModelPicker/Confirm");
+            Until(() => Votes.voteTool.titleVote.text == "Next step", "the room is opened");
+            Assert.True(Obj("Canvas/WaitingRoom/Start"));
+            bob.Send("addVoteParticipant", new JObject { ["id"] = "2", ["name"] = "Bob Durand" });
+            Frames(4);
+            Click("WaitingRoom/Start");
+            Until(() => Votes.voteTime == VoteTime.VOTING && Obj("Canvas/VotePanel"), "voting starts");
+            Assert.Equal("A", Votes.votePanel.subjectText.text);
+            Assert.Equal(2, Votes.voteManagerData.participants.Count);
+
+            Click("SWOT/Strengths");
+            Click("SWOT/Threats");
+            Click("Voting/Validate");
+            bob.Send("newVote", Vote("2", 0, 0, 0));
+            Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "2 / 2", "everyone has voted");
+            Votes.votePhase.ChangeVoteState("result");
+            Until(() => Votes.voteTime == VoteTime.RESULT, "the results are shown");
+            Until(() => Obj("SWOT/Strengths/Count").GetComponent<TextMeshProUGUI>().text == "2", "two members chose Strengths");
+            Assert.Equal("1", Obj("SWOT/Threats/Count").GetComponent<TextMeshProUGUI>().text);
+            bob.Send("voteComment", new JObject { ["idUser"] = "2", ["idSubject"] = 0, ["remakePhase"] = 0, ["comment"] = "Strong" });
+            Until(() => Votes.voteManagerData.votes.Any(v => v.comment == "Strong"), "the comment is kept with the vote");
+
+            Click("AdminButtons/Next");
+            Until(() => Votes.voteTime == VoteTime.VOTING && Votes.votePanel.subjectText.text == "B", "the next subject is voted");
+            bob.Send("newVote", Vote("2", 1, 1, 3));
+            bob.WaitFor("voter");
+            Votes.votePhase.ChangeVoteState("end");
+            Until(() => Votes.voteTime == VoteTime.END, "the vote ends");
+            Assert.Equal(new[] { "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
+            Until(() => Find<VoteViewerCollector>().managerList.Count == 1, "the vote is kept on the board");
+            Click("End/CloseVote");
+            Until(() => Votes.voteTool.mode == VoteTool.Mode.Start, "the tool can start a new vote");
+        }
+
+        [Fact]
+        public void Job25_FinishedVotesAreKeptReplayedMovedAndRemoved()
+        {
+            JoinBoard();
+            using var bob = Bob();
+            bob.Send("openVoteRoom", new JObject { ["voteType"] = "OBO", ["modelType"] = 3, ["subjects"] = new JArray(new JObject { ["id"] = 0, ["name"] = "Go?" }), ["timerMax"] = 60, ["idVoteViewer"] = -1, ["title"] = "Go" });
+            bob.Send("changeVoteState", new JObject { ["stateVote"] = "voting" });
+            bob.Send("newVote", new JObject { ["idUser"] = "2", ["nameUser"] = "Bob", ["subject"] = new JObject { ["id"] = 0, ["name"] = "Go?" }, ["phase"] = new JObject(), ["voteData"] = true });
+            bob.Send("changeVoteState", new JObject { ["stateVote"] = "end" });
+            var collector = Find<VoteViewerCollector>();
+            Until(() => collector.managerList.Count == 1, "the finished vote gets a viewer");
+            var viewer = collector.managerList[0];
+            Assert.Equal("Go", viewer.titleText.text);
+            Frames(2);
+            Host.Commands.Click(viewer.iconParent.GetChild(1).gameObject);
+            Assert.True(Obj("Canvas/ViewerPanel"));
+            Assert.Equal("1", Obj("ViewerPanel/YN/Result/YesCount").GetComponent<TextMeshProUGUI>().text);
+
+            Host.Commands.Drag(viewer.voteViewerMovement.gameObject, new Vector2(30, 10));
+            Assert.Equal(30, (float)JObject.Parse(bob.WaitFor("moveVoteViewer"))["position"]["x"]);
+            bob.Send("moveVoteViewer", new JObject { ["id"] = viewer.id, ["position"] = new JObject { ["x"] = 5, ["y"] = 6 }, ["isMoving"] = false });
+            Until(() => viewer.position == new Vector2(5, 6), "another member's move is applied");
+            collector.RequestRemoveVoteViewer(viewer.id);
+            Until(() => collector.managerList.Count == 0, "the removed viewer goes");
+        }
+
+        [Fact]
+        public void OnlyParticipantsFollowTheRoomButEveryoneSeesTheVote()
+        {
+            JoinBoard();
+            using var bob = Bob();
+            bob.Send("openVoteRoom", new JObject { ["voteType"] = "OBO", ["modelType"] = 2, ["subjects"] = new JArray(new JObject { ["id"] = 0, ["name"] = "Top?" }), ["timerMax"] = 60, ["idVoteViewer"] = -1, ["title"] = "Bob's vote" });
+            Until(() => Votes.voteTool.mode == VoteTool.Mode.Cancel && Obj("Canvas/JoinVoteNotification"), "a member is invited to join");
+            bob.Send("changeVoteState", new JObject { ["stateVote"] = "voting" });
+            Frames(20);
+            Assert.NotEqual(VoteTime.VOTING, Votes.voteTime);
+            Assert.Empty(Votes.voteManagerData.participants);
+
+            Click("JoinVoteNotification/Open");
+            Votes.votePhase.JoinVote();
+            Until(() => Votes.voteTime == VoteTime.VOTING, "a participant follows the room");
+            Obj("POID_TOP/Middle").GetComponent<VoteChoice>().OnPointerClick(null);
+            Assert.Equal(1, ((SingleVote)Votes.votePanel.myVote).voteData);
+            bob.Send("changeVoteState", new JObject { ["stateVote"] = "result" });
+            Until(() => Votes.voteTime == VoteTime.RESULT, "the results are shown");
+            Obj("POID_TOP/Top").GetComponent<VoteChoice>().OnPointerClick(null);
+            Assert.False(Obj("POID_TOP/Top").GetComponent<VoteChoice>().clicked);
+        }
+
+        [Fact]
+        public void EndPhaseDropsEmptyRoundsAndShowsTheFirst()
+        {
+            JoinBoard();
+            var data = Votes.voteManagerData;
+            data.SetData("OBO", VoteModelType.SWOT, new List<Subject> { new Subject { id = 0, name = "A" }, new Subject { id = 1, name = "B" } }, -1);
+            Votes.votePanel.InitializeVote(VoteModelType.SWOT, data.participants);
+            var round = new List<Vote> { new MultipleVote { idUser = "2", subject = data.subjects[1], phase = new Phase { votePhase = 1, remakeVotePhase = 1 }, voteData = { 2 } } };
+            data.results = new List<List<Vote>> { new List<Vote>(), round };
+            Votes.votePhase.EndPhase();
+            Assert.Single(data.results);
+            Assert.Equal(new[] { "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
+            Assert.Same(round, data.votes);
+            Assert.Equal(1, data.phase.remakeVotePhase);
+            Until(() => Obj("SWOT/Opportunities/Count").GetComponent<TextMeshProUGUI>().text == "1", "the first round is shown");
+        }
+
+        [Fact]
+        public void PhasesMoveToTheNextRoundOrSubject()
+        {
+            JoinBoard();
+            var data = Votes.voteManagerData;
+            data.SetData("OBO", VoteModelType.YN, new List<Subject> { new Subject { id = 0, name = "A" }, new Subject { id = 1, name = "B" } }, -1);
+            Votes.votePanel.InitializeVote(VoteModelType.YN, data.participants);
+            data.SetPhase(0, 0);
+            Votes.votePhase.StartVotePhase();
+            Assert.True(Votes.votePhase.HasNextSubject());
+            Votes.votePhase.RestartVotePhase();
+            Assert.Equal((0, 1), (data.phase.votePhase, data.phase.remakeVotePhase));
+            Votes.votePhase.NextVotePhase();
+            Assert.Equal((1, 0), (data.phase.votePhase, data.phase.remakeVotePhase));
+            Assert.Equal("B", Votes.votePanel.currentSubject.name);
+            Assert.False(Votes.votePhase.HasNextSubject());
+            Assert.Equal(3, Votes.votePanel.voteBool.parentSpawn.childCount);
+        }
+    }
+}
