@@ -73,7 +73,8 @@ namespace UnityEngine
             copy.name = source.name + "(Clone)";
             foreach (var pair in map.ToList())
                 if (pair.Key is Component c && !(c is Transform)) Engine.CopyFields(c, (Component)pair.Value, map);
-            copy.transform.SetParent(parent);
+            // As Unity's Instantiate(original, parent): the copy keeps the original's local place.
+            copy.transform.SetParent(parent, false);
             Engine.Awaken(copy);
             return original is GameObject ? (T)(Object)copy : (T)map[original];
         }
@@ -98,7 +99,7 @@ namespace UnityEngine
                 map[c] = cc;
             }
             foreach (Transform child in source.transform)
-                CopyShell(child.gameObject, map).transform.SetParent(copy.transform);
+                CopyShell(child.gameObject, map).transform.SetParent(copy.transform, false);
             return copy;
         }
 
