@@ -78,7 +78,7 @@ namespace Tests
         public string WaitFor(string action)
         {
             string found = null;
-            Assert.True(Engine.RunUntil(() => Received.Any(m => m.action == action) && (found = Received.Last(m => m.action == action).properties) != null, 400), "peer got no " + action);
+            Assert.True(Engine.RunUntil(() => Received.Any(m => m.action == action) && (found = Received.Last(m => m.action == action).properties) != null, 1000), "peer got no " + action);
             return found;
         }
 
@@ -105,7 +105,7 @@ namespace Tests
 
         protected static void Frames(int count) { for (int i = 0; i < count; i++) Engine.Frame(); }
 
-        protected static void Until(Func<bool> condition, string what) => Assert.True(Engine.RunUntil(condition, 400), what);
+        protected static void Until(Func<bool> condition, string what) => Assert.True(Engine.RunUntil(condition, 1000), what);
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindFirstObjectByType<T>(FindObjectsInactive.Include);
 

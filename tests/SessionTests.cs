@@ -23,16 +23,17 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("0.9.0", "NotLegitVersionScreen")]
-        [InlineData("1.0.0", "NewUpdateScreen")]
-        [InlineData("1.2.0", null)]
-        public void AutoUpdaterReadsTheStoreVersions(string appVersion, string screen)
+        [InlineData(RuntimePlatform.WindowsPlayer, "0.9.0", "NotLegitVersionScreen")]
+        [InlineData(RuntimePlatform.WindowsPlayer, "1.0.0", "NewUpdateScreen")]
+        [InlineData(RuntimePlatform.WindowsPlayer, "1.2.0", null)]
+        [InlineData(RuntimePlatform.Android, "1.0.0", "NewUpdateScreen")]
+        public void AutoUpdaterReadsTheStoreVersions(RuntimePlatform platform, string appVersion, string screen)
         {
             server = new Server("--min_version", "1.0.0", "--current_version", "1.2.0");
             var settings = Settings();
             settings.version = appVersion;
             Scenes.Register(settings);
-            Application.platform = RuntimePlatform.WindowsPlayer;
+            Application.platform = platform;
             SceneManager.LoadScene(Scenes.Launch);
             Frames(1);
             Find<AutoUpdater>().isUWP = true;

@@ -100,7 +100,8 @@ namespace Tests
             Assert.Equal("1", Obj("ViewerPanel/YN/Result/YesCount").GetComponent<TextMeshProUGUI>().text);
 
             Host.Commands.Drag(viewer.voteViewerMovement.gameObject, new Vector2(30, 10));
-            Assert.Equal(30, (float)JObject.Parse(bob.WaitFor("moveVoteViewer"))["position"]["x"]);
+            Until(() => bob.Received.Count(m => m.action == "moveVoteViewer") == 3, "the drag's start, move and end are sent");
+            Assert.Equal(30, (float)JObject.Parse(bob.Received.Last(m => m.action == "moveVoteViewer").properties)["position"]["x"]);
             bob.Send("moveVoteViewer", new JObject { ["id"] = viewer.id, ["position"] = new JObject { ["x"] = 5, ["y"] = 6 }, ["isMoving"] = false });
             Until(() => viewer.position == new Vector2(5, 6), "another member's move is applied");
             collector.RequestRemoveVoteViewer(viewer.id);
