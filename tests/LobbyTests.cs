@@ -14,6 +14,17 @@ namespace Tests
     {
         BrainstormInfo Entry(string name) => Object.FindObjectsOfType<BrainstormInfo>().First(b => b.properties.name == name);
 
+        /// <summary>The first session selected, on its comments tab.</summary>
+        BrainstormCommentsManager OpenComments()
+        {
+            StartProgram();
+            var comments = Find<BrainstormCommentsManager>();
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            return comments;
+        }
+
         [Fact]
         public void Job08_SessionListShowsTheMembersSessionsWithTheirToolsAndPhoto()
         {
@@ -69,12 +80,8 @@ namespace Tests
         [Fact]
         public void Job10_CommentsAreListedSentEditedAndDeleted()
         {
-            StartProgram();
+            var comments = OpenComments();
             using var bob = new Peer(server, "bob");
-            var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)");
-            Click("Canvas/RightPanel/Tabs/CommentsTab");
-            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
             var folded = Entry("Kick-off").commentsList[0].reactionListWrapper.reactionList;
             Assert.Equal(new[] { "1", "3" }, folded[0].usersId);
             Assert.Equal(new[] { "1" }, folded[1].usersId);
@@ -106,12 +113,8 @@ namespace Tests
         [Fact]
         public void CommentsFromTheSocketAreAddedChangedAndRemoved()
         {
-            StartProgram();
+            var comments = OpenComments();
             using var bob = new Peer(server, "bob");
-            var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)");
-            Click("Canvas/RightPanel/Tabs/CommentsTab");
-            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
             var comment = new JObject { ["idMember"] = "2", ["idComment"] = "40", ["firstname"] = "Bob", ["lastname"] = "Durand", ["brainstormCode"] = "KICKOFF", ["comment"] = "From Bob", ["idParentComment"] = "" };
             bob.Send("new brainstorm comment", comment);
             Until(() => comments.commentParent.transform.childCount == 3, "the new comment is shown");
@@ -125,12 +128,8 @@ namespace Tests
         [Fact]
         public void Job11_ReactingToACommentSendsTheWholeReactionSet()
         {
-            StartProgram();
+            var comments = OpenComments();
             using var bob = new Peer(server, "bob");
-            var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)");
-            Click("Canvas/RightPanel/Tabs/CommentsTab");
-            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
             var first = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>();
             first.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
             Click("Comments/CommentMenu/ReactIdea");
@@ -143,12 +142,8 @@ namespace Tests
         [Fact]
         public void ServerReactionsAddUpdateAndRemoveRows()
         {
-            StartProgram();
+            var comments = OpenComments();
             using var bob = new Peer(server, "bob");
-            var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)");
-            Click("Canvas/RightPanel/Tabs/CommentsTab");
-            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
             var row = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().commentReaction.transform;
             void Send(params (int react, int member)[] rows) => bob.Send("new comment reaction", new JObject
             {

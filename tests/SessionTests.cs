@@ -50,18 +50,25 @@ namespace Tests
             Assert.Equal("Mobile", Find<GameManager>().plateforme);
         }
 
-        [Fact]
-        public void Job03_GuestJoinsByLinkOnceTheOrganiserAccepts()
+        /// <summary>The organiser on the board, and the program opened by a join link whose entity was encrypted with that key.</summary>
+        Peer GuestWaiting(string linkKey)
         {
             server = new Server();
-            using var organiser = new Peer(server, "alice");
+            var organiser = new Peer(server, "alice");
             organiser.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
             var settings = Settings("", "");
-            settings.link = "https://app.example/redirection.html?idRoom=KICKOFF-" + new CryptManager { key = settings.key }.EncryptString("10");
+            settings.link = "https://app.example/redirection.html?idRoom=KICKOFF-" + new CryptManager { key = linkKey ?? settings.key }.EncryptString("10");
             Scenes.Register(settings);
             SceneManager.LoadScene(Scenes.Launch);
             Until(() => Scene == Scenes.Guest, "the guest scene opens");
             Frames(2);
+            return organiser;
+        }
+
+        [Fact]
+        public void Job03_GuestJoinsByLinkOnceTheOrganiserAccepts()
+        {
+            using var organiser = GuestWaiting(null);
             Find<GuestManager>().guestNameTMP.text = "Gina";
             Click("Canvas/Join");
             var request = JObject.Parse(organiser.WaitFor("new notification"));
@@ -75,15 +82,7 @@ namespace Tests
         [Fact]
         public void GuestLinkWhoseEntityDoesNotDecryptSendsNothing()
         {
-            server = new Server();
-            using var organiser = new Peer(server, "alice");
-            organiser.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
-            var settings = Settings("", "");
-            settings.link = "https://app.example/redirection.html?idRoom=KICKOFF-" + new CryptManager { key = "another key" }.EncryptString("10");
-            Scenes.Register(settings);
-            SceneManager.LoadScene(Scenes.Launch);
-            Until(() => Scene == Scenes.Guest, "the guest scene opens");
-            Frames(2);
+            using var organiser = GuestWaiting("another key");
             Click("Canvas/Join");
             Assert.False(Engine.RunUntil(() => organiser.Received.Any(m => m.action == "new notification"), 40));
             Assert.Null(new CryptManager().DecryptString("not hex"));
