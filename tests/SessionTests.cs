@@ -48,6 +48,8 @@ namespace Tests
             Assert.Equal("Dashboard - Mobile", Scene);
             Assert.Equal("1", Find<GameManager>().idMember);
             Assert.Equal("Mobile", Find<GameManager>().plateforme);
+            Assert.True(Find<WS_Client>().IsJsonArray(" {\"votes\":[1]} "));
+            Assert.False(Find<WS_Client>().IsJsonArray("[1]"));
         }
 
         /// <summary>The organiser on the board, and the program opened by a join link whose entity was encrypted with that key.</summary>
