@@ -9,14 +9,12 @@ public class SubjectSelector : MonoBehaviour
 {
     public VoteManager voteManager;
     public List<NoteGestion> selectedNotes = new List<NoteGestion>();
-    public bool isSelecting;
 
     /// <summary>
     /// While selecting, every note on the board can be picked.
     /// </summary>
     public void ToggleSelectSubject(bool state)
     {
-        isSelecting = state;
         foreach (var note in FindObjectsByType<NoteMovement>(FindObjectsSortMode.None)) note.SetSelectSubject(state);
     }
 

@@ -1,19 +1,13 @@
 // Stand-in for the asset-store packages: Modern UI Pack's SwitchManager and True Shadow's TrueShadow.
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Michsky.UI.ModernUIPack
 {
     public class SwitchManager : MonoBehaviour
     {
         public bool isOn;
-        public UnityEvent OnEvents = new UnityEvent(), OffEvents = new UnityEvent();
 
-        public void AnimateSwitch()
-        {
-            isOn = !isOn;
-            (isOn ? OnEvents : OffEvents).Invoke();
-        }
+        public void AnimateSwitch() => isOn = !isOn;
     }
 }
 

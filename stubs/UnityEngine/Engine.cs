@@ -132,12 +132,6 @@ namespace UnityEngine
             foreach (var co in coroutines.Where(c => ReferenceEquals(c.owner, owner))) co.stopped = true;
         }
 
-        internal static IEnumerator Delay(float seconds, Action action)
-        {
-            yield return new WaitForSeconds(seconds);
-            action();
-        }
-
         static void StepCoroutines(bool endOfFrame)
         {
             foreach (var co in coroutines.ToList())
@@ -294,7 +288,6 @@ namespace UnityEngine
         public virtual bool isDone { get; internal set; }
         public virtual float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; progress = 1; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; progress = 1; }
     }
 }

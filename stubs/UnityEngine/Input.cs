@@ -10,7 +10,7 @@ namespace UnityEngine.InputSystem
         object value;
         public string name { get; }
         public bool enabled { get; private set; }
-        public event Action<CallbackContext> started, performed, canceled;
+        public event Action<CallbackContext> started, canceled;
 
         static readonly List<InputAction> actions = new List<InputAction>();
 
@@ -22,7 +22,6 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
             public InputAction action { get; internal set; }
-            public T ReadValue<T>() where T : struct => action.ReadValue<T>();
         }
 
         public void Enable() => enabled = true;
@@ -33,7 +32,6 @@ namespace UnityEngine.InputSystem
         public void SetValue<T>(T newValue) where T : struct
         {
             value = newValue;
-            if (enabled) performed?.Invoke(new CallbackContext { action = this });
         }
 
         /// <summary>The host's or a test's input: the control is pressed (started) or released (canceled).</summary>

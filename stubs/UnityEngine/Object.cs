@@ -81,7 +81,7 @@ namespace UnityEngine
 
         static GameObject CopyShell(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { activeSelf = source.activeSelf, tag = source.tag, layer = source.layer, awaken = false };
+            var copy = new GameObject(source.name) { activeSelf = source.activeSelf, tag = source.tag, awaken = false };
             map[source] = copy;
             var rt = source.transform as RectTransform;
             if (rt != null) copy.MakeRect();

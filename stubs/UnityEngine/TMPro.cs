@@ -132,7 +132,6 @@ namespace TMPro
             if (captionText != null && selected < options.Count) captionText.text = options[selected].text;
         }
 
-        public void ClearOptions() { options.Clear(); selected = 0; }
         public void AddOptions(List<string> texts) => options.AddRange(texts.Select(t => new OptionData(t)));
     }
 }

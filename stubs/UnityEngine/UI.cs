@@ -144,7 +144,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float pixelsPerUnitMultiplier = 1;
-        public float fillAmount = 1;
     }
 
     public class RawImage : MaskableGraphic
@@ -183,7 +182,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic = true;
     }
 
     public class Shadow : UIBehaviour
@@ -196,9 +194,5 @@ namespace UnityEngine.UI
     public class LayoutGroup : UIBehaviour { }
     public class VerticalLayoutGroup : LayoutGroup { }
 
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content;
-        public float verticalNormalizedPosition = 1;
-    }
+    public class ScrollRect : UIBehaviour { }
 }
