@@ -145,7 +145,7 @@ namespace Tests
                 Assert.False(note);
                 undo.UndoRedo(false);
                 Frames(2);
-                Assert.Empty(bob.Received.Where(m => m.action == "create note"));
+                Assert.DoesNotContain(bob.Received, m => m.action == "create note");
                 Frames(8);
                 undo.UndoRedo(false);
                 Assert.Contains("First idea", bob.WaitFor("create note"));
