@@ -78,6 +78,19 @@ namespace Tests
         }
 
         [Fact]
+        public void OnMobileTheEntrysOwnTabsFillTheRightPanel()
+        {
+            Screen.width = 1080; Screen.height = 1920;
+            StartProgram();
+            Click("Sessions/Brainstorm(Clone)");
+            Assert.True(Obj("Canvas/RightPanel/Tabs").activeSelf);
+            Assert.Equal("Kick-off", Find<LobbyManager>().actualBrainstormProperties.name);
+            Click("Sessions/Brainstorm(Clone)/CommentsTab");
+            Until(() => Find<BrainstormCommentsManager>().commentParent.transform.childCount == 2, "the comments are loaded");
+            Assert.True(Find<LobbyManager>().dashboardRotationManager.isInCommentsPanel);
+        }
+
+        [Fact]
         public void Job10_CommentsAreListedSentEditedAndDeleted()
         {
             var comments = OpenComments();

@@ -78,9 +78,14 @@ public class LobbyManager : MonoBehaviour
         brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1);
     }
 
+    /// <summary>
+    /// On mobile the right panel opens with the selected session.
+    /// </summary>
     public void UpdateManagerOnLobbyMobile(BrainstormInfo brainstormInfo)
     {
         UpdateBrainstormRightPanel(brainstormInfo);
+        rightPanel.SetActive(true);
+        rightPanel.transform.GetChild(1).gameObject.SetActive(true);
         brainstormCommentsManager.ClickOnBrainstorm(actualBrainstormProperties.code, brainstormInfo.gameObject);
     }
 
