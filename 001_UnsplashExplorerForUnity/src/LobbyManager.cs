@@ -89,14 +89,22 @@ public class LobbyManager : MonoBehaviour
         brainstormCommentsManager.ClickOnBrainstorm(actualBrainstormProperties.code, brainstormInfo.gameObject);
     }
 
-    public void GetParticipant()
+    /// <summary>
+    /// Opens one tab of the right panel, and prepares the request of the selected session.
+    /// </summary>
+    void OpenTab(bool participants)
     {
-        dashboardRotationManager.isInParticipantsPanel = true;
-        dashboardRotationManager.isInCommentsPanel = false;
-        participantsTab.SetActive(true);
-        commentsTab.SetActive(false);
+        dashboardRotationManager.isInParticipantsPanel = participants;
+        dashboardRotationManager.isInCommentsPanel = !participants;
+        participantsTab.SetActive(participants);
+        commentsTab.SetActive(!participants);
         argument.Clear();
         argument.Add("idBrainstorm", actualBrainstormProperties.idBrainstorm.ToString());
+    }
+
+    public void GetParticipant()
+    {
+        OpenTab(true);
         ApiManager.Instance.SendRequest("/v1/entity/brainstorms/participants/list.php", ParticipantsReceived, argument);
     }
 
@@ -113,12 +121,7 @@ public class LobbyManager : MonoBehaviour
 
     public void GetComment()
     {
-        dashboardRotationManager.isInParticipantsPanel = false;
-        dashboardRotationManager.isInCommentsPanel = true;
-        participantsTab.SetActive(false);
-        commentsTab.SetActive(true);
-        argument.Clear();
-        argument.Add("idBrainstorm", actualBrainstormProperties.idBrainstorm.ToString());
+        OpenTab(false);
         ApiManager.Instance.SendRequest("/v1/entity/brainstorms/comments/list.php", brainstormCommentsManager.CommentsReceived, argument);
     }
 
