@@ -131,13 +131,20 @@ namespace Tests
             Assert.False(Obj("POID_TOP/Top").GetComponent<VoteChoice>().clicked);
         }
 
-        [Fact]
-        public void EndPhaseDropsEmptyRoundsAndShowsTheFirst()
+        /// <summary>The board, its vote on subjects A and B with that model.</summary>
+        VoteManager_Data BoardVoteOnAAndB(VoteModelType model)
         {
             JoinBoard();
             var data = Votes.voteManagerData;
-            data.SetData("OBO", VoteModelType.SWOT, new List<Subject> { new Subject { id = 0, name = "A" }, new Subject { id = 1, name = "B" } }, -1);
-            Votes.votePanel.InitializeVote(VoteModelType.SWOT, data.participants);
+            data.SetData("OBO", model, new List<Subject> { new Subject { id = 0, name = "A" }, new Subject { id = 1, name = "B" } }, -1);
+            Votes.votePanel.InitializeVote(model, data.participants);
+            return data;
+        }
+
+        [Fact]
+        public void EndPhaseDropsEmptyRoundsAndShowsTheFirst()
+        {
+            var data = BoardVoteOnAAndB(VoteModelType.SWOT);
             var round = new List<Vote> { new MultipleVote { idUser = "2", subject = data.subjects[1], phase = new Phase { votePhase = 1, remakeVotePhase = 1 }, voteData = { 2 } } };
             data.results = new List<List<Vote>> { new List<Vote>(), round };
             Votes.votePhase.EndPhase();
@@ -151,10 +158,7 @@ namespace Tests
         [Fact]
         public void PhasesMoveToTheNextRoundOrSubject()
         {
-            JoinBoard();
-            var data = Votes.voteManagerData;
-            data.SetData("OBO", VoteModelType.YN, new List<Subject> { new Subject { id = 0, name = "A" }, new Subject { id = 1, name = "B" } }, -1);
-            Votes.votePanel.InitializeVote(VoteModelType.YN, data.participants);
+            var data = BoardVoteOnAAndB(VoteModelType.YN);
             data.SetPhase(0, 0);
             Votes.votePhase.StartVotePhase();
             Assert.True(Votes.votePhase.HasNextSubject());
