@@ -51,7 +51,7 @@ namespace Tests
             Until(() => Votes.voteTool.titleVote.text == "Next step", "the room is opened");
             Assert.True(Obj("Canvas/WaitingRoom/Start"));
             bob.Send("addVoteParticipant", new JObject { ["id"] = "2", ["name"] = "Bob Durand" });
-            Frames(4);
+            Until(() => bob.Received.Any(m => m.action == "roomVoteData" && m.properties.Contains("Bob Durand")), "bob joins the room");
             Click("WaitingRoom/Start");
             Until(() => Votes.voteTime == VoteTime.VOTING && Obj("Canvas/VotePanel"), "voting starts");
             Assert.Equal("A", Votes.votePanel.subjectText.text);
@@ -72,7 +72,7 @@ namespace Tests
             Click("AdminButtons/Next");
             Until(() => Votes.voteTime == VoteTime.VOTING && Votes.votePanel.subjectText.text == "B", "the next subject is voted");
             bob.Send("newVote", Vote("2", 1, 1, 3));
-            bob.WaitFor("voter");
+            Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "1 / 2", "bob's vote arrives");
             Votes.votePhase.ChangeVoteState("end");
             Until(() => Votes.voteTime == VoteTime.END, "the vote ends");
             Assert.Equal(new[] { "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
