@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -45,10 +48,17 @@ namespace Host
     }
 
     /// <summary>
-    /// The typed input: click PATH, type PATH TEXT, drag PATH DX DY, tree [PATH], wait N, quit. PATH is a GameObject.Find path.
+    /// The typed input: click, type, drag, hover, choose, pan, pinch, touchpad, screen, tree, wait, quit (see README).
+    /// PATH is a GameObject.Find path whose names may end in #N: the Nth active object of that name.
     /// </summary>
     public static class Commands
     {
+        static GameObject hovered;
+
+        /// <summary>The touchpad plug-in stand-in's input (stubs/InputSourceWin).</summary>
+        [DllImport("InputSourceWin")]
+        static extern void SetLastInput(int device, int gesture, float deltaX, float deltaY, float zoomDelta);
+
         /// <summary>What to print, and how many frames to wait before the next line.</summary>
         public static (string output, int frames) Run(string line)
         {
@@ -62,13 +72,34 @@ namespace Host
                     case "click": Click(Find(rest)); return ("", 0);
                     case "type":
                         var typed = rest.Split(' ', 2);
-                        var input = Find(typed[0]).GetComponent<TMP_InputField>() ?? throw new ArgumentException(typed[0] + " is not an input field");
+                        var input = Find(typed[0]).GetComponent<TMP_InputField>() ?? throw new InputError(typed[0] + " is not an input field");
                         input.text = typed.Length > 1 ? typed[1] : "";
                         input.onEndEdit.Invoke(input.text);
                         return ("", 0);
                     case "drag":
                         var parts = rest.Split(' ');
                         Drag(Find(parts[0]), new Vector2(float.Parse(parts[1]), float.Parse(parts[2])));
+                        return ("", 0);
+                    case "hover": Hover(rest.Length > 0 ? Find(rest) : null); return ("", 0);
+                    case "choose":
+                        var chosen = rest.Split(' ');
+                        (Find(chosen[0]).GetComponent<TMP_Dropdown>() ?? throw new InputError(chosen[0] + " is not a dropdown")).value = int.Parse(chosen[1]);
+                        return ("", 0);
+                    case "pan": case "pinch":
+                        var n = rest.Split(' ').Select(float.Parse).ToArray();
+                        Touch(words[0] == "pinch", new Vector2(n[0], n[1]), n[2], n[3]);
+                        return ("", 0);
+                    case "touchpad":
+                        var gesture = rest.Split(' ');
+                        var pinch = gesture[0] == "pinch";
+                        SetLastInput(2, pinch ? 2 : 1, pinch ? 0 : float.Parse(gesture[1]), pinch ? 0 : float.Parse(gesture[2]), pinch ? float.Parse(gesture[1]) : 0);
+                        Engine.Frame();
+                        SetLastInput(0, 0, 0, 0, 0);
+                        return ("", 0);
+                    case "screen":
+                        var size = rest.Split(' ');
+                        Screen.width = int.Parse(size[0]);
+                        Screen.height = int.Parse(size[1]);
                         return ("", 0);
                     case "tree": return (Tree(rest), 0);
                     case "wait": return ("", int.Parse(rest));
@@ -78,11 +109,57 @@ namespace Host
             }
             catch (Exception e)
             {
+                // A handler's exception is logged as Unity logs it; a mistyped line only printed.
+                if (!(e is InputError || e is FormatException || e is IndexOutOfRangeException)) Debug.LogException(e.InnerException ?? e);
                 return ("error: " + (e.InnerException ?? e).Message, 0);
             }
         }
 
-        static GameObject Find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object at " + path);
+        class InputError : Exception { public InputError(string message) : base(message) { } }
+
+        /// <summary>As GameObject.Find, and a name ending in #N takes the Nth active object of that name (under each parent).</summary>
+        static GameObject Find(string path)
+        {
+            IEnumerable<Transform> found = null;
+            foreach (var part in path.Split('/'))
+            {
+                var mark = part.LastIndexOf('#');
+                var name = mark > 0 ? part.Substring(0, mark) : part;
+                IEnumerable<Transform> Named(IEnumerable<Transform> all)
+                {
+                    var named = all.Where(t => t.name == name && t.gameObject.activeInHierarchy);
+                    return mark > 0 ? named.Skip(int.Parse(part.Substring(mark + 1)) - 1).Take(1) : named;
+                }
+                found = found == null ? Named(UnityEngine.Object.FindObjectsOfType<Transform>()) : found.SelectMany(t => Named(t.Cast<Transform>())).ToList();
+            }
+            return found?.FirstOrDefault()?.gameObject ?? throw new InputError("no active object at " + path);
+        }
+
+        /// <summary>The pointer leaves the object it was over, and enters the target (none: it only leaves).</summary>
+        static void Hover(GameObject target)
+        {
+            if (hovered) foreach (var h in hovered.GetComponents<IPointerExitHandler>()) h.OnPointerExit(Pointer(hovered));
+            hovered = target;
+            if (target) foreach (var h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(Pointer(target));
+        }
+
+        /// <summary>One finger from the point moved by (dx, dy), or two fingers around it spread from one distance to the other, over a few frames.</summary>
+        static void Touch(bool pinch, Vector2 point, float a, float b)
+        {
+            InputAction Action(string name) => InputAction.Enabled(name).FirstOrDefault() ?? throw new InputError("no touch input in this scene");
+            var primary = Action("Zoom/PrimaryFingerPosition");
+            var secondary = Action("Zoom/SecondaryFingerPosition");
+            var contact = Action(pinch ? "Zoom/SecondaryTouchContact" : "Move/PrimaryTouchContact");
+            primary.SetValue(pinch ? point - new Vector2(a / 2, 0) : point);
+            secondary.SetValue(point + new Vector2(a / 2, 0));
+            contact.Press(true);
+            Engine.Frame();
+            primary.SetValue(pinch ? point - new Vector2(b / 2, 0) : point + new Vector2(a, b));
+            secondary.SetValue(point + new Vector2(b / 2, 0));
+            Engine.Frame();
+            Engine.Frame();
+            contact.Press(false);
+        }
 
         static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position, pressPosition = target.transform.position };
 
@@ -91,7 +168,7 @@ namespace Host
             var button = target.GetComponent<Button>();
             if (button != null)
             {
-                if (!button.interactable) throw new InvalidOperationException(target.name + " is not interactable");
+                if (!button.interactable) throw new InputError(target.name + " is not interactable");
                 button.onClick.Invoke();
             }
             foreach (var handler in target.GetComponents<IPointerClickHandler>().Where(h => !(h is Button))) handler.OnPointerClick(Pointer(target));
@@ -107,20 +184,35 @@ namespace Host
             foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         }
 
-        /// <summary>The active objects under the path (every root without one), with their texts.</summary>
+        /// <summary>The active objects under the path (every root without one), with their texts and colours; #N where a name repeats.</summary>
         public static string Tree(string path)
         {
             var text = new StringBuilder();
-            void Walk(Transform t, int depth)
+            void Walk(Transform t, int depth, string suffix)
             {
                 if (!t.gameObject.activeSelf) return;
                 var label = t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TMP_InputField>()?.text;
-                text.Append(new string(' ', depth * 2)).Append(t.name).Append(label != null ? " \"" + label + "\"" : "").AppendLine();
-                foreach (Transform child in t) Walk(child, depth + 1);
+                var color = t.GetComponent<Graphic>()?.color ?? t.GetComponent<SpriteRenderer>()?.color;
+                var camera = t.GetComponent<Camera>();
+                text.Append(new string(' ', depth * 2)).Append(t.name).Append(suffix).Append(label != null ? " \"" + label + "\"" : "")
+                    .Append(color != null ? " " + Hex(color.Value) : "")
+                    .Append(camera ? $" at ({camera.transform.position.x:0.##}, {camera.transform.position.y:0.##}) size {camera.orthographicSize:0.##} {Hex(camera.backgroundColor)}" : "").AppendLine();
+                var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
+                foreach (var child in children)
+                {
+                    var same = children.Where(c => c.name == child.name).ToList();
+                    Walk(child, depth + 1, same.Count > 1 ? "#" + (same.IndexOf(child) + 1) : "");
+                }
             }
-            if (path.Length > 0) Walk(Find(path).transform, 0);
-            else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Walk(root, 0);
+            if (path.Length > 0) Walk(Find(path).transform, 0, "");
+            else
+            {
+                var roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToList();
+                foreach (var root in roots) Walk(root, 0, roots.Count(r => r.name == root.name) > 1 ? "#" + (roots.Where(r => r.name == root.name).ToList().IndexOf(root) + 1) : "");
+            }
             return text.ToString().TrimEnd();
         }
+
+        static string Hex(Color c) => "#" + string.Concat(new[] { c.r, c.g, c.b, c.a }.Select(v => ((int)Math.Round(Mathf.Clamp01(v) * 255)).ToString("X2")));
     }
 }

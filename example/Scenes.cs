@@ -35,6 +35,7 @@ namespace Host
             settings = hostSettings;
             Application.version = settings.version;
             Application.absoluteURL = settings.link;
+            if (settings.platform.Length > 0) Application.platform = System.Enum.Parse<RuntimePlatform>(settings.platform);
             if (!string.IsNullOrEmpty(settings.data)) Application.dataFolder = settings.data;
             if (settings.screen == "portrait") { Screen.width = 1080; Screen.height = 1920; }
             SceneManager.RegisterScene(Launch, BuildLaunch);
@@ -72,6 +73,7 @@ namespace Host
             UserLogManager.errorPopUp = new List<FlexibleAnimationController> { popUpAnimation };
 
             var updater = Go("AutoUpdater").Add<AutoUpdater>();
+            updater.isUWP = settings.uwp == "true";
             updater.autoUpdaterScreen = Ui("AutoUpdaterScreen", canvas, false);
             updater.currentActionText = Text("CurrentAction", updater.autoUpdaterScreen.transform);
             updater.newUpdateScreen = Ui("NewUpdateScreen", canvas, false);

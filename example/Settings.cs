@@ -20,6 +20,8 @@ namespace Host
         public string link = "";
         /// <summary>The app's version, and "portrait" for the mobile scenes.</summary>
         public string version = "1.0.0", screen = "landscape";
+        /// <summary>The platform the update check runs for (Android, IPhonePlayer, WindowsPlayer, LinuxPlayer; empty: the machine's), and "true" for a UWP build.</summary>
+        public string platform = "", uwp = "false";
 
         public static Settings Read(string[] args)
         {
