@@ -28,6 +28,7 @@ namespace Host
 
             var sceneLoader = Go("SceneLoader").Add<SceneLoader>();
             sceneLoader.loadingScreen = Ui("LoadingScreen", canvas, false);
+            lobby.sceneLoader = sceneLoader;
 
             // Sessions: grid 0 the member's sessions, grid 1 the pending invitations.
             lobby.brainstormGrids = new List<GameObject> { Ui("Sessions", canvas), Ui("Invitations", canvas) };

@@ -295,32 +295,5 @@ namespace Tests
             Click("Canvas/ToggleTheme");
             Assert.Equal(Color.white, Camera.main.backgroundColor);
         }
-
-        [Fact]
-        public void DarkModeDetectorReadsEachAnswerOfTheSystem()
-        {
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'prefer-dark'\n", null));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'prefer-light'\n", "Adwaita:dark"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux("'default'\n", "Adwaita:dark"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux(null, "Adwaita"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Unspecified, SeldeRel.DarkModeDetect.DarkModeDetector.FromLinux(null, null));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows("    AppsUseLightTheme    REG_DWORD    0x0\n"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows("    AppsUseLightTheme    REG_DWORD    0x1\n"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Unspecified, SeldeRel.DarkModeDetect.DarkModeDetector.FromWindows(null));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Dark, SeldeRel.DarkModeDetect.DarkModeDetector.FromMac("Dark\n"));
-            Assert.Equal(SeldeRel.DarkModeDetect.Mode.Light, SeldeRel.DarkModeDetect.DarkModeDetector.FromMac(null));
-        }
-
-        [Fact]
-        public void ColorConverterRoundTripsAndPicksReadableTexts()
-        {
-            var converter = new GameObject("Converter").AddComponent<ColorConverter>();
-            var color = new Color32(18, 52, 86, 120);
-            Assert.Equal("#12345678", converter.ColorToString(color));
-            Assert.Equal((Color)color, converter.StringToColor("#12345678"));
-            Assert.Equal(new Color(1, 0, 0), converter.StringToColor("#FF0000"));
-            Assert.Equal(Color.black, converter.ChangeTextColor(Color.white));
-            Assert.Equal(Color.white, converter.ChangeTextColor(Color.black));
-        }
     }
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using Host;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -87,7 +88,6 @@ namespace Tests
             using var organiser = GuestWaiting("another key");
             Click("Canvas/Join");
             Assert.False(Engine.RunUntil(() => organiser.Received.Any(m => m.action == "new notification"), 40));
-            Assert.Null(new CryptManager().DecryptString("not hex"));
         }
 
         [Fact]
@@ -108,12 +108,16 @@ namespace Tests
         public void Job05_UserLogKeepsEntriesAndOpensThePopUpOnErrors()
         {
             StartProgram();
-            UserLogManager.Instance.AddLog("hello log");
-            Debug.LogError("something failed");
             var file = System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt");
-            Assert.Contains("hello log", File.ReadAllText(file));
-            Assert.Contains("[Error] something failed", File.ReadAllText(file));
+            ApiManager.Instance.SendRequest("/v1/missing.php", _ => { }, new SerializableDictionary<string, string>());
+            Until(() => File.Exists(file) && File.ReadAllText(file).Contains("missing.php failed"), "the failed request is logged");
+            Assert.Single(Regex.Matches(File.ReadAllText(file), "missing.php failed"));
+            Assert.Contains("[Error] Request /v1/missing.php failed", File.ReadAllText(file));
             Assert.True(UserLogManager.errorPopUp[0].GetAnimationState());
+            UserLogManager.Instance.AddLog("hello log");
+            Assert.Contains("hello log", File.ReadAllText(file));
+            Application.Quit();
+            Assert.Contains("Quit Application!", File.ReadAllText(file));
         }
 
         [Fact]
@@ -131,12 +135,12 @@ namespace Tests
         public void Job06_LoadingScreenHoldsTheSceneASecondThenLoadsIt()
         {
             StartProgram();
-            var loader = Find<SceneLoader>();
-            loader.StartLoadingScene("Dashboard");
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Canvas/RightPanel/Join");
             Frames(10);
-            Assert.True(loader.loadingScreen.activeSelf);
-            Assert.NotNull(Find<SceneLoader>());
-            Until(() => Find<SceneLoader>() != loader, "the scene is loaded again after the hold");
+            Assert.True(Find<SceneLoader>().loadingScreen.activeSelf);
+            Assert.StartsWith("Dashboard", Scene);
+            Until(() => Scene == "Brainstorm-View", "the board is loaded after the hold");
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using UnityEngine.SceneManagement;
 public class LobbyManager : MonoBehaviour
 {
     public WS_Client wsClient;
+    public SceneLoader sceneLoader;
     public GameObject rightPanel;
     public TextMeshProUGUI rightPanelTitle;
     public InvitationManager brainstormInvitationManager;
@@ -132,7 +133,7 @@ public class LobbyManager : MonoBehaviour
     {
         GetGameManager().room = actualBrainstormProperties;
         gameManager.userRole = brainstormRoles[Mathf.Clamp(actualBrainstormProperties.idBrainstormRole - 1, 0, brainstormRoles.Count - 1)];
-        SceneManager.LoadScene(wsClient.plateforme == "Desktop" ? "Brainstorm-View" : "Brainstorm-View - Mobile");
+        sceneLoader.StartLoadingScene(wsClient.plateforme == "Desktop" ? "Brainstorm-View" : "Brainstorm-View - Mobile");
     }
 
     public void DeleteBrainstormWidget(JObject brainstorm)

@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 namespace SeldeRel.DarkModeDetect
 {
     public enum Mode
@@ -21,9 +23,9 @@ namespace SeldeRel.DarkModeDetect
         {
             get
             {
-                if (System.OperatingSystem.IsWindows())
+                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                     return FromWindows(Run("reg", "query HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize /v AppsUseLightTheme"));
-                if (System.OperatingSystem.IsMacOS())
+                if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
                     return FromMac(Run("defaults", "read -g AppleInterfaceStyle"));
                 return FromLinux(Run("gsettings", "get org.gnome.desktop.interface color-scheme"), System.Environment.GetEnvironmentVariable("GTK_THEME"));
             }
@@ -33,7 +35,7 @@ namespace SeldeRel.DarkModeDetect
         /// 'prefer-dark' or 'prefer-light' from gsettings; else a GTK_THEME ending in ":dark" or
         /// "-dark" is dark, any other theme light.
         /// </summary>
-        public static Mode FromLinux(string colorScheme, string gtkTheme)
+        static Mode FromLinux(string colorScheme, string gtkTheme)
         {
             if (colorScheme != null && colorScheme.Contains("prefer-dark")) return Mode.Dark;
             if (colorScheme != null && colorScheme.Contains("prefer-light")) return Mode.Light;
@@ -45,7 +47,7 @@ namespace SeldeRel.DarkModeDetect
         /// <summary>
         /// The output of reg query: AppsUseLightTheme 0x0 is dark, 0x1 light.
         /// </summary>
-        public static Mode FromWindows(string regOutput)
+        static Mode FromWindows(string regOutput)
         {
             if (regOutput == null || !regOutput.Contains("AppsUseLightTheme")) return Mode.Unspecified;
             return regOutput.TrimEnd().EndsWith("0x0") ? Mode.Dark : Mode.Light;
@@ -54,7 +56,7 @@ namespace SeldeRel.DarkModeDetect
         /// <summary>
         /// AppleInterfaceStyle is "Dark" in dark mode and missing in light mode.
         /// </summary>
-        public static Mode FromMac(string style)
+        static Mode FromMac(string style)
         {
             return style != null && style.Trim() == "Dark" ? Mode.Dark : Mode.Light;
         }

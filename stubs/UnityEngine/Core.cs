@@ -161,7 +161,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
         public static bool isPlaying => true;
         public static string version = "1.0.0";
         public static string absoluteURL = "";
@@ -177,7 +176,8 @@ namespace UnityEngine
         static string Folder(string name) => Directory.CreateDirectory(Path.Combine(dataFolder, name)).FullName;
 
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
-        public static void Quit() { isQuitting = true; quitting?.Invoke(); }
+        /// <summary>Every active MonoBehaviour gets OnApplicationQuit, then the host's loop ends.</summary>
+        public static void Quit() { Engine.Broadcast("OnApplicationQuit"); isQuitting = true; }
 
         internal static void RaiseLog(string condition, string stack, LogType type) => logMessageReceived?.Invoke(condition, stack, type);
     }

@@ -62,6 +62,12 @@ namespace UnityEngine
             Time.time = 0; Time.frameCount = 0;
         }
 
+        internal static void Broadcast(string message)
+        {
+            foreach (var c in AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList())
+                if (c && IsLive(c)) Send(c, message);
+        }
+
         static bool IsLive(Component c) => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled);
 
         internal static IEnumerable<GameObject> AllObjects() => roots.ToList().SelectMany(r => r.transform.Descendants(true)).Select(t => t.gameObject);
