@@ -13,7 +13,7 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>The lobby: the member's sessions, the right panel with participants and comments, invitations, options, plans.</summary>
-        static void BuildDashboard(bool mobile)
+        static void BuildDashboard()
         {
             EventSystemAndCanvas(out var canvas);
             var prefabs = Prefabs();
@@ -69,6 +69,7 @@ namespace Host
                 reactionButton.GetComponent<Image>().sprite = sprite;
                 reactionButton.onClick.AddPersistentListener(menu, nameof(SetCommentMenu.CommentMenuReactionInteraction), reactionButton.gameObject);
             }
+            Button("More", menu.transform, comments.moreOptionPanel, nameof(GameObject.SetActive), true);
             menu.modifyOption = Button("ModifyOption", comments.moreOptionPanel.transform, menu, nameof(SetCommentMenu.CommentMenuModificationInteraction)).gameObject;
             menu.answerOption = Button("AnswerOption", comments.moreOptionPanel.transform, menu, nameof(SetCommentMenu.CommentMenuAnswerInteraction)).gameObject;
             menu.copyOption = Button("CopyOption", comments.moreOptionPanel.transform).gameObject;
@@ -90,6 +91,7 @@ namespace Host
             var confirm = Go("DeleteManager").Add<DeleteManager>();
             confirm.panel = Ui("ConfirmPanel", canvas, false);
             invitations.deleteManager = confirm;
+            lobby.deleteManager = confirm;
             Button("Confirm", confirm.panel.transform, confirm, nameof(DeleteManager.Confirm));
             Button("Cancel", confirm.panel.transform, confirm, nameof(DeleteManager.Cancel));
 
@@ -98,26 +100,35 @@ namespace Host
             lobby.widgetSelectFeedBack.selectMark = Ui("SelectMark", canvas, false);
             var options = Go("BrainstormOptions").Add<BrainstormOptionsManager>();
             options.brainstormOptions = Ui("Options", canvas, false);
-            options.updateOption = Button("Update", options.brainstormOptions.transform).gameObject;
-            options.deleteOption = Button("Delete", options.brainstormOptions.transform).gameObject;
+            options.updateOption = Button("Update", options.brainstormOptions.transform, lobby, nameof(LobbyManager.OpenBrainstormForm), true).gameObject;
+            options.deleteOption = Button("Delete", options.brainstormOptions.transform, lobby, nameof(LobbyManager.AskDeleteBrainstorm)).gameObject;
+            lobby.brainstormOptionsManager = options;
             lobby.dashboardRotationManager = Go("DashboardRotationManager").Add<DashboardRotationManager>();
             lobby.dashboardRotationManager.landscapeScene = "Dashboard";
             lobby.dashboardRotationManager.portraitScene = "Dashboard - Mobile";
 
-            // Members to add to a session, backgrounds, plans.
-            var members = Ui("MemberSelector", canvas).Add<MemberSelectorManager>();
+            // The session form: name, background, members with their roles.
+            lobby.brainstormForm = Ui("BrainstormForm", canvas, false);
+            var form = lobby.brainstormForm.transform;
+            lobby.brainstormNameInput = Input("Name", form);
+            Button("NewBrainstorm", canvas, lobby, nameof(LobbyManager.OpenBrainstormForm), false);
+            Button("Confirm", form, lobby, nameof(LobbyManager.ConfirmBrainstormForm));
+            Button("Cancel", form, lobby.brainstormForm, nameof(GameObject.SetActive), false);
+            var members = Ui("MemberSelector", form).Add<MemberSelectorManager>();
+            lobby.memberSelectorManager = members;
             members.prefabMember = Ui("Member", prefabs);
             var memberSelector = members.prefabMember.Add<MemberSelector>();
             memberSelector.toggle = Ui("Toggle", members.prefabMember.transform).Add<Toggle>();
             Text("Label", memberSelector.toggle.transform);
-            memberSelector.dropdown = Dropdown("Role", members.prefabMember.transform, "Participant", "Organiser", "Observer");
+            memberSelector.dropdown = Dropdown("Role", members.prefabMember.transform, "Observer", "Participant");
             memberSelector.dropdown.onValueChanged.AddPersistentListener(memberSelector, nameof(MemberSelector.UpdateCaptionText));
 
             var background = Go("BackgroundChooser").Add<ChooseBrainstormBkgd>();
+            lobby.brainstormBackground = background;
             background.backgrounds = new List<string> { "Plain", "Grid", "Dots" };
-            background.bkgdTitle = Text("BackgroundTitle", canvas, "Plain");
-            Button("PreviousBackground", canvas, background, nameof(ChooseBrainstormBkgd.ChangeBackground), -1);
-            Button("NextBackground", canvas, background, nameof(ChooseBrainstormBkgd.ChangeBackground), 1);
+            background.bkgdTitle = Text("BackgroundTitle", form, "Plain");
+            Button("PreviousBackground", form, background, nameof(ChooseBrainstormBkgd.ChangeBackground), -1);
+            Button("NextBackground", form, background, nameof(ChooseBrainstormBkgd.ChangeBackground), 1);
 
             var payWall = Go("PayWall").Add<PayWallManager>();
             var plans = Ui("Plans", canvas);
@@ -143,11 +154,11 @@ namespace Host
                 payWall.planObjects.Add(planObject);
             }
 
-            lobby.brainstormPrefab = SessionPrefab(prefabs, mobile);
+            lobby.brainstormPrefab = SessionPrefab(prefabs);
         }
 
         /// <summary>One session entry of the lobby.</summary>
-        static GameObject SessionPrefab(Transform prefabs, bool mobile)
+        static GameObject SessionPrefab(Transform prefabs)
         {
             var entry = Ui("Brainstorm", prefabs, true, 300, 120);
             entry.Add<Image>();
@@ -165,8 +176,9 @@ namespace Host
             info.tool = Button("Tool", entry.transform, info, nameof(BrainstormInfo.ShowOptions)).gameObject;
             info.tool.SetActive(false);
             info.pin = Ui("Pin", entry.transform).transform;
+            // On mobile the selected entry shows its Join, or its invitation buttons.
             info.joinBrainstormMobile = Button("JoinMobile", entry.transform);
-            info.joinBrainstormMobile.gameObject.SetActive(mobile);
+            info.joinBrainstormMobile.gameObject.SetActive(false);
             info.ongletParticipant = Button("ParticipantsTab", entry.transform);
             info.ongletCommentBtn = Button("CommentsTab", entry.transform);
             info.sendCommentBtn = Button("SendComment", entry.transform);
@@ -179,7 +191,7 @@ namespace Host
             info.btnsObject = Ui("InvitationButtons", entry.transform, false);
             Button("Accept", info.btnsObject.transform, info, nameof(BrainstormInfo.AcceptInvMobile));
             Button("Refuse", info.btnsObject.transform, info, nameof(BrainstormInfo.RefuseInvMobile));
-            info.btnJoin = Ui("Join", entry.transform, false);
+            info.btnJoin = info.joinBrainstormMobile.gameObject;
             return entry;
         }
 

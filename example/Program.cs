@@ -194,8 +194,9 @@ namespace Host
                 var label = t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TMP_InputField>()?.text;
                 var color = t.GetComponent<Graphic>()?.color ?? t.GetComponent<SpriteRenderer>()?.color;
                 var camera = t.GetComponent<Camera>();
+                var toggle = t.GetComponent<Toggle>();
                 text.Append(new string(' ', depth * 2)).Append(t.name).Append(suffix).Append(label != null ? " \"" + label + "\"" : "")
-                    .Append(color != null ? " " + Hex(color.Value) : "")
+                    .Append(color != null ? " " + Hex(color.Value) : "").Append(toggle ? (toggle.isOn ? " [x]" : " [ ]") : "")
                     .Append(camera ? $" at ({camera.transform.position.x:0.##}, {camera.transform.position.y:0.##}) size {camera.orthographicSize:0.##} {Hex(camera.backgroundColor)}" : "").AppendLine();
                 var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
                 foreach (var child in children)

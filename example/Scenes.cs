@@ -41,8 +41,8 @@ namespace Host
             SceneManager.RegisterScene(Launch, BuildLaunch);
             SceneManager.RegisterScene(Connection, BuildConnection);
             SceneManager.RegisterScene(Guest, BuildGuest);
-            SceneManager.RegisterScene("Dashboard", () => BuildDashboard(false));
-            SceneManager.RegisterScene("Dashboard - Mobile", () => BuildDashboard(true));
+            SceneManager.RegisterScene("Dashboard", BuildDashboard);
+            SceneManager.RegisterScene("Dashboard - Mobile", BuildDashboard);
             SceneManager.RegisterScene("Brainstorm-View", BuildBoard);
             SceneManager.RegisterScene("Brainstorm-View - Mobile", BuildBoard);
         }

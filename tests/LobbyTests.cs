@@ -14,12 +14,13 @@ namespace Tests
     {
         BrainstormInfo Entry(string name) => Object.FindObjectsOfType<BrainstormInfo>().First(b => b.properties.name == name);
 
-        /// <summary>The first session selected, on its comments tab.</summary>
+        /// <summary>The first session selected with its options open (they join the session grid), on its comments tab.</summary>
         BrainstormCommentsManager OpenComments()
         {
             StartProgram();
             var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)");
+            Click("Sessions/Brainstorm(Clone)/Tool");
+            Frames(1);
             Click("Canvas/RightPanel/Tabs/CommentsTab");
             Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
             return comments;
@@ -85,6 +86,12 @@ namespace Tests
             Click("Sessions/Brainstorm(Clone)");
             Assert.True(Obj("Canvas/RightPanel/Tabs").activeSelf);
             Assert.Equal("Kick-off", Find<LobbyManager>().actualBrainstormProperties.name);
+            Assert.True(Obj("Sessions/Brainstorm(Clone)/JoinMobile").activeSelf);
+            Click("Invitations/Brainstorm(Clone)");
+            Assert.Null(Obj("Sessions/Brainstorm(Clone)/JoinMobile"));
+            Click("Invitations/Brainstorm(Clone)/InvitationButtons/Accept");
+            Until(() => Obj("Invitations/Brainstorm(Clone)/JoinMobile"), "the accepted entry shows its join");
+            Click("Sessions/Brainstorm(Clone)");
             Click("Sessions/Brainstorm(Clone)/CommentsTab");
             Until(() => Find<BrainstormCommentsManager>().commentParent.transform.childCount == 2, "the comments are loaded");
             Assert.True(Find<LobbyManager>().dashboardRotationManager.isInCommentsPanel);
@@ -115,8 +122,9 @@ namespace Tests
             Assert.Contains("A better idea", bob.WaitFor("update brainstorm comment"));
             Assert.Equal("A better idea", mine.classicCommentText.text);
 
-            comments.commentAction.CheckCommentAccessibility(mine);
-            comments.TryDeleteCommentOnBdd();
+            mine.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            Click("Comments/CommentMenu/More");
+            Click("Comments/MoreOptions/DeleteOption");
             bob.WaitFor("delete brainstorm comment");
             Frames(1);
             Assert.Equal(2, comments.commentParent.transform.childCount);
@@ -157,6 +165,9 @@ namespace Tests
         {
             var comments = OpenComments();
             using var bob = new Peer(server, "bob");
+            var exceptions = new List<string>();
+            Application.LogCallback record = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+            Application.logMessageReceived += record;
             var row = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().commentReaction.transform;
             void Send(params (int react, int member)[] rows) => bob.Send("new comment reaction", new JObject
             {
@@ -171,7 +182,9 @@ namespace Tests
             Until(() => row.childCount == 2, "a removed kind loses its row");
             var reaction = row.parent.GetComponentInChildren<BrainstormCommentReaction>();
             reaction.NewServerReaction(5, new ReactionWrapper());
+            Application.logMessageReceived -= record;
             Assert.Contains("Invalid modification state : 5", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt")));
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -190,23 +203,58 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_MemberSelectorListsOthersAndReportsTheChanges()
+        public void Job13_TheSessionFormMakesChangesAndDeletesASessionWithItsMembers()
         {
             StartProgram();
             var members = Find<MemberSelectorManager>();
-            members.SpawnMember("[{\"idMember\":1,\"firstname\":\"Alice\",\"lastname\":\"Martin\"},{\"idMember\":2,\"firstname\":\"Bob\",\"lastname\":\"Durand\"},{\"idMember\":3,\"firstname\":\"Chloe\",\"lastname\":\"Petit\"}]");
+            Click("Canvas/NewBrainstorm");
+            Until(() => members.memberSelectors.Count == 2, "the entity's other members are listed");
             Assert.Equal(new[] { 2, 3 }, members.memberSelectors.Select(m => m.idMember));
             Assert.Equal("Bob Durand", members.memberSelectors[0].toggle.GetComponentInChildren<TextMeshProUGUI>().text);
-            members.memberSelectors[0].toggle.isOn = true;
+            Obj("BrainstormForm/Name").GetComponent<TMP_InputField>().text = "Design sprint";
+            Click("BrainstormForm/NextBackground");
+            Click("BrainstormForm/MemberSelector/Member(Clone)/Toggle");
             members.memberSelectors[0].dropdown.value = 1;
-            var participants = new List<BrainstormParticipantsProperties> { new BrainstormParticipantsProperties { idMember = 2, idBrainstormRole = 3 }, new BrainstormParticipantsProperties { idMember = 3 } };
-            Assert.Equal("[{\"idMb\":2,\"idBrRl\":2}]", members.GetSelectedMembers());
-            Assert.Equal("[]", members.GetAddedParticipants(participants));
-            Assert.Equal("[{\"idMb\":2,\"idBrRl\":2}]", members.GetUpdatedParticipants(participants));
-            Assert.Equal("[{\"idMb\":3}]", members.GetRemovedParticipants(participants));
-            UnityEngine.Localization.Settings.LocalizationSettings.StringTables["GUI"] = new Dictionary<string, string> { ["Organiser"] = "Organisateur" };
-            members.memberSelectors[0].UpdateCaptionText();
-            Assert.Equal("Organisateur", members.memberSelectors[0].dropdown.captionText.text);
+            Click("BrainstormForm/Confirm");
+            Until(() => Object.FindObjectsOfType<BrainstormInfo>().Any(b => b.properties.name == "Design sprint"), "the new session joins the list");
+            Frames(1);
+            var entry = Entry("Design sprint");
+            Assert.Equal(new[] { (1, 1), (2, 2) }, entry.properties.participants.Select(p => (p.idMember, p.idBrainstormRole)));
+
+            void OpenUpdate()
+            {
+                var before = members.memberSelectors[0];
+                Click("Options/Update");
+                Until(() => members.memberSelectors.Count == 2 && members.memberSelectors[0] != before, "the members are listed again");
+            }
+            Commands.Click(entry.gameObject);
+            Commands.Click(entry.tool);
+            OpenUpdate();
+            Assert.True(members.memberSelectors[0].toggle.isOn);
+            Assert.Equal("Grid", Obj("BrainstormForm/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(1, members.memberSelectors[0].dropdown.value);
+            members.memberSelectors[0].dropdown.value = 0;
+            Click("BrainstormForm/Confirm");
+            Until(() => Obj("RightPanel/Tabs/Participants")?.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "Bob Durand - Observateur") == true, "the changed role is listed");
+            OpenUpdate();
+            Commands.Click(members.memberSelectors[0].toggle.gameObject);
+            Click("BrainstormForm/Confirm");
+            Until(() => Obj("RightPanel/Tabs/Participants")?.transform.childCount == 1, "the removed member leaves the list");
+
+            using var bob = new Peer(server, "bob");
+            Commands.Click(entry.tool);
+            Click("Options/Delete");
+            Click("ConfirmPanel/Confirm");
+            Assert.Contains(entry.properties.idBrainstorm.ToString(), bob.WaitFor("delete brainstorm"));
+            Assert.False(entry);
+        }
+
+        [Fact]
+        public void JoiningWithoutARoleGivesNone()
+        {
+            StartProgram();
+            Find<LobbyManager>().JoinBrainstorm();
+            Assert.Null(Find<GameManager>().userRole);
         }
 
         [Fact]
@@ -220,16 +268,23 @@ namespace Tests
             JoinBoard();
             Until(() => Find<NewNoteSystemManager>().notesDictionary.ContainsKey("2#1"), "the board's notes are sent back");
             Assert.Equal(Scenes.Roles[0], Find<GameManager>().userRole);
+            // The lobby's comments reach the board too, which has no comments to update.
+            bob.Send("new brainstorm comment", new JObject { ["brainstormCode"] = "KICKOFF", ["idComment"] = "9", ["comment"] = "Hi" });
+            bob.Send("new comment reaction", new JObject { ["brainstormCode"] = "KICKOFF", ["idComment"] = "1", ["reaction"] = new JArray() });
+            bob.Send("new note", new NewNoteProperties { id = "2", text = "After", isVisible = true, color = "#FFFFFFFF" });
+            Until(() => Find<NewNoteSystemManager>().notesDictionary.ContainsKey("2#2"), "the messages are handled");
+            Assert.False(UserLogManager.errorPopUp[0].GetAnimationState());
         }
 
         [Fact]
         public void Job15_BackgroundsWrapAndPlansFillTheirRows()
         {
             StartProgram();
-            Click("Canvas/PreviousBackground");
-            Assert.Equal("Dots", Obj("Canvas/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
-            Click("Canvas/NextBackground");
-            Assert.Equal("Plain", Obj("Canvas/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
+            Click("Canvas/NewBrainstorm");
+            Click("BrainstormForm/PreviousBackground");
+            Assert.Equal("Dots", Obj("BrainstormForm/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
+            Click("BrainstormForm/NextBackground");
+            Assert.Equal("Plain", Obj("BrainstormForm/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
             Click("Plans/Pro");
             Assert.True(Obj("Plans/memberValue/Infinity").activeSelf);
             Assert.True(Obj("Plans/use_vote/Yes").activeSelf);

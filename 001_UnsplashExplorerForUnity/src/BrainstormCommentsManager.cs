@@ -410,6 +410,7 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         for (int i = 0; i < brainstormGrid.transform.childCount; i++)
         {
+            if (!brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>()) continue;
             if (brainstormGrid.transform.GetChild(i).gameObject.GetComponent<BrainstormInfo>().properties.code ==
                 newComment.brainstormCode)
             {
@@ -431,6 +432,7 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         for (int i = 0; i < brainstormGrid.transform.childCount; i++)
         {
+            if (!brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>()) continue;
             var brainstorm = brainstormGrid.transform.GetChild(i).gameObject;
             if (brainstorm.GetComponent<BrainstormInfo>().properties.code == updateComment.brainstormCode)
             {
@@ -461,6 +463,7 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         for (int i = 0; i < brainstormGrid.transform.childCount; i++)
         {
+            if (!brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>()) continue;
             if (brainstormGrid.transform.GetChild(i).gameObject.GetComponent<BrainstormInfo>().properties.code ==
                 newCommentReaction.brainstormCode)
             {
@@ -505,6 +508,7 @@ public class BrainstormCommentsManager : MonoBehaviour
             var commentID = (int)((JObject)comment)["idComment"];
             for (int i = 0; i < brainstormGrid.transform.childCount; i++)
             {
+                if (!brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>()) continue;
                 var infoScript = brainstormGrid.transform.GetChild(i).gameObject.GetComponent<BrainstormInfo>();
                 if (infoScript.properties.code == comments["brainstormCode"]?.ToString())
                 {

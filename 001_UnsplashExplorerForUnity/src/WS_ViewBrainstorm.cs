@@ -66,15 +66,16 @@ public class WS_ViewBrainstorm : WS_Client
                 administrator.SaveBrainstormInfo(properties);
                 break;
             case "new brainstorm comment":
-                commentsManager.CheckNewCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
+                if (commentsManager) commentsManager.CheckNewCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
                 break;
             case "update brainstorm comment":
-                commentsManager.CheckUpdateCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
+                if (commentsManager) commentsManager.CheckUpdateCommentReceived(JsonUtility.FromJson<BrainstormCommentProperties>(properties));
                 break;
             case "delete brainstorm comment":
-                commentsManager.CheckCommentToDelete(properties);
+                if (commentsManager) commentsManager.CheckCommentToDelete(properties);
                 break;
             case "new comment reaction":
+                if (!commentsManager) break;
                 var reaction = JObject.Parse(properties);
                 // One row per member and reaction, folded by id_react as CommentsReceived does.
                 var wrapper = new ReactionWrapper
@@ -90,6 +91,9 @@ public class WS_ViewBrainstorm : WS_Client
                     idComment = reaction["idComment"]?.ToString(),
                     brainstormCode = reaction["brainstormCode"]?.ToString()
                 }, wrapper);
+                break;
+            case "delete brainstorm":
+                if (lobbyManager) lobbyManager.DeleteBrainstormWidget(JObject.Parse(properties));
                 break;
             case "roomVoteData":
                 switch ((VoteModelType)(int)JObject.Parse(properties)["modelType"])

@@ -164,6 +164,7 @@ public class Hub
             case "update brainstorm comment":
             case "delete brainstorm comment":
             case "new comment reaction":
+            case "delete brainstorm":
                 ToOthers(action, properties);
                 break;
 

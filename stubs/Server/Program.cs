@@ -34,6 +34,11 @@ Post("/v1/versioning/plateformVersion.php", (form, _) => new JsonObject
 });
 Post("/v1/entity/permissions/list.php", (form, member) => store.Permissions(member));
 Post("/v1/entity/brainstorms/list.php", (form, member) => store.BrainstormList(member));
+Post("/v1/entity/members/list.php", (form, _) => store.EntityMembers(form["idEntity"]));
+Post("/v1/entity/brainstorms/create.php", (form, member) => store.CreateBrainstorm(member, form["name"], Int(form, "idBrainstormBackground"), form["members"]));
+Post("/v1/entity/brainstorms/update.php", (form, _) =>
+    store.UpdateBrainstorm(Int(form, "idBrainstorm"), form["name"], Int(form, "idBrainstormBackground"), form["addedMembers"], form["updatedMembers"], form["removedMembers"]));
+Post("/v1/entity/brainstorms/delete.php", (form, _) => store.DeleteBrainstorm(Int(form, "idBrainstorm")));
 Post("/v1/entity/brainstorms/participants/list.php", (form, _) => store.ParticipantList(Int(form, "idBrainstorm")));
 Post("/v1/entity/brainstorms/participants/updateInvState.php", (form, member) =>
     store.SetInvitationState(Int(form, "idBrainstorm"), member, Int(form, "idInvState")) ? new JsonObject { ["idBrainstorm"] = Int(form, "idBrainstorm"), ["idInvState"] = Int(form, "idInvState") } : null);

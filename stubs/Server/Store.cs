@@ -78,6 +78,48 @@ public class Store
 
     public JsonArray ParticipantList(int idBrainstorm) => Locked(() => Brainstorm(idBrainstorm) is { } b ? Participants(b) : new JsonArray());
 
+    /// <summary>The entity's members, as the session form lists them.</summary>
+    public JsonArray EntityMembers(string idEntity) => Locked(() => new JsonArray(Members.Where(m => (string)m["idEntity"] == idEntity)
+        .Select(m => (JsonNode)new JsonObject { ["idMember"] = (int)m["idMember"], ["firstname"] = (string)m["firstname"], ["lastname"] = (string)m["lastname"] }).ToArray()));
+
+    /// <summary>A new session: its creator organises it, the chosen members ({idMb, idBrRl}) are invited.</summary>
+    public JsonObject CreateBrainstorm(int idMember, string name, int idBackground, string members) => Locked(() =>
+    {
+        int id = Brainstorms.Select(b => (int)b["idBrainstorm"]).DefaultIfEmpty(0).Max() + 1;
+        var participants = new JsonArray(new JsonObject { ["idMember"] = idMember, ["idBrainstormRole"] = 1, ["idInvitationState"] = 2 });
+        seed["brainstorms"].AsArray().Add(new JsonObject
+        {
+            ["idBrainstorm"] = id, ["code"] = "BR" + id, ["name"] = name, ["imageID"] = "", ["brainstormDate"] = DateTime.Now.ToString("s"),
+            ["idBrainstormStatus"] = 0, ["idBrainstormBackground"] = idBackground, ["organiser"] = idMember, ["participants"] = participants, ["comments"] = new JsonArray()
+        });
+        Invite(participants, members);
+        return new JsonObject { ["idBrainstorm"] = id };
+    });
+
+    static void Invite(JsonArray participants, string members)
+    {
+        foreach (var m in JsonNode.Parse(members).AsArray())
+            participants.Add(new JsonObject { ["idMember"] = (int)m["idMb"], ["idBrainstormRole"] = (int)m["idBrRl"], ["idInvitationState"] = 1 });
+    }
+
+    /// <summary>Name, background, and the participants added, whose role changed, and removed.</summary>
+    public JsonObject UpdateBrainstorm(int idBrainstorm, string name, int idBackground, string added, string updated, string removed) => Locked(() =>
+    {
+        var brainstorm = Brainstorm(idBrainstorm);
+        if (brainstorm == null) return null;
+        brainstorm["name"] = name;
+        brainstorm["idBrainstormBackground"] = idBackground;
+        var participants = brainstorm["participants"].AsArray();
+        JsonNode Participant(JsonNode m) => participants.FirstOrDefault(p => (int)p["idMember"] == (int)m["idMb"]);
+        foreach (var m in JsonNode.Parse(removed).AsArray()) participants.Remove(Participant(m));
+        foreach (var m in JsonNode.Parse(updated).AsArray()) if (Participant(m) is { } p) p["idBrainstormRole"] = (int)m["idBrRl"];
+        Invite(participants, added);
+        return new JsonObject { ["idBrainstorm"] = idBrainstorm };
+    });
+
+    public JsonObject DeleteBrainstorm(int idBrainstorm) => Locked(() =>
+        seed["brainstorms"].AsArray().Remove(Brainstorm(idBrainstorm)) ? new JsonObject { ["idBrainstorm"] = idBrainstorm } : null);
+
     public bool SetInvitationState(int idBrainstorm, int idMember, int state) => Locked(() =>
     {
         var participant = Brainstorm(idBrainstorm)?["participants"].AsArray().FirstOrDefault(p => (int)p["idMember"] == idMember);

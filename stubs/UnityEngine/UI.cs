@@ -166,9 +166,10 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public bool isOn;
+        public void OnPointerClick(PointerEventData eventData) { if (interactable) isOn = !isOn; }
     }
 
     public class GraphicRaycaster : UIBehaviour
