@@ -83,6 +83,7 @@ namespace Host
             noteView.noteEntryParent = Ui("Notes", noteViewPanel.transform).transform;
             noteView.openNoteText = Text("OpenNote", noteViewPanel.transform);
             noteView.noteEntryPrefab = Button("NoteEntry", prefabs).gameObject;
+            foreach (var reaction in noteSystem.noteReactions) Button("React" + reaction.name, noteViewPanel.transform, noteView, nameof(NoteViewManager.ReactToOpenNote), reaction);
             var noteViewButton = Button("NoteViewButton", canvas, noteView.flexibleAnimationController, nameof(FlexibleAnimationController.ToggleAnimation));
             noteViewButton.onClick.AddPersistentListener(noteView, nameof(NoteViewManager.UpdateNoteViewState));
 
@@ -198,7 +199,7 @@ namespace Host
             var text = Input("Text", panel.transform, rotation, nameof(ViewRotationManager.SetNoteText));
             Set(script, "noteText", text);
             Set(script, "confirmBtn", Button("Confirm", panel.transform, script, "Confirm"));
-            Button("Close", panel.transform, script, "ClosePanel");
+            Button("Close", panel.transform, script, script is CreatorNote ? "ClosePanel" : nameof(UpdatorNote.TogglePanelVisibility));
             ColorButtons(panel.transform, preview);
             var creator = script as CreatorNote;
             if (creator)
@@ -225,7 +226,7 @@ namespace Host
             else
             {
                 text.onValueChanged.AddPersistentListener(noteSystem, nameof(NewNoteSystemManager.NewText));
-                Button("Hide", panel.transform, noteSystem, nameof(NewNoteSystemManager.HideNote), false).onClick.AddPersistentListener(script, "ClosePanel");
+                Button("Hide", panel.transform, script, nameof(UpdatorNote.Hide));
             }
             return (T)script;
         }

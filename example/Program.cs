@@ -78,12 +78,13 @@ namespace Host
                         return ("", 0);
                     case "drag":
                         var parts = rest.Split(' ');
-                        Drag(Find(parts[0]), new Vector2(float.Parse(parts[1]), float.Parse(parts[2])));
+                        Drag(Find(string.Join(" ", parts.SkipLast(2))), new Vector2(float.Parse(parts[^2]), float.Parse(parts[^1])));
                         return ("", 0);
                     case "hover": Hover(rest.Length > 0 ? Find(rest) : null); return ("", 0);
                     case "choose":
                         var chosen = rest.Split(' ');
-                        (Find(chosen[0]).GetComponent<TMP_Dropdown>() ?? throw new InputError(chosen[0] + " is not a dropdown")).value = int.Parse(chosen[1]);
+                        var dropdownPath = string.Join(" ", chosen.SkipLast(1));
+                        (Find(dropdownPath).GetComponent<TMP_Dropdown>() ?? throw new InputError(dropdownPath + " is not a dropdown")).value = int.Parse(chosen[^1]);
                         return ("", 0);
                     case "pan": case "pinch":
                         var n = rest.Split(' ').Select(float.Parse).ToArray();
@@ -117,7 +118,7 @@ namespace Host
 
         class InputError : Exception { public InputError(string message) : base(message) { } }
 
-        /// <summary>As GameObject.Find, and a name ending in #N takes the Nth active object of that name (under each parent).</summary>
+        /// <summary>As GameObject.Find, and a name ending in #N (that no object has) takes the Nth active object of that name (under each parent).</summary>
         static GameObject Find(string path)
         {
             IEnumerable<Transform> found = null;
@@ -127,8 +128,9 @@ namespace Host
                 var name = mark > 0 ? part.Substring(0, mark) : part;
                 IEnumerable<Transform> Named(IEnumerable<Transform> all)
                 {
-                    var named = all.Where(t => t.name == name && t.gameObject.activeInHierarchy);
-                    return mark > 0 ? named.Skip(int.Parse(part.Substring(mark + 1)) - 1).Take(1) : named;
+                    var active = all.Where(t => t.gameObject.activeInHierarchy).ToList();
+                    if (mark <= 0 || active.Any(t => t.name == part)) return active.Where(t => t.name == part);
+                    return active.Where(t => t.name == name).Skip(int.Parse(part.Substring(mark + 1)) - 1).Take(1);
                 }
                 found = found == null ? Named(UnityEngine.Object.FindObjectsOfType<Transform>()) : found.SelectMany(t => Named(t.Cast<Transform>())).ToList();
             }

@@ -31,6 +31,9 @@ namespace Tests
             JoinBoard();
             var bob = new Peer(server, "bob");
             bob.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            // Answered once the join is handled: bob is in the room before the note is made.
+            bob.Send("get full json", "");
+            bob.WaitFor("full json");
             var note = CreateNote("First idea");
             bob.WaitFor("new note");
             return (bob, note);
@@ -63,25 +66,29 @@ namespace Tests
                 Find<UpdatorNote>().noteText.text = "Better idea";
                 Click("UpdatorNote/Confirm");
                 var update = JObject.Parse(bob.WaitFor("update note"));
-                Assert.Equal(new[] { "id", "text", "color", "textColor", "creatorNameColor" }, update.Properties().Select(p => p.Name));
+                Assert.Equal(new[] { "id", "text" }, update.Properties().Select(p => p.Name));
                 Assert.Equal("Better idea", note.transform.GetChild(2).GetComponent<TextMeshPro>().text);
+                Commands.Click(note);
+                Click("UpdatorNote/Color0");
+                Click("UpdatorNote/Confirm");
+                Until(() => bob.Received.Count(m => m.action == "update note") == 2, "a second edit is sent");
+                Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[0]), Find<ColorConverter>().ColorToString(note.GetComponent<SpriteRenderer>().color));
 
-                Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
-                note.transform.localPosition = new Vector3(1.234f, 2.345f, 0);
-                Notes.NewPosition(note.transform.localPosition, true);
-                Notes.ConfirmNote("update");
-                Until(() => bob.Received.Count(m => m.action == "update note") == 2, "the move is sent");
+                Commands.Drag(note, new Vector2(108, 0));
+                Until(() => bob.Received.Count(m => m.action == "update note") == 3, "the move is sent");
                 update = JObject.Parse(bob.Received.Last().properties);
                 Assert.Equal(new[] { "id", "position", "isPicked" }, update.Properties().Select(p => p.Name));
-                Assert.Equal(1.23f, (float)update["position"]["x"]);
+                Assert.Equal(1, (float)update["position"]["x"], 1);
 
                 Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
                 Notes.ConfirmNote("update");
-                Assert.False(Engine.RunUntil(() => bob.Received.Count(m => m.action == "update note") == 3, 30));
+                Assert.False(Engine.RunUntil(() => bob.Received.Count(m => m.action == "update note") == 4, 30));
 
+                bob.Send("new note", new NewNoteProperties { id = "2", text = "Bob's own", isVisible = true, color = "#FFFFFFFF" });
                 bob.Send("update note", new JObject { ["id"] = "1#1", ["text"] = "Bob's edit", ["color"] = "#FF0000FF" });
                 Until(() => note.transform.GetChild(2).GetComponent<TextMeshPro>().text == "Bob's edit", "another member's edit is applied");
                 Assert.Equal(new Color(1, 0, 0), note.GetComponent<SpriteRenderer>().color);
+                Assert.Equal("Bob's own", Notes.notesDictionary["2#2"].GetComponent<NoteGestion>().note.text);
             }
         }
 
@@ -101,10 +108,19 @@ namespace Tests
             Assert.Equal(kept, Notes.noteViewManager.noteViewNotesList.Any(n => n.id == "3#1"));
 
             var mine = CreateNote("Mine");
-            Notes.SetUpdateNote(mine, mine.GetComponent<NoteGestion>());
-            Notes.HideNote(false);
+            var kept2 = CreateNote("Kept");
+            Commands.Click(mine);
+            Click("UpdatorNote/Hide");
             Assert.Contains("\"isVisible\": false", other.WaitFor("hide note"));
             Assert.Contains(Notes.noteViewManager.noteViewNotesList, n => n.text == "Mine" && !n.isVisible);
+            Frames(1);
+            Commands.Click(kept2);
+            Assert.True(Find<UpdatorNote>().gameObject.activeSelf);
+
+            Engine.Reset();
+            JoinBoard(Settings(login, login));
+            Until(() => Notes.noteViewManager.noteViewNotesList.Any(n => n.text == "Mine"), "the creator's hidden note is listed again");
+            Assert.Equal(kept, Notes.noteViewManager.noteViewNotesList.Any(n => n.id == "3#1" && !n.isVisible));
         }
 
         [Fact]
@@ -114,7 +130,9 @@ namespace Tests
             using (bob)
             {
                 var reactions = note.GetComponentInChildren<NoteReaction>();
-                reactions.NewLocalReaction(Notes.noteReactions[1], new List<string> { "1" }, false);
+                Click("Canvas/NoteViewButton");
+                Click("NoteView/Notes/1#1");
+                Click("NoteView/ReactLove");
                 Assert.Equal(1, (int)JObject.Parse(bob.WaitFor("update note"))["reactionListWrapper"]["reactionList"][0]["reactionIndex"]);
                 Assert.Equal("1", reactions.transform.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text);
                 reactions.NewLocalReaction(Notes.noteReactions[1], new List<string> { "1" }, false);
@@ -128,48 +146,42 @@ namespace Tests
                 var row = Notes.notesDictionary["2#2"].GetComponentInChildren<NoteReaction>().transform.GetChild(0);
                 Assert.Equal("2", row.GetComponentInChildren<TextMeshProUGUI>().text);
                 Assert.Equal(Notes.noteReactions[2], row.GetComponent<UnityEngine.UI.Image>().sprite);
+                reacted.reactionListWrapper.reactionList.Add(new ReactionProperties { reactionIndex = 0, usersId = new List<string> { "2" } });
+                bob.Send("update note", new JObject { ["id"] = "1#1", ["reactionListWrapper"] = JObject.FromObject(reacted.reactionListWrapper) });
+                Until(() => reactions.transform.childCount == 2, "another member's reactions are shown at once");
             }
         }
 
         [Fact]
-        public void Job20_UndoAndRedoApplyTheInverseAfterTheDebounce()
+        public void Job20_TheMembersCreationEditAndHideAreUndoneAndRedone()
         {
             var (bob, note) = BoardWithBobAndANote();
             using (bob)
             {
-                var undo = Find<Undo_Redo>();
-                undo.SetUndoList(new UndoRedoProperties { action = "destroy note", gameObject = note, noteProperties = note.GetComponent<NoteGestion>().note });
-                undo.UndoRedo(true);
+                var other = CreateNote("Second idea");
+                Commands.Click(note);
+                Find<UpdatorNote>().noteText.text = "Edited idea";
+                Click("UpdatorNote/Confirm");
+                Commands.Click(other);
+                Click("UpdatorNote/Hide");
                 bob.WaitFor("hide note");
-                Frames(1);
-                Assert.False(note);
-                undo.UndoRedo(false);
+                void Step(bool undo, string action, int count)
+                {
+                    Frames(8);
+                    Click(undo ? "Canvas/Undo" : "Canvas/Redo");
+                    Until(() => bob.Received.Count(m => m.action == action) == count, action + " is sent");
+                }
+                Step(true, "create note", 1);
+                Assert.Contains("Second idea", bob.Received.Last().properties);
+                Step(true, "update note", 2);
+                Assert.Equal("First idea", note.GetComponent<NoteGestion>().note.text);
+                Step(true, "hide note", 2);
+                Assert.DoesNotContain(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Second idea");
+                Click("Canvas/Redo");
                 Frames(2);
-                Assert.DoesNotContain(bob.Received, m => m.action == "create note");
-                Frames(8);
-                undo.UndoRedo(false);
-                Assert.Contains("First idea", bob.WaitFor("create note"));
-                Assert.True(Notes.notesDictionary["1#1"]);
-            }
-        }
-
-        [Fact]
-        public void UndoOfAnUpdateRestoresTheStoredNoteAndRedoesTheCurrentOne()
-        {
-            var (bob, note) = BoardWithBobAndANote();
-            using (bob)
-            {
-                var before = Notes.GetNewNoteProperties(note.GetComponent<NoteGestion>().note);
-                before.text = "Earlier text";
-                var undo = Find<Undo_Redo>();
-                undo.SetUndoList(new UndoRedoProperties { action = "update note", gameObject = note, noteProperties = before });
-                undo.UndoRedo(true);
-                Assert.Contains("Earlier text", bob.WaitFor("update note"));
-                Assert.Equal("Earlier text", note.GetComponent<NoteGestion>().note.text);
-                Frames(8);
-                undo.UndoRedo(false);
-                Until(() => bob.Received.Count(m => m.action == "update note") == 2, "the redo is sent");
-                Assert.Contains("First idea", bob.Received.Last().properties);
+                Assert.Single(bob.Received, m => m.action == "create note");
+                Step(false, "create note", 2);
+                Assert.Contains("Second idea", bob.Received.Last().properties);
             }
         }
 
@@ -188,14 +200,22 @@ namespace Tests
                 Assert.Equal(section, Find<SectionManager>().GetSectionByID("section-1", "2#2"));
                 Assert.Empty(section.sectionProperties.childrenInformation.iDList);
 
+                Commands.Drag(CreateNote("Dragged"), new Vector2(1296, 0));
+                Assert.Equal(section.notesParentInSection, Notes.notesDictionary["1#3"].transform.parent);
+                bob.Send("update note", new JObject { ["id"] = "1#1", ["position"] = new JObject { ["x"] = 12, ["y"] = 1, ["z"] = 0 } });
+                Until(() => Notes.notesDictionary["1#1"].transform.parent == section.notesParentInSection, "another member's move into the section is shown");
+
+                bob.Send("update section", new JObject { ["id"] = "section-1", ["name"] = "Bob's ideas" });
+                Until(() => section.sectionName.text == "Bob's ideas", "another member's rename is shown");
                 Click("Canvas/EditSection");
-                Assert.Equal("Ideas", Find<SectionManager>().sectionTextPanel.text);
+                Assert.Equal("Bob's ideas", Find<SectionManager>().sectionTextPanel.text);
                 Find<SectionManager>().sectionTextPanel.text = "Best ideas";
                 Click("ModifySection/Rename");
                 Click("ModifySection/Color0");
                 Click("ModifySection/ApplyColor");
                 Assert.Equal("Best ideas", section.sectionName.text);
                 Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[0]), section.sectionProperties.color);
+                Until(() => bob.Received.Count(m => m.action == "update section") == 2, "the rename and recolour are sent");
             }
         }
 

@@ -162,6 +162,9 @@ public class NewNoteSystemManager : MonoBehaviour
                 break;
 
             case "update":
+                // The note as it was is kept for undo.
+                if(textChanged || colorChanged || shapeChanged || positionChanged || isAnonymeChanged)
+                    FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "update note", gameObject = localNoteToUpdate, noteProperties = GetNewNoteProperties(localNoteToUpdate.GetComponent<NoteGestion>().note) });
                 // UpdateNote applies local edits even when nothing changed. The message is sent
                 // only when at least one change flag is set.
                 string properties = UpdateNote();
@@ -614,6 +617,16 @@ public class NewNoteSystemManager : MonoBehaviour
             {
                 receivedNoteProperties.isAnonymous = isAnonymous.ToObject<bool>();
                 noteGestion.note.isAnonymous = receivedNoteProperties.isAnonymous;
+            }
+
+            // Another member's reactions rebuild the note's reaction row.
+            if(newProperties.TryGetValue("reactionListWrapper", out var reactionList))
+            {
+                noteGestion.note.reactionListWrapper = JsonUtility.FromJson<ReactionWrapper>(reactionList.ToString());
+                noteReaction = receivedNoteToUpdate.GetComponentInChildren<NoteReaction>();
+                foreach (Transform row in noteReaction.transform) Destroy(row.gameObject);
+                foreach (var reaction in noteGestion.note.reactionListWrapper.reactionList)
+                    noteReaction.NewLocalReaction(noteReactions[reaction.reactionIndex], reaction.usersId, true);
             }
 
             // Only received updates refresh the list and the open note view here.

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// The note's place on the board: the section it sits in, its depth, and its selection marks.
 /// </summary>
-public class NoteMovement : MonoBehaviour, IPointerClickHandler
+public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndDragHandler
 {
     public bool noteMultiSelected;
     public bool noteInSection;
@@ -54,7 +54,37 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler
         updator.newNoteSystemManager.SetUpdateNote(gameObject, noteGestion);
         updator.cameraController.viewRotationManager.noteID = noteGestion.note.id;
         updator.noteText.text = noteGestion.note.text;
+        // The preview holds the note's colour and shape, which the panel and a turn keep.
+        updator.notePreview.color = FindFirstObjectByType<ColorConverter>().StringToColor(noteGestion.note.color);
+        updator.changeShape.ChangeShapeOfNote(noteGestion.note.shapeIndex);
+        updator.cameraController.viewRotationManager.shapeIndex = noteGestion.note.shapeIndex;
+        updator.confirmBtn.interactable = true;
         updator.TogglePanelVisibility();
+    }
+
+    /// <summary>
+    /// The note follows the pointer and the section under it, except while subjects are picked.
+    /// </summary>
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (isSelectableSubject) return;
+        var cam = Camera.main;
+        var move = cam.ScreenToWorldPoint(eventData.position) - cam.ScreenToWorldPoint(eventData.position - eventData.delta);
+        transform.position += new Vector3(move.x, move.y, 0);
+        CheckRaycastWithSectionObject(true);
+    }
+
+    /// <summary>
+    /// Sends the new place, then puts the note into the section it was dropped on.
+    /// </summary>
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (isSelectableSubject) return;
+        var noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>();
+        noteSystemManager.SetUpdateNote(gameObject, GetComponent<NoteGestion>());
+        noteSystemManager.NewPosition(transform.localPosition, false);
+        noteSystemManager.ConfirmNote("update");
+        CheckRaycastWithSectionObject(false);
     }
 
     public void SetSelectSubject(bool selectable)

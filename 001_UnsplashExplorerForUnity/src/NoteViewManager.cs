@@ -59,6 +59,16 @@ public class NoteViewManager : MonoBehaviour
         UpdateNoteViewState();
     }
 
+    /// <summary>
+    /// The member's reaction to the open note.
+    /// </summary>
+    public void ReactToOpenNote(Sprite reaction)
+    {
+        var noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>();
+        if (noteSystemManager.notesDictionary.TryGetValue(openNoteId, out var note))
+            note.GetComponentInChildren<NoteReaction>().NewLocalReaction(reaction, new List<string> { noteSystemManager.gameManager.idMember }, false);
+    }
+
     public void UpdateNoteInViewOpen(NewNoteProperties note)
     {
         if (openNoteId == note.id) openNoteText.text = note.text;

@@ -64,6 +64,20 @@ public class SectionManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Another member's rename or recolour of a section.
+    /// </summary>
+    public void SectionUpdated(string update)
+    {
+        var changes = JObject.Parse(update);
+        var updated = FindObjectsByType<SectionObject>(FindObjectsSortMode.None).FirstOrDefault(s => s.sectionProperties.id == (string)changes["id"]);
+        if (!updated) return;
+        if (changes["name"] != null) updated.sectionName.text = updated.sectionProperties.name = (string)changes["name"];
+        if (changes["color"] == null) return;
+        updated.sectionProperties.color = (string)changes["color"];
+        updated.background.color = colorConverter.StringToColor(updated.sectionProperties.color);
+    }
+
+    /// <summary>
     /// Takes the child out of the children lists of the section with that id.
     /// </summary>
     public SectionObject GetSectionByID(string sectionId, string childId)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.WSA;
 
@@ -83,6 +84,11 @@ public class Undo_Redo : MonoBehaviour
                     unDoProperties.action = "destroy note";
                     noteSystemManager.SetNewNoteProperties(actualList[actualList.Count - 1].noteProperties, true);
                     noteSystemManager.CreateNote(true);
+                    // The note comes back as a new object: the entries of the hidden one, its inverse's too, point at it.
+                    var hidden = actualList[actualList.Count - 1].gameObject;
+                    foreach (var entry in undoList.Concat(redoList).Where(entry => ReferenceEquals(entry.gameObject, hidden)))
+                        entry.gameObject = noteSystemManager.notesDictionary[actualList[actualList.Count - 1].noteProperties.id];
+                    tempNoteGestion = actualList[actualList.Count - 1].gameObject.GetComponent<NoteGestion>();
 
                     noteSystemManager.SendNote("create note", ToJson(actualList[actualList.Count - 1].noteProperties));
                     break;

@@ -32,6 +32,16 @@ public class UpdatorNote : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Hides the note being edited, kept for undo, then closes.
+    /// </summary>
+    public void Hide()
+    {
+        FindFirstObjectByType<Undo_Redo>().SetUndoList(new UndoRedoProperties { action = "create note", gameObject = newNoteSystemManager.localNoteToUpdate, noteProperties = newNoteSystemManager.GetNewNoteProperties(newNoteSystemManager.localNoteProperties) });
+        newNoteSystemManager.HideNote(false);
+        TogglePanelVisibility();
+    }
+
     public void Confirm()
     {
         confirmBtn.interactable = false;

@@ -17,6 +17,7 @@ public class WS_ViewBrainstorm : WS_Client
     VotePhase votePhase;
     VotePanel votePanel;
     VoteViewerCollector voteViewerCollector;
+    Undo_Redo undoRedo;
 
     protected override void Start()
     {
@@ -28,6 +29,7 @@ public class WS_ViewBrainstorm : WS_Client
         votePhase = FindFirstObjectByType<VotePhase>(FindObjectsInactive.Include);
         votePanel = FindFirstObjectByType<VotePanel>(FindObjectsInactive.Include);
         voteViewerCollector = FindFirstObjectByType<VoteViewerCollector>(FindObjectsInactive.Include);
+        undoRedo = FindFirstObjectByType<Undo_Redo>(FindObjectsInactive.Include);
         if (guestManager) guestManager.ws = this;
     }
 
@@ -41,16 +43,28 @@ public class WS_ViewBrainstorm : WS_Client
         {
             case "new note":
             case "create note":
-                noteSystemManager.SetNewNoteProperties(JsonUtility.FromJson<NewNoteProperties>(properties), true);
+                var note = JsonUtility.FromJson<NewNoteProperties>(properties);
+                noteSystemManager.SetNewNoteProperties(note, true);
                 noteSystemManager.CreateNote(true);
+                // The member's own new note, back from the server, can be undone.
+                if (data.action == "new note" && note.id.Split('#')[0] == gameManager.idMember && noteSystemManager.notesDictionary.TryGetValue(note.id, out var created))
+                    undoRedo.SetUndoList(new UndoRedoProperties { action = "destroy note", gameObject = created });
+                noteSystemManager.ResetNote(true);
                 break;
             case "update note":
                 noteSystemManager.CheckIfNoteExists(properties);
                 noteSystemManager.SetNotePropertiesFromUpdate(properties, true);
+                // A moved note joins the section under it, as it did on its mover's board.
+                noteSystemManager.receivedNoteToUpdate.GetComponent<NoteMovement>().CheckRaycastWithSectionObject(false);
+                noteSystemManager.ResetNote(true);
                 break;
             case "hide note":
                 noteSystemManager.CheckIfNoteExists(properties);
                 noteSystemManager.HideNote(true);
+                noteSystemManager.ResetNote(true);
+                break;
+            case "update section":
+                noteSystemManager.sectionManager.SectionUpdated(properties);
                 break;
             case "new notification":
                 var notification = JObject.Parse(properties);

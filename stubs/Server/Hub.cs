@@ -101,7 +101,8 @@ public class Hub
             case "brainstorm joined":
                 from.Room = (string)JsonNode.Parse(properties)["code"];
                 if (!rooms.TryGetValue(from.Room, out room)) rooms[from.Room] = room = new BoardRoom();
-                foreach (var note in room.Notes.Where(n => (bool?)n["isVisible"] ?? true)) output.Add((from, "new note", note.ToJsonString()));
+                // Hidden notes too, which their creator and the organiser keep listed; as "create note", not the echo of a new one.
+                foreach (var note in room.Notes) output.Add((from, "create note", note.ToJsonString()));
                 if (room.Vote != null) output.Add((from, "roomVoteData", Snapshot(room.Vote)));
                 foreach (var viewer in room.Viewers.Values) output.Add((from, "voteViewers", viewer.ToJsonString()));
                 break;
@@ -121,6 +122,10 @@ public class Hub
                 if (stored == null) break;
                 foreach (var field in change) stored[field.Key] = field.Value?.DeepClone();
                 if (action == "create note") stored["isVisible"] = true;
+                ToRoom(action, properties, others: true);
+                break;
+
+            case "update section":
                 ToRoom(action, properties, others: true);
                 break;
 
