@@ -28,7 +28,8 @@ namespace Host
             tool.cameraController = cameraController;
             var toolPanel = Ui("VoteToolPanel", tool.transform, false);
             tool.animationController = Animation("VoteToolAnimation", toolPanel, null);
-            tool.startCancelBtn = Button("StartCancel", tool.transform, tool, nameof(VoteTool.OnClick));
+            // In the panel that only a member with the vote right opens.
+            tool.startCancelBtn = Button("StartCancel", toolPanel.transform, tool, nameof(VoteTool.OnClick));
             tool.titleVote = Text("Title", tool.transform);
             tool.menuDesactiveButton = Ui("MenuDesactive", canvas, false);
             tool.openVoteToolBtn = Button("OpenVoteTool", canvas, tool, nameof(VoteTool.ToggleVisibleVoteTool));
@@ -53,7 +54,8 @@ namespace Host
             picker.modelPreview = Image("ModelPreview", phase.modelSelectionObj.transform);
             picker.TimerDd = Dropdown("Timer", phase.modelSelectionObj.transform, "60 s", "120 s");
             picker.TypeDd = Dropdown("Type", phase.modelSelectionObj.transform, "OBO", "ALL");
-            foreach (var type in new[] { VoteModelType.KANO, VoteModelType.SWOT, VoteModelType.POID_TOP, VoteModelType.YN })
+            // The models list as ViewRotationManager indexes it; YN stands in POID_TOP's slot, which has no model.
+            foreach (var type in new[] { VoteModelType.KANO, VoteModelType.SWOT, VoteModelType.YN })
             {
                 var button = Button(type.ToString(), phase.modelSelectionObj.transform);
                 var model = button.gameObject.Add<Model>();
@@ -63,7 +65,7 @@ namespace Host
                 button.onClick.AddPersistentListener(model, nameof(Model.SelectModel));
                 button.onClick.AddPersistentListener(picker, nameof(ModelPicker.ChangeModel), model.modelImage, type);
                 button.onClick.AddPersistentListener(picker, nameof(ModelPicker.UnselectButtons), button.gameObject);
-                if (type != VoteModelType.YN) picker.models.Add(button.gameObject);
+                picker.models.Add(button.gameObject);
             }
             Button("Confirm", phase.modelSelectionObj.transform, picker, nameof(ModelPicker.Confirm));
 
@@ -93,7 +95,7 @@ namespace Host
             var admin = voteManager.votePanel.adminButtons.transform;
             Button("ShowResults", admin, phase, nameof(VotePhase.ChangeVoteState), "result");
             Button("Remake", admin, phase, nameof(VotePhase.ChangeVoteState), "remake");
-            Button("Next", admin, phase, nameof(VotePhase.ChangeVoteState), "next");
+            phase.buttonManager.nextVoteBtn = Button("Next", admin, phase, nameof(VotePhase.ChangeVoteState), "next");
             Button("End", admin, phase, nameof(VotePhase.ChangeVoteState), "end");
             var comments = voteManager.votePanel.commentManager;
             var buttons = phase.buttonManager;

@@ -36,12 +36,14 @@ namespace Tests
         {
             JoinBoard();
             using var bob = Bob();
+            using var chloe = new Peer(server, "chloe");
+            chloe.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
             Note(bob, "2", "A");
             Note(bob, "2", "B");
             Until(() => Votes.voteTool.openVoteToolBtn.interactable, "the vote tool opens once there are notes");
             Click("Canvas/OpenVoteTool");
             Frames(4);
-            Click("VoteTool/StartCancel");
+            Click("VoteToolPanel/StartCancel");
             foreach (var note in Find<NewNoteSystemManager>().notesDictionary.Values) Host.Commands.Click(note);
             Click("SubjectMenuBar/ConfirmSubjects");
             Frames(4);
@@ -49,36 +51,58 @@ namespace Tests
             Votes.modelPicker.titleInput.text = "Next step";
             Click("ModelPicker/Confirm");
             Until(() => Votes.voteTool.titleVote.text == "Next step", "the room is opened");
-            Assert.True(Obj("Canvas/WaitingRoom/Start"));
             bob.Send("addVoteParticipant", new JObject { ["id"] = "2", ["name"] = "Bob Durand" });
-            Until(() => bob.Received.Any(m => m.action == "roomVoteData" && m.properties.Contains("Bob Durand")), "bob joins the room");
+            Until(() => Obj("WaitingRoom/Participants").transform.childCount == 2, "bob is listed in the waiting room");
             Click("WaitingRoom/Start");
             Until(() => Votes.voteTime == VoteTime.VOTING && Obj("Canvas/VotePanel"), "voting starts");
             Assert.Equal("A", Votes.votePanel.subjectText.text);
-            Assert.Equal(2, Votes.voteManagerData.participants.Count);
 
+            // A comment written before validating goes with the vote.
             Click("SWOT/Strengths");
             Click("SWOT/Threats");
+            Click("Voting/AddComment");
+            Obj("CommentInput/Text").GetComponent<TMP_InputField>().text = "Mine";
+            Click("CommentInput/Send");
             Click("Voting/Validate");
             bob.Send("newVote", Vote("2", 0, 0, 0));
             Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "2 / 2", "everyone has voted");
-            Votes.votePhase.ChangeVoteState("result");
-            Until(() => Votes.voteTime == VoteTime.RESULT, "the results are shown");
-            Until(() => Obj("SWOT/Strengths/Count").GetComponent<TextMeshProUGUI>().text == "2", "two members chose Strengths");
-            Assert.Equal("1", Obj("SWOT/Threats/Count").GetComponent<TextMeshProUGUI>().text);
-            bob.Send("voteComment", new JObject { ["idUser"] = "2", ["idSubject"] = 0, ["remakePhase"] = 0, ["comment"] = "Strong" });
-            Until(() => Votes.voteManagerData.votes.Any(v => v.comment == "Strong"), "the comment is kept with the vote");
+            Assert.DoesNotContain(chloe.Received, m => m.action == "voter");
+            void Results(string strengths, string threats)
+            {
+                Votes.votePhase.ChangeVoteState("result");
+                Until(() => Votes.voteTime == VoteTime.RESULT && Obj("SWOT/Strengths/Count").GetComponent<TextMeshProUGUI>().text == strengths
+                    && Obj("SWOT/Threats/Count").GetComponent<TextMeshProUGUI>().text == threats, "the round's results are shown");
+            }
+            Results("2", "1");
+            Assert.Contains(Votes.voteManagerData.votes, v => v.comment == "Mine");
+            Click("AdminButtons/Remake");
+            Until(() => Votes.voteTime == VoteTime.VOTING, "the subject is voted again");
+            bob.Send("newVote", Vote("2", 0, 0, 3));
+            Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "1 / 2", "bob's vote arrives");
+            Results("0", "1");
 
             Click("AdminButtons/Next");
             Until(() => Votes.voteTime == VoteTime.VOTING && Votes.votePanel.subjectText.text == "B", "the next subject is voted");
             bob.Send("newVote", Vote("2", 1, 1, 3));
             Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "1 / 2", "bob's vote arrives");
-            Votes.votePhase.ChangeVoteState("end");
+            Results("0", "1");
+            Assert.Null(Obj("AdminButtons/Next"));
+            Click("AdminButtons/End");
             Until(() => Votes.voteTime == VoteTime.END, "the vote ends");
-            Assert.Equal(new[] { "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
+            Assert.Equal(new[] { "A", "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
+            Assert.True(Votes.votePanel.userBubbleManager.bubbles[0].iconComment.activeSelf);
+
+            // The organiser asks bob, who gave no comment, for one.
+            Votes.votePanel.subjectDd.value = 2;
+            Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[1].gameObject);
+            Click("AskComment/AskComment");
+            bob.WaitFor("askVoteComment");
+            bob.Send("voteComment", new JObject { ["idUser"] = "2", ["idSubject"] = 1, ["remakePhase"] = 0, ["comment"] = "Later" });
+            Until(() => Votes.votePanel.userBubbleManager.bubbles[1].iconComment.activeSelf, "bob's comment is shown");
             Until(() => Find<VoteViewerCollector>().managerList.Count == 1, "the vote is kept on the board");
             Click("End/CloseVote");
-            Until(() => Votes.voteTool.mode == VoteTool.Mode.Start, "the tool can start a new vote");
+            Until(() => Votes.voteTool.mode == VoteTool.Mode.Start && !Obj("Canvas/VotePanel"), "the tool can start a new vote");
+            Assert.Contains(chloe.Received, m => m.action == "changeVoteState" && m.properties.Contains("close"));
         }
 
         [Fact]
@@ -118,7 +142,7 @@ namespace Tests
             bob.Send("changeVoteState", new JObject { ["stateVote"] = "voting" });
             Frames(20);
             Assert.NotEqual(VoteTime.VOTING, Votes.voteTime);
-            Assert.Empty(Votes.voteManagerData.participants);
+            Assert.DoesNotContain(Votes.voteManagerData.participants, p => p.id == "1");
 
             Click("JoinVoteNotification/Open");
             Votes.votePhase.JoinVote();

@@ -40,14 +40,16 @@ public class UserBubbleManager : MonoBehaviour
         foreach (var other in bubbles) other.highlight.SetActive(other == bubble);
         votePanel.ShowChoiceUser(bubble.idUser, bubble.nameUser);
         votePanel.buttonManager.SetInteractShowCommentBtn(bubble.iconComment.activeSelf);
+        // A member who gave no comment can be asked for one.
+        votePanel.buttonManager.SetInteractAskCommentBtn(!bubble.iconComment.activeSelf);
     }
 
     /// <summary>
-    /// Shows the comment icon of a member whose vote has a comment.
+    /// Shows the comment icon of a member whose vote (in the votes given, else the current ones) has a comment.
     /// </summary>
-    public void ManageCommentIcon(string idUser)
+    public void ManageCommentIcon(string idUser, List<Vote> votes = null)
     {
-        var vote = votePanel.voteManagerData.votes.Find(v => v.idUser == idUser);
+        var vote = (votes ?? votePanel.voteManagerData.votes).Find(v => v.idUser == idUser);
         var bubble = bubbles.Find(b => b.idUser == idUser);
         if (bubble) bubble.iconComment.SetActive(!string.IsNullOrEmpty(vote?.comment));
     }

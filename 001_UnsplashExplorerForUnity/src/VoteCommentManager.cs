@@ -24,6 +24,13 @@ public class VoteCommentManager : MonoBehaviour
 
     public void SendComment()
     {
+        // While voting the comment goes with the member's vote.
+        if (voteManager.voteTime == VoteTime.VOTING)
+        {
+            voteManager.votePanel.myVote.comment = commentInput.text;
+            HideCommentInput();
+            return;
+        }
         var data = voteManager.voteManagerData;
         var comment = new AskingComment
         {
@@ -37,11 +44,12 @@ public class VoteCommentManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The organiser asks every participant for a comment on their vote.
+    /// The organiser asks the highlighted member for a comment on their vote.
     /// </summary>
     public void AskComment()
     {
-        voteManager.wsClient.CreateRequest("askVoteComment", "");
+        var bubble = voteManager.votePanel.userBubbleManager.FindLastHighlight();
+        if (bubble) voteManager.wsClient.CreateRequest("askVoteComment", JsonUtility.ToJson(new VoteParticipant { id = bubble.idUser, name = bubble.nameUser }));
     }
 
     /// <summary>

@@ -143,7 +143,7 @@ public class VotePanel : MonoBehaviour
         userBubbleManager.SpawnBubbles(participants);
         if (model == VoteModelType.YN) voteBool.SpawnVote(votes);
         else ChoiceView(model).SpawnVote(votes);
-        foreach (var vote in votes) userBubbleManager.ManageCommentIcon(vote.idUser);
+        foreach (var vote in votes) userBubbleManager.ManageCommentIcon(vote.idUser, votes);
     }
 
     /// <summary>

@@ -215,6 +215,7 @@ public class VotePhase : MonoBehaviour
             voteManager.voteManagerData.SetData(data.voteType, data.modelType, data.subjects,
                 data.idVoteViewer);
             voteManager.votePanel.SetTimerDuration(data.timerMax);
+            voteManager.waitingRoom.SetParticipants(data.participants);
             ShowNotifJoinVote();
         }
         else
@@ -442,6 +443,8 @@ public class VotePhase : MonoBehaviour
         if (voteManager.gameManager.userRole.vote)
         {
             voteManager.votePanel.ToggleAdminButton(true);
+            // NextVotePhase needs a next subject.
+            buttonManager.ToggleNextVoteBtn(HasNextSubject());
         }
     }
 

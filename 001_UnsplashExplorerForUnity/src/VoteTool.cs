@@ -52,8 +52,8 @@ public class VoteTool : MonoBehaviour
     public void ChangeMode(Mode a_mode, string a_title)
     {
         mode = a_mode;
-        // Label comes from the enum name: "Start Vote" or "Cancel Vote".
-        startCancelBtn.GetComponentInChildren<TextMeshProUGUI>().text = mode + " Vote";
+        // Label comes from the enum name: "Start Vote" or "Cancel Vote". The tool panel may be hidden.
+        startCancelBtn.GetComponentInChildren<TextMeshProUGUI>(true).text = mode + " Vote";
         titleVote.text = a_title;
     }
 

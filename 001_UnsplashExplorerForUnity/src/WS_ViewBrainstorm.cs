@@ -118,6 +118,19 @@ public class WS_ViewBrainstorm : WS_Client
                     case VoteModelType.POID_TOP: votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<SingleVote>>(properties)); break;
                 }
                 break;
+            case "addVoteParticipant":
+            case "removeVoteParticipant":
+                votePhase.voteManager.waitingRoom.SetParticipants(JsonUtility.FromJson<ParticipantWrapper>(properties).participants);
+                break;
+            case "changeVoteState":
+                switch (votePhase.voteManager.voteManagerData.modelTypeSelected)
+                {
+                    case VoteModelType.KANO: ChangeVoteState<PositionVote>(properties); break;
+                    case VoteModelType.SWOT: ChangeVoteState<MultipleVote>(properties); break;
+                    case VoteModelType.YN: ChangeVoteState<BoolVote>(properties); break;
+                    case VoteModelType.POID_TOP: ChangeVoteState<SingleVote>(properties); break;
+                }
+                break;
             case "voter":
                 votePanel.SetStillVotingText(JsonUtility.FromJson<Voter>(properties).nbVoted);
                 break;
@@ -144,6 +157,47 @@ public class WS_ViewBrainstorm : WS_Client
                 break;
             default:
                 UserLogManager.Instance.AddLog("Action not recognized : " + data.action);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// A live change of the running vote, for its participants ("close" for everyone on the board):
+    /// the round's votes come with "result", every round with "end".
+    /// </summary>
+    void ChangeVoteState<T>(string properties) where T : Vote
+    {
+        var voteManager = votePhase.voteManager;
+        switch (JsonUtility.FromJson<VoteState>(properties).stateVote)
+        {
+            case "voting":
+                // Out of the waiting room: the first round, with the model's vote view.
+                voteManager.voteManagerData.SetPhase(0, 0);
+                voteManager.votePanel.InitializeVote(voteManager.voteManagerData.modelTypeSelected, voteManager.voteManagerData.participants);
+                voteManager.animationControllerBackground.SetAnimationState(true, voteManager.SetStatePlayerMovement);
+                voteManager.modelPicker.animationController.SetAnimationState(true);
+                votePhase.StartVotePhase();
+                break;
+            case "remake":
+                votePhase.RestartVotePhase();
+                break;
+            case "next":
+                votePhase.NextVotePhase();
+                break;
+            case "result":
+                voteManager.voteManagerData.SetVotes(JsonConvert.DeserializeObject<VoteWrapper<T>>(properties).votes);
+                votePhase.StartResultVotePhase();
+                break;
+            case "end":
+                voteManager.voteManagerData.SetResults(JsonConvert.DeserializeObject<ResultVote<T>>(properties).results);
+                votePhase.EndPhase();
+                break;
+            case "close":
+                votePhase.CloseWaitingVoteRoom();
+                voteManager.waitingRoom.animationControllerHide.SetAnimationState(true);
+                voteManager.votePanel.animationController.SetAnimationState(false);
+                votePhase.buttonManager.ResetAnimation();
+                voteManager.voteTool.ChangeMode(VoteTool.Mode.Start, "");
                 break;
         }
     }

@@ -95,6 +95,8 @@ public class Hub
         void ToRoom(string a, string p, bool others = false) { foreach (var c in InRoom(from.Room)) if (!others || c != from) output.Add((c, a, p)); }
         void ToOthers(string a, string p) { foreach (var c in clients) if (c != from) output.Add((c, a, p)); }
         BoardRoom room = from.Room != null && rooms.TryGetValue(from.Room, out var r) ? r : null;
+        // The running vote's participants.
+        void ToVoters(string a, string p) { foreach (var c in InRoom(from.Room)) if (room.Vote.Participants.Any(v => (string)v["id"] == c.IdMember.ToString())) output.Add((c, a, p)); }
 
         switch (action)
         {
@@ -185,16 +187,17 @@ public class Hub
                 var participant = JsonNode.Parse(properties).AsObject();
                 room.Vote.Participants.RemoveAll(p => (string)p["id"] == (string)participant["id"]);
                 if (action == "addVoteParticipant") room.Vote.Participants.Add(participant);
-                ToRoom("roomVoteData", Snapshot(room.Vote));
+                ToRoom(action, new JsonObject { ["participants"] = new JsonArray(room.Vote.Participants.Select(p => (JsonNode)p.DeepClone()).ToArray()) }.ToJsonString());
+                // Who joins a running vote gets its state.
+                if (action == "addVoteParticipant" && room.Vote.State != "waitingRoom") output.Add((from, "roomVoteData", Snapshot(room.Vote)));
                 break;
             case "changeVoteState":
                 if (room?.Vote == null) break;
-                ChangeVoteState(room, (string)JsonNode.Parse(properties)["stateVote"], output, ToRoom);
+                ChangeVoteState(room, (string)JsonNode.Parse(properties)["stateVote"], ToVoters, ToRoom);
                 break;
             case "cancelVote":
                 if (room?.Vote == null) break;
-                room.Vote.State = "close";
-                ToRoom("roomVoteData", Snapshot(room.Vote));
+                ToRoom("changeVoteState", new JsonObject { ["stateVote"] = "close" }.ToJsonString());
                 room.Vote = null;
                 break;
             case "newVote":
@@ -202,7 +205,7 @@ public class Hub
                 var vote = JsonNode.Parse(properties).AsObject();
                 room.Vote.Votes.RemoveAll(v => (string)v["idUser"] == (string)vote["idUser"]);
                 room.Vote.Votes.Add(vote);
-                ToRoom("voter", new JsonObject { ["nbVoted"] = room.Vote.Votes.Count }.ToJsonString());
+                ToVoters("voter", new JsonObject { ["nbVoted"] = room.Vote.Votes.Count }.ToJsonString());
                 break;
             case "voteComment":
                 if (room?.Vote == null) break;
@@ -214,7 +217,8 @@ public class Hub
                 break;
             case "askVoteComment":
                 if (room?.Vote == null) break;
-                foreach (var c in InRoom(from.Room).Where(c => c != from && room.Vote.Participants.Any(p => (string)p["id"] == c.IdMember.ToString())))
+                var askedId = (string)JsonNode.Parse(properties)["id"];
+                foreach (var c in InRoom(from.Room).Where(c => c.IdMember.ToString() == askedId && room.Vote.Participants.Any(p => (string)p["id"] == askedId)))
                     output.Add((c, "askVoteComment", ""));
                 break;
 
@@ -237,7 +241,8 @@ public class Hub
         ["name"] = store.Locked(() => store.Member(client.IdMember) is { } m ? m["firstname"] + " " + m["lastname"] : "Guest")
     };
 
-    void ChangeVoteState(BoardRoom room, string state, List<(Client, string, string)> output, Action<string, string, bool> toRoom)
+    /// <summary>The new state goes to the vote's participants (with the round's votes for "result", every round for "end"); "close" to the whole board.</summary>
+    void ChangeVoteState(BoardRoom room, string state, Action<string, string> toVoters, Action<string, string, bool> toRoom)
     {
         var vote = room.Vote;
         switch (state)
@@ -268,7 +273,11 @@ public class Hub
                 return;
         }
         vote.State = state;
-        toRoom("roomVoteData", Snapshot(vote), false);
+        var change = new JsonObject { ["stateVote"] = state };
+        if (state == "result") change["votes"] = new JsonArray(vote.Votes.Select(v => (JsonNode)v.DeepClone()).ToArray());
+        if (state == "end") change["results"] = Rounds(vote);
+        if (state == "close") toRoom("changeVoteState", change.ToJsonString(), false);
+        else toVoters("changeVoteState", change.ToJsonString());
         if (state == "end") toRoom("newVoteViewer", KeepInViewer(room, toRoom), false);
         if (state == "close") room.Vote = null;
     }
@@ -293,7 +302,7 @@ public class Hub
             viewer["title"] = title;
             toRoom("voteViewerTitle", new JsonObject { ["id"] = id, ["title"] = title }.ToJsonString(), false);
         }
-        var results = new JsonArray(vote.Results.Select(round => (JsonNode)new JsonArray(round.Select(v => (JsonNode)v.DeepClone()).ToArray())).ToArray());
+        var results = Rounds(vote);
         var participants = new JsonArray(vote.Participants.Select(p => (JsonNode)p.DeepClone()).ToArray());
         int idVote = room.NextViewerVote++;
         viewer["votes"].AsArray().Add(new JsonObject { ["id"] = idVote, ["modelTypeSelected"] = (int)vote.Config["modelType"], ["participants"] = participants.DeepClone(), ["results"] = results.DeepClone() });
@@ -305,6 +314,8 @@ public class Hub
         }.ToJsonString();
     }
 
+    static JsonArray Rounds(VoteRoom vote) => new(vote.Results.Select(round => (JsonNode)new JsonArray(round.Select(v => (JsonNode)v.DeepClone()).ToArray())).ToArray());
+
     /// <summary>The room in the shape of RoomVoteData.</summary>
     static string Snapshot(VoteRoom vote) => new JsonObject
     {
@@ -315,6 +326,6 @@ public class Hub
         ["timerMax"] = vote.Config["timerMax"]?.DeepClone(), ["timerAct"] = vote.State == "voting" || vote.State == "remake" || vote.State == "next" ? (int)(DateTime.UtcNow - vote.VotingStarted).TotalSeconds : 0,
         ["idVoteViewer"] = vote.Config["idVoteViewer"]?.DeepClone(), ["title"] = vote.Config["title"]?.DeepClone(),
         ["votes"] = new JsonArray(vote.Votes.Select(v => (JsonNode)v.DeepClone()).ToArray()),
-        ["results"] = new JsonArray(vote.Results.Select(round => (JsonNode)new JsonArray(round.Select(v => (JsonNode)v.DeepClone()).ToArray())).ToArray())
+        ["results"] = Rounds(vote)
     }.ToJsonString();
 }
