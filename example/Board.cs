@@ -17,6 +17,8 @@ namespace Host
         {
             // Started before the review canvas hides itself, so that it finds the canvas' layout.
             var organisator = Go("OrganisatorManager");
+            // Seeds the saved mode before any themed object reads it.
+            var lightDark = Go("LightDarkModeManager").Add<LightDarkModeManager>();
             EventSystemAndCanvas(out var canvas);
             var prefabs = Prefabs();
             var cameraObject = Go("Main Camera");
@@ -26,7 +28,7 @@ namespace Host
             cameraTheme.objectType = LightDarkObject.Type.Camera;
             cameraTheme.LightColor = Color.white;
             cameraTheme.darkColor = new Color(0.1f, 0.1f, 0.12f);
-            Button("ToggleTheme", canvas, Go("LightDarkModeManager").Add<LightDarkModeManager>(), nameof(LightDarkModeManager.ToggleMode));
+            Button("ToggleTheme", canvas, lightDark, nameof(LightDarkModeManager.ToggleMode));
 
             var client = Go("Client").Add<WS_ViewBrainstorm>();
             var colorConverter = Go("ColorConverter").Add<ColorConverter>();
@@ -109,9 +111,10 @@ namespace Host
             sections.viewRotationManager = rotation;
             sections.modifySectionPanel = Ui("ModifySection", canvas, false);
             sections.sectionTextPanel = Input("SectionName", sections.modifySectionPanel.transform);
+            sections.sectionTextPanel.onEndEdit.AddPersistentListener(rotation, nameof(ViewRotationManager.SetSectionName), sections.sectionTextPanel);
             sections.sectionImagePanel = Image("SectionColor", sections.modifySectionPanel.transform);
             Button("Rename", sections.modifySectionPanel.transform, sections, nameof(SectionManager.NewName), sections.sectionTextPanel.textComponent);
-            ColorButtons(sections.modifySectionPanel.transform, sections.sectionImagePanel);
+            ColorButtons(sections.modifySectionPanel.transform, sections.sectionImagePanel, rotation, nameof(ViewRotationManager.SetSectionColor));
             Button("ApplyColor", sections.modifySectionPanel.transform, sections, nameof(SectionManager.NewColor), sections.sectionImagePanel);
             var section = Go("Section").Add<SectionObject>();
             section.sectionProperties = new SectionProperties { id = "section-1", name = "Ideas", position = new Vector3(12, 0, 0), size = new Vector2(10, 8) };
@@ -200,7 +203,7 @@ namespace Host
             Set(script, "noteText", text);
             Set(script, "confirmBtn", Button("Confirm", panel.transform, script, "Confirm"));
             Button("Close", panel.transform, script, script is CreatorNote ? "ClosePanel" : nameof(UpdatorNote.TogglePanelVisibility));
-            ColorButtons(panel.transform, preview);
+            ColorButtons(panel.transform, preview, rotation, nameof(ViewRotationManager.SetNoteColor));
             var creator = script as CreatorNote;
             if (creator)
             {
@@ -221,7 +224,7 @@ namespace Host
             if (creator)
             {
                 creator.switchAnonym = Ui("Anonymous", panel.transform).Add<SwitchManager>();
-                Button("ToggleAnonymous", panel.transform, creator.switchAnonym, nameof(SwitchManager.AnimateSwitch));
+                Button("ToggleAnonymous", panel.transform, creator, nameof(CreatorNote.ToggleAnonymous));
             }
             else
             {
@@ -231,7 +234,8 @@ namespace Host
             return (T)script;
         }
 
-        static void ColorButtons(Transform parent, Image preview)
+        /// <summary>The swatches, each recorded for a turn by the setter (SetNoteColor takes the colour, SetSectionColor the preview).</summary>
+        static void ColorButtons(Transform parent, Image preview, ViewRotationManager rotation, string setter)
         {
             for (int i = 0; i < NoteColors.Length; i++)
             {
@@ -239,6 +243,7 @@ namespace Host
                 swatch.color = NoteColors[i];
                 swatch.notePreview = preview;
                 swatch.GetComponent<Button>().onClick.AddPersistentListener(swatch, nameof(SelectClassicColor.SetColor));
+                swatch.GetComponent<Button>().onClick.AddPersistentListener(rotation, setter, setter == nameof(ViewRotationManager.SetNoteColor) ? (object)NoteColors[i] : preview);
             }
         }
 

@@ -69,7 +69,13 @@ namespace Host
             {
                 switch (words[0])
                 {
-                    case "click": Click(Find(rest)); return ("", 0);
+                    case "click":
+                        // A point on the object: "click PATH DX DY" clicks that far from its position.
+                        var clicked = rest.Split(' ');
+                        if (clicked.Length > 2 && float.TryParse(clicked[^2], out var dx) && float.TryParse(clicked[^1], out var dy))
+                            Click(Find(string.Join(" ", clicked.SkipLast(2))), new Vector2(dx, dy));
+                        else Click(Find(rest));
+                        return ("", 0);
                     case "type":
                         var typed = rest.Split(' ', 2);
                         var input = Find(typed[0]).GetComponent<TMP_InputField>() ?? throw new InputError(typed[0] + " is not an input field");
@@ -165,7 +171,9 @@ namespace Host
 
         static PointerEventData Pointer(GameObject target) => new PointerEventData(EventSystem.current) { position = target.transform.position, pressPosition = target.transform.position };
 
-        public static void Click(GameObject target)
+        public static void Click(GameObject target) => Click(target, Vector2.zero);
+
+        static void Click(GameObject target, Vector2 offset)
         {
             var button = target.GetComponent<Button>();
             if (button != null)
@@ -173,7 +181,9 @@ namespace Host
                 if (!button.interactable) throw new InputError(target.name + " is not interactable");
                 button.onClick.Invoke();
             }
-            foreach (var handler in target.GetComponents<IPointerClickHandler>().Where(h => !(h is Button))) handler.OnPointerClick(Pointer(target));
+            var pointer = Pointer(target);
+            pointer.position += offset;
+            foreach (var handler in target.GetComponents<IPointerClickHandler>().Where(h => !(h is Button))) handler.OnPointerClick(pointer);
         }
 
         public static void Drag(GameObject target, Vector2 delta)
@@ -196,9 +206,10 @@ namespace Host
                 var label = t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TMP_InputField>()?.text;
                 var color = t.GetComponent<Graphic>()?.color ?? t.GetComponent<SpriteRenderer>()?.color;
                 var camera = t.GetComponent<Camera>();
-                var toggle = t.GetComponent<Toggle>();
+                var on = t.GetComponent<Toggle>()?.isOn ?? t.GetComponent<Michsky.UI.ModernUIPack.SwitchManager>()?.isOn;
+                var sprite = t.GetComponent<Image>()?.sprite;
                 text.Append(new string(' ', depth * 2)).Append(t.name).Append(suffix).Append(label != null ? " \"" + label + "\"" : "")
-                    .Append(color != null ? " " + Hex(color.Value) : "").Append(toggle ? (toggle.isOn ? " [x]" : " [ ]") : "")
+                    .Append(color != null ? " " + Hex(color.Value) : "").Append(on == null ? "" : on.Value ? " [x]" : " [ ]").Append(sprite ? " <" + sprite.name + ">" : "")
                     .Append(camera ? $" at ({camera.transform.position.x:0.##}, {camera.transform.position.y:0.##}) size {camera.orthographicSize:0.##} {Hex(camera.backgroundColor)}" : "").AppendLine();
                 var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
                 foreach (var child in children)

@@ -54,6 +54,8 @@ namespace Host
             picker.modelPreview = Image("ModelPreview", phase.modelSelectionObj.transform);
             picker.TimerDd = Dropdown("Timer", phase.modelSelectionObj.transform, "60 s", "120 s");
             picker.TypeDd = Dropdown("Type", phase.modelSelectionObj.transform, "OBO", "ALL");
+            picker.TimerDd.onValueChanged.AddPersistentListener(picker, nameof(ModelPicker.ChangeTimer));
+            picker.TypeDd.onValueChanged.AddPersistentListener(picker, nameof(ModelPicker.ChangeType));
             // The models list as ViewRotationManager indexes it; YN stands in POID_TOP's slot, which has no model.
             foreach (var type in new[] { VoteModelType.KANO, VoteModelType.SWOT, VoteModelType.YN })
             {

@@ -294,21 +294,53 @@ namespace Tests
         public void Job27_TurningTheScreenRestoresTheBoardInTheOtherScene()
         {
             JoinBoard();
+            CreateNote("Kept");
             Click("Canvas/NewNote");
             Find<CreatorNote>().noteText.text = "Half written";
-            Screen.width = 1080; Screen.height = 1920;
-            Until(() => Scene == "Brainstorm-View - Mobile" && !Find<ViewRotationManager>().rotationStarted, "the mobile board is restored");
-            Assert.Single(Object.FindObjectsOfType<ViewRotationManager>());
+            Click("CreatorNote/Color1");
+            Click("CreatorNote/Shape3");
+            Click("CreatorNote/ToggleAnonymous");
+            Click("Canvas/EditSection");
+            var sectionName = Obj("ModifySection/SectionName").GetComponent<TMP_InputField>();
+            sectionName.text = "Renamed";
+            sectionName.onEndEdit.Invoke(sectionName.text);
+            Click("ModifySection/Color0");
+            void Turn(int width, int height, string scene)
+            {
+                Screen.width = width; Screen.height = height;
+                Until(() => Scene == scene && !Find<ViewRotationManager>().rotationStarted, "the board is restored after the turn");
+                Assert.Single(Object.FindObjectsOfType<ViewRotationManager>());
+            }
+            Turn(1080, 1920, "Brainstorm-View - Mobile");
             Assert.Equal(15, Camera.main.orthographicSize);
-            Assert.True(Find<CreatorNote>().gameObject.activeSelf);
-            Assert.Equal("Half written", Find<CreatorNote>().noteText.text);
+            Assert.Contains(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
+            var creator = Find<CreatorNote>();
+            Assert.True(creator.gameObject.activeSelf);
+            Assert.Equal("Half written", creator.noteText.text);
+            Assert.Equal((Scenes.NoteColors[1], Notes.noteShapes[3], true), (creator.notePreview.color, creator.notePreview.sprite, creator.switchAnonym.isOn));
+            Assert.Equal(("Renamed", Find<ColorConverter>().ColorToString(Scenes.NoteColors[0])), (Find<SectionObject>().sectionName.text, Find<SectionObject>().sectionProperties.color));
+
+            // What is done after a turn is kept by the next one.
+            Click("CreatorNote/Close");
+            Camera.main.transform.position = new Vector3(3, 0, 0);
+            Find<CameraController>().OnTouchpadMove(Vector2.zero);
+            Turn(1920, 1080, "Brainstorm-View");
+            Assert.False(Find<CreatorNote>().gameObject.activeSelf);
+            Assert.Equal(3, Camera.main.transform.position.x);
+            Assert.Contains(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
         }
 
         [Fact]
         public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem()
         {
+            // A dark system, as GTK_THEME tells it where nothing else does.
+            var theme = System.Environment.GetEnvironmentVariable("GTK_THEME");
+            System.Environment.SetEnvironmentVariable("GTK_THEME", "Adwaita:dark");
+            var dark = SeldeRel.DarkModeDetect.DarkModeDetector.CurrentMode == SeldeRel.DarkModeDetect.Mode.Dark;
             JoinBoard();
-            Assert.Equal(SeldeRel.DarkModeDetect.DarkModeDetector.CurrentMode == SeldeRel.DarkModeDetect.Mode.Dark ? 1 : 0, PlayerPrefs.GetInt("Mode"));
+            System.Environment.SetEnvironmentVariable("GTK_THEME", theme);
+            Assert.Equal(dark ? 1 : 0, PlayerPrefs.GetInt("Mode"));
+            Assert.Equal(dark ? new Color(0.1f, 0.1f, 0.12f) : Color.white, Camera.main.backgroundColor);
             PlayerPrefs.SetInt("Mode", 0);
             Click("Canvas/ToggleTheme");
             Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);

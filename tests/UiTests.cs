@@ -19,7 +19,8 @@ namespace Tests
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
-            var onLink = Camera.main.WorldToScreenPoint(credits.transform.position + new Vector3(10.5f, 0));
+            // The credits lie on the screen-space canvas: the click's screen point picks the character.
+            var onLink = credits.transform.position + new Vector3(10.5f, 0);
             credits.GetComponent<UnsplashLinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = onLink });
             Console.SetOut(console);
             Assert.Contains("OpenURL: https://unsplash.com", output.ToString());

@@ -28,6 +28,15 @@ public class CreatorNote : MonoBehaviour
         cameraController.SetCanInteract(!isVisible);
     }
 
+    /// <summary>
+    /// The anonymous switch, kept across a turn.
+    /// </summary>
+    public void ToggleAnonymous()
+    {
+        switchAnonym.AnimateSwitch();
+        cameraController.viewRotationManager.SetNoteAnonymous(switchAnonym.isOn);
+    }
+
     public void ClosePanel()
     {
         isVisible = false;

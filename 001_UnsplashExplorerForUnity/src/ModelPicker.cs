@@ -25,6 +25,13 @@ public class ModelPicker : MonoBehaviour
         voteManager.cameraController.viewRotationManager.SetVoteModelType(type);
     }
 
+    /// <summary>
+    /// The timer and type dropdowns' choices, kept across a turn.
+    /// </summary>
+    public void ChangeTimer(int option) => voteManager.cameraController.viewRotationManager.SetVoteDuration(timerDurations[option]);
+
+    public void ChangeType(int option) => voteManager.cameraController.viewRotationManager.SetVoteType((VoteType)option);
+
     public void UnselectButtons(GameObject selectedModel)
     {
         foreach (var model in models)

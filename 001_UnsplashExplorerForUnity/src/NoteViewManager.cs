@@ -21,6 +21,8 @@ public class NoteViewManager : MonoBehaviour
     /// </summary>
     public void UpdateNoteViewState()
     {
+        // Whether the view is open is kept across a turn.
+        FindFirstObjectByType<ViewRotationManager>().isNoteViewOpen = flexibleAnimationController.GetAnimationState();
         foreach (Transform entry in noteEntryParent) Destroy(entry.gameObject);
         foreach (var note in noteViewNotesList)
         {

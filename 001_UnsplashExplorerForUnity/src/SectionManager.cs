@@ -26,6 +26,9 @@ public class SectionManager : MonoBehaviour
     {
         instance = sectionObject;
         ActiveSectionVariable();
+        // What a turn restores, until the member changes it.
+        viewRotationManager.SetSectionName(sectionTextPanel);
+        viewRotationManager.SetSectionColor(sectionImagePanel);
         modifySectionPanel.SetActive(true);
     }
 

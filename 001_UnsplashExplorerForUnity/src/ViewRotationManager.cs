@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -54,6 +55,12 @@ public class ViewRotationManager : RotationManager
     public VoteType voteType;
     public VoteModelType voteModelType;
 
+    [Header("Board kept across a turn")]
+    public GameObject keptNotesParent;
+    public Dictionary<string, GameObject> keptNotes = new Dictionary<string, GameObject>();
+    public List<NewNoteProperties> keptNoteList = new List<NewNoteProperties>();
+    public List<VoteViewerManager> keptVoteViewers = new List<VoteViewerManager>();
+
     /// <summary>
     /// Everything Init and the restore steps use is looked up here, so this must run before any of
     /// them. CreatorNote is searched among inactive objects too, since its panel can be hidden.
@@ -69,9 +76,52 @@ public class ViewRotationManager : RotationManager
         _creatorNote = FindFirstObjectByType<CreatorNote>(FindObjectsInactive.Include);
     }
 
+    /// <summary>
+    /// The board's notes (taken out of their sections) and vote viewers are kept across the turn.
+    /// </summary>
+    protected override void OnOrientationChanged(ScreenOrientation orientation)
+    {
+        var noteSystem = FindFirstObjectByType<NewNoteSystemManager>();
+        keptNotesParent = noteSystem.notesParent;
+        keptNotes = noteSystem.notesDictionary;
+        keptNoteList = noteSystem.noteViewManager.noteViewNotesList;
+        keptVoteViewers = FindFirstObjectByType<VoteViewerCollector>().managerList;
+        if (keptNotesParent)
+        {
+            foreach (var note in keptNotes.Values) if (note) note.transform.SetParent(keptNotesParent.transform);
+            DontDestroyOnLoad(keptNotesParent);
+        }
+        foreach (var viewer in keptVoteViewers)
+        {
+            viewer.transform.SetParent(null);
+            DontDestroyOnLoad(viewer.gameObject);
+        }
+        base.OnOrientationChanged(orientation);
+    }
+
+    /// <summary>
+    /// The kept board goes into the new scene, its notes back into the sections under them.
+    /// </summary>
+    void RestoreBoard()
+    {
+        _newNoteSystemManager.notesParent = keptNotesParent;
+        _newNoteSystemManager.notesDictionary = keptNotes;
+        _newNoteSystemManager.noteViewManager.noteViewNotesList = keptNoteList;
+        _newNoteSystemManager.noteViewManager.UpdateNoteViewState();
+        foreach (var note in keptNotes.Values) if (note) note.GetComponent<NoteMovement>().CheckRaycastWithSectionObject(false);
+        var collector = FindFirstObjectByType<VoteViewerCollector>();
+        collector.managerList = keptVoteViewers;
+        foreach (var viewer in keptVoteViewers)
+        {
+            viewer.transform.SetParent(collector.parentVoteViewer);
+            viewer.SetVoteViewerCollector(collector);
+        }
+    }
+
     public void Init()
     {
         SetScripts();
+        RestoreBoard();
 
         // Closes open UI before the panels below are reopened from the saved flags.
         _creatorNote.cameraController.closeUIView.CloseUI();

@@ -61,7 +61,8 @@ namespace TMPro
         // One unit a visible character from the text's position, on one line: the link holding the character under the point, or -1.
         public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
         {
-            var point = camera != null ? camera.ScreenToWorldPoint(position) : position;
+            // A text on a (screen space overlay) canvas is hit at the screen point.
+            var point = camera != null && text.GetComponentInParent<Canvas>() == null ? camera.ScreenToWorldPoint(position) : position;
             var origin = text.transform.position;
             if (point.y < origin.y - 0.5f || point.y > origin.y + 0.5f) return -1;
             int index = (int)System.Math.Floor(point.x - origin.x);
