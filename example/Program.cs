@@ -212,17 +212,19 @@ namespace Host
                     .Append(color != null ? " " + Hex(color.Value) : "").Append(on == null ? "" : on.Value ? " [x]" : " [ ]").Append(sprite ? " <" + sprite.name + ">" : "")
                     .Append(camera ? $" at ({camera.transform.position.x:0.##}, {camera.transform.position.y:0.##}) size {camera.orthographicSize:0.##} {Hex(camera.backgroundColor)}" : "").AppendLine();
                 var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
-                foreach (var child in children)
-                {
-                    var same = children.Where(c => c.name == child.name).ToList();
-                    Walk(child, depth + 1, same.Count > 1 ? "#" + (same.IndexOf(child) + 1) : "");
-                }
+                foreach (var child in children) Walk(child, depth + 1, Suffix(children, child));
+            }
+            // #N among the siblings of the same name, where there are several.
+            string Suffix(List<Transform> siblings, Transform t)
+            {
+                var same = siblings.Where(s => s.name == t.name).ToList();
+                return same.Count > 1 ? "#" + (same.IndexOf(t) + 1) : "";
             }
             if (path.Length > 0) Walk(Find(path).transform, 0, "");
             else
             {
                 var roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToList();
-                foreach (var root in roots) Walk(root, 0, roots.Count(r => r.name == root.name) > 1 ? "#" + (roots.Where(r => r.name == root.name).ToList().IndexOf(root) + 1) : "");
+                foreach (var root in roots) Walk(root, 0, Suffix(roots, root));
             }
             return text.ToString().TrimEnd();
         }
