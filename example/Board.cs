@@ -116,6 +116,7 @@ namespace Host
             Button("Rename", sections.modifySectionPanel.transform, sections, nameof(SectionManager.NewName), sections.sectionTextPanel.textComponent);
             ColorButtons(sections.modifySectionPanel.transform, sections.sectionImagePanel, rotation, nameof(ViewRotationManager.SetSectionColor));
             Button("ApplyColor", sections.modifySectionPanel.transform, sections, nameof(SectionManager.NewColor), sections.sectionImagePanel);
+            Button("Close", sections.modifySectionPanel.transform, sections, nameof(SectionManager.ClosePanel));
             var section = Go("Section").Add<SectionObject>();
             section.sectionProperties = new SectionProperties { id = "section-1", name = "Ideas", position = new Vector3(12, 0, 0), size = new Vector2(10, 8) };
             section.transform.position = section.sectionProperties.position;

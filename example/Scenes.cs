@@ -71,6 +71,8 @@ namespace Host
             Object.DontDestroyOnLoad(errorPopUp);
             Object.DontDestroyOnLoad(popUpAnimation);
             UserLogManager.errorPopUp = new List<FlexibleAnimationController> { popUpAnimation };
+            // The log manager hooks the log from the first frame on.
+            _ = UserLogManager.Instance;
 
             var updater = Go("AutoUpdater").Add<AutoUpdater>();
             updater.isUWP = settings.uwp == "true";

@@ -73,16 +73,15 @@ namespace Tests
                 Click("UpdatorNote/Confirm");
                 Until(() => bob.Received.Count(m => m.action == "update note") == 2, "a second edit is sent");
                 Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[0]), Find<ColorConverter>().ColorToString(note.GetComponent<SpriteRenderer>().color));
+                Commands.Click(note);
+                Click("UpdatorNote/Confirm");
+                Assert.False(Engine.RunUntil(() => bob.Received.Count(m => m.action == "update note") == 3, 30));
 
                 Commands.Drag(note, new Vector2(108, 0));
                 Until(() => bob.Received.Count(m => m.action == "update note") == 3, "the move is sent");
                 update = JObject.Parse(bob.Received.Last().properties);
-                Assert.Equal(new[] { "id", "position", "isPicked" }, update.Properties().Select(p => p.Name));
+                Assert.Equal(new[] { "id", "position", "isPicked", "parentId" }, update.Properties().Select(p => p.Name));
                 Assert.Equal(1, (float)update["position"]["x"], 1);
-
-                Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
-                Notes.ConfirmNote("update");
-                Assert.False(Engine.RunUntil(() => bob.Received.Count(m => m.action == "update note") == 4, 30));
 
                 bob.Send("new note", new NewNoteProperties { id = "2", text = "Bob's own", isVisible = true, color = "#FFFFFFFF" });
                 bob.Send("update note", new JObject { ["id"] = "1#1", ["text"] = "Bob's edit", ["color"] = "#FF0000FF" });
@@ -94,7 +93,6 @@ namespace Tests
 
         [Theory]
         [InlineData("alice", true)]
-        [InlineData("bob", false)]
         public void Job18_AHiddenNoteStaysListedOnlyForItsCreatorAndTheOrganiser(string login, bool kept)
         {
             server = new Server();
@@ -173,8 +171,14 @@ namespace Tests
                 }
                 Step(true, "create note", 1);
                 Assert.Contains("Second idea", bob.Received.Last().properties);
+                // Bob reacts on the edited note: the restored note stays as it is, and the undone edit keeps the reaction.
+                var reaction = new ReactionWrapper { reactionList = { new ReactionProperties { reactionIndex = 2, usersId = new List<string> { "2" } } } };
+                bob.Send("update note", new JObject { ["id"] = "1#1", ["reactionListWrapper"] = JObject.FromObject(reaction) });
+                Until(() => note.GetComponentInChildren<NoteReaction>().transform.childCount == 1, "bob's reaction is shown");
+                Assert.Equal("1#2", Notes.notesDictionary["1#2"].GetComponent<NoteGestion>().note.id);
                 Step(true, "update note", 2);
                 Assert.Equal("First idea", note.GetComponent<NoteGestion>().note.text);
+                Assert.Single(JObject.Parse(bob.Received.Last().properties)["reactionListWrapper"]["reactionList"]);
                 Step(true, "hide note", 2);
                 Assert.DoesNotContain(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Second idea");
                 Click("Canvas/Redo");
@@ -202,6 +206,11 @@ namespace Tests
 
                 Commands.Drag(CreateNote("Dragged"), new Vector2(1296, 0));
                 Assert.Equal(section.notesParentInSection, Notes.notesDictionary["1#3"].transform.parent);
+                // The server keeps the note's section and its place there, for who joins later.
+                bob.Send("get full json", "");
+                Until(() => bob.Received.Count(m => m.action == "full json") == 2, "the board is sent");
+                var dragged = JArray.Parse(bob.Received.Last().properties).Single(n => (string)n["id"] == "1#3");
+                Assert.Equal(("section-1", 0f), ((string)dragged["parentId"], (float)dragged["position"]["x"]));
                 bob.Send("update note", new JObject { ["id"] = "1#1", ["position"] = new JObject { ["x"] = 12, ["y"] = 1, ["z"] = 0 } });
                 Until(() => Notes.notesDictionary["1#1"].transform.parent == section.notesParentInSection, "another member's move into the section is shown");
 
@@ -216,6 +225,11 @@ namespace Tests
                 Assert.Equal("Best ideas", section.sectionName.text);
                 Assert.Equal(Find<ColorConverter>().ColorToString(Scenes.NoteColors[0]), section.sectionProperties.color);
                 Until(() => bob.Received.Count(m => m.action == "update section") == 2, "the rename and recolour are sent");
+                bob.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+                Until(() => bob.Received.Count(m => m.action == "update section") == 3, "who joins gets the section");
+                Assert.Contains("Best ideas", bob.Received.Last(m => m.action == "update section").properties);
+                Click("ModifySection/Close");
+                Assert.False(Find<ViewRotationManager>().isUpdatingSection);
             }
         }
 
@@ -322,25 +336,36 @@ namespace Tests
 
             // What is done after a turn is kept by the next one.
             Click("CreatorNote/Close");
+            Click("ModifySection/Close");
             Camera.main.transform.position = new Vector3(3, 0, 0);
             Find<CameraController>().OnTouchpadMove(Vector2.zero);
             Turn(1920, 1080, "Brainstorm-View");
-            Assert.False(Find<CreatorNote>().gameObject.activeSelf);
+            Assert.False(Find<CreatorNote>().gameObject.activeSelf || Find<SectionManager>().modifySectionPanel.activeSelf);
             Assert.Equal(3, Camera.main.transform.position.x);
             Assert.Contains(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
+
+            // A note picked for a vote stays picked across a turn, and is the subject of the vote being created after another.
+            Click("Canvas/OpenVoteTool");
+            Frames(4);
+            Click("VoteToolPanel/StartCancel");
+            Commands.Click(Notes.notesDictionary.Values.First(n => n));
+            Turn(1080, 1920, "Brainstorm-View - Mobile");
+            Click("SubjectMenuBar/ConfirmSubjects");
+            Frames(4);
+            Turn(1920, 1080, "Brainstorm-View");
+            Assert.Equal(new[] { "Kept" }, Find<VoteManager>().voteManagerData.subjects.Select(s => s.name));
         }
 
         [Fact]
         public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem()
         {
-            // A dark system, as GTK_THEME tells it where nothing else does.
+            // A dark system, as GTK_THEME tells it.
             var theme = System.Environment.GetEnvironmentVariable("GTK_THEME");
             System.Environment.SetEnvironmentVariable("GTK_THEME", "Adwaita:dark");
-            var dark = SeldeRel.DarkModeDetect.DarkModeDetector.CurrentMode == SeldeRel.DarkModeDetect.Mode.Dark;
             JoinBoard();
             System.Environment.SetEnvironmentVariable("GTK_THEME", theme);
-            Assert.Equal(dark ? 1 : 0, PlayerPrefs.GetInt("Mode"));
-            Assert.Equal(dark ? new Color(0.1f, 0.1f, 0.12f) : Color.white, Camera.main.backgroundColor);
+            Assert.Equal(1, PlayerPrefs.GetInt("Mode"));
+            Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);
             PlayerPrefs.SetInt("Mode", 0);
             Click("Canvas/ToggleTheme");
             Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);

@@ -14,6 +14,13 @@ namespace Tests
     {
         BrainstormInfo Entry(string name) => Object.FindObjectsOfType<BrainstormInfo>().First(b => b.properties.name == name);
 
+        /// <summary>Bob sends the first comment's whole reaction set: (id_react, id_mb) rows.</summary>
+        static void SendReactions(Peer bob, params (int react, int member)[] rows) => bob.Send("new comment reaction", new JObject
+        {
+            ["idComment"] = "1", ["brainstormCode"] = "KICKOFF",
+            ["reaction"] = new JArray(rows.Select(r => new JObject { ["id_react"] = r.react, ["id_mb"] = r.member }))
+        });
+
         /// <summary>The first session selected with its options open (they join the session grid), on its comments tab.</summary>
         BrainstormCommentsManager OpenComments()
         {
@@ -72,9 +79,11 @@ namespace Tests
             Until(() => Obj("RightPanel/Tabs/Participants")?.transform.childCount == 3, "the participants are loaded");
             Assert.True(Find<LobbyManager>().dashboardRotationManager.isInParticipantsPanel);
             Click("Canvas/RightPanel/Tabs/CommentsTab");
+            Until(() => Find<BrainstormCommentsManager>().commentParent.transform.childCount == 2, "the comments are listed");
             Click("Sessions/Brainstorm(Clone)/Tool");
             var options = Find<BrainstormOptionsManager>();
             Assert.True(options.brainstormOptions.activeSelf && options.updateOption.activeSelf && options.deleteOption.activeSelf);
+            Frames(1);
             Until(() => Find<BrainstormCommentsManager>().commentParent.transform.childCount == 2, "the open tab, comments, is reloaded");
         }
 
@@ -121,6 +130,10 @@ namespace Tests
             comments.CommentInteraction();
             Assert.Contains("A better idea", bob.WaitFor("update brainstorm comment"));
             Assert.Equal("A better idea", mine.classicCommentText.text);
+            // Another member's edit goes to the comment it names.
+            bob.Send("update brainstorm comment", new JObject { ["idComment"] = "1", ["brainstormCode"] = "KICKOFF", ["comment"] = "Edited by Bob" });
+            Until(() => comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().classicCommentText.text == "Edited by Bob", "bob's edit is shown");
+            Assert.Equal("A better idea", mine.classicCommentText.text);
 
             mine.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
             Click("Comments/CommentMenu/More");
@@ -158,6 +171,12 @@ namespace Tests
             Assert.Equal(4, ((JArray)sent["reaction"]).Count);
             Assert.Equal(3, first.properties.reactionListWrapper.reactionList.Count);
             Assert.Equal(3, first.commentReaction.transform.childCount);
+            // Each received count is kept, so a reaction taken back after it lowers the count.
+            var count = first.commentReaction.transform.GetChild(0).GetComponentInChildren<TextMeshProUGUI>();
+            SendReactions(bob, (1, 1), (1, 3), (1, 2), (2, 1), (3, 1));
+            Until(() => count.text == "3", "bob's reaction is counted");
+            SendReactions(bob, (1, 1), (1, 3), (2, 1), (3, 1));
+            Until(() => count.text == "2", "bob's reaction is taken back");
         }
 
         [Fact]
@@ -169,16 +188,11 @@ namespace Tests
             Application.LogCallback record = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
             Application.logMessageReceived += record;
             var row = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().commentReaction.transform;
-            void Send(params (int react, int member)[] rows) => bob.Send("new comment reaction", new JObject
-            {
-                ["idComment"] = "1", ["brainstormCode"] = "KICKOFF",
-                ["reaction"] = new JArray(rows.Select(r => new JObject { ["id_react"] = r.react, ["id_mb"] = r.member }))
-            });
-            Send((1, 1), (1, 3), (1, 2), (2, 1));
+            SendReactions(bob, (1, 1), (1, 3), (1, 2), (2, 1));
             Until(() => row.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text == "3", "an update changes the count");
-            Send((1, 1), (1, 3), (1, 2), (2, 1), (3, 2));
+            SendReactions(bob, (1, 1), (1, 3), (1, 2), (2, 1), (3, 2));
             Until(() => row.childCount == 3, "an added kind gets a row");
-            Send((1, 1));
+            SendReactions(bob, (1, 1));
             Until(() => row.childCount == 2, "a removed kind loses its row");
             var reaction = row.parent.GetComponentInChildren<BrainstormCommentReaction>();
             reaction.NewServerReaction(5, new ReactionWrapper());
@@ -195,6 +209,12 @@ namespace Tests
             Assert.True(Obj("RightPanel/InvitationButtons").activeSelf);
             Click("RightPanel/InvitationButtons/Accept");
             Until(() => Obj("RightPanel/Join"), "join is shown once accepted");
+            Click("Sessions/Brainstorm(Clone)");
+            Click("Invitations/Brainstorm(Clone)");
+            Assert.True(Obj("RightPanel/Join") && !Obj("RightPanel/InvitationButtons"));
+
+            Engine.Reset();
+            StartProgram(Settings("chloe", "Chloe Petit"));
             Click("Invitations/Brainstorm(Clone)");
             Click("RightPanel/InvitationButtons/Decline");
             Assert.True(Obj("Canvas/ConfirmPanel").activeSelf);

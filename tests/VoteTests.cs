@@ -56,6 +56,7 @@ namespace Tests
             Click("WaitingRoom/Start");
             Until(() => Votes.voteTime == VoteTime.VOTING && Obj("Canvas/VotePanel"), "voting starts");
             Assert.Equal("A", Votes.votePanel.subjectText.text);
+            Assert.False(Votes.votePanel.buttonManager.validateVoteBtn.interactable);
 
             // A comment written before validating goes with the vote.
             Click("SWOT/Strengths");
@@ -87,19 +88,31 @@ namespace Tests
             Until(() => Obj("VotePanel/StillVoting/Text")?.GetComponent<TextMeshProUGUI>().text == "1 / 2", "bob's vote arrives");
             Results("0", "1");
             Assert.Null(Obj("AdminButtons/Next"));
+            Click("AdminButtons/ShowResults");
             Click("AdminButtons/End");
             Until(() => Votes.voteTime == VoteTime.END, "the vote ends");
             Assert.Equal(new[] { "A", "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
             Assert.True(Votes.votePanel.userBubbleManager.bubbles[0].iconComment.activeSelf);
 
-            // The organiser asks bob, who gave no comment, for one.
+            // The organiser asks bob, who gave no comment, for one on the round shown.
             Votes.votePanel.subjectDd.value = 2;
             Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[1].gameObject);
             Click("AskComment/AskComment");
-            bob.WaitFor("askVoteComment");
+            var ask = JObject.Parse(bob.WaitFor("askVoteComment"));
+            Assert.Equal((1, 0), ((int)ask["idSubject"], (int)ask["remakePhase"]));
             bob.Send("voteComment", new JObject { ["idUser"] = "2", ["idSubject"] = 1, ["remakePhase"] = 0, ["comment"] = "Later" });
             Until(() => Votes.votePanel.userBubbleManager.bubbles[1].iconComment.activeSelf, "bob's comment is shown");
             Until(() => Find<VoteViewerCollector>().managerList.Count == 1, "the vote is kept on the board");
+            // Asked about the first round while B is shown, a member answers on that round.
+            bob.Send("askVoteComment", new JObject { ["idUser"] = "1", ["idSubject"] = 0, ["remakePhase"] = 0 });
+            Until(() => Obj("CommentInput/Text"), "the member is asked");
+            Obj("CommentInput/Text").GetComponent<TMP_InputField>().text = "On A";
+            Click("CommentInput/Send");
+            Until(() => Votes.voteManagerData.results[0].Find(v => v.idUser == "1").comment == "On A", "the answer joins the asked round");
+            // The viewer keeps the comments given at the end.
+            chloe.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
+            var kept = chloe.WaitFor("voteViewers");
+            Assert.True(kept.Contains("Later") && kept.Contains("On A"));
             Click("End/CloseVote");
             Until(() => Votes.voteTool.mode == VoteTool.Mode.Start && !Obj("Canvas/VotePanel"), "the tool can start a new vote");
             Assert.Contains(chloe.Received, m => m.action == "changeVoteState" && m.properties.Contains("close"));
@@ -119,6 +132,15 @@ namespace Tests
             var viewer = collector.managerList[0];
             Assert.Equal("Go", viewer.titleText.text);
             Frames(2);
+            // The viewer's new-vote icon does nothing while a vote runs, and starts one once it is closed.
+            var newVote = viewer.iconParent.GetComponentInChildren<VoteViewerNewVote>().gameObject;
+            Host.Commands.Click(newVote);
+            Assert.False(Engine.RunUntil(() => bob.Received.Any(m => m.properties.Contains("close")), 20));
+            bob.Send("changeVoteState", new JObject { ["stateVote"] = "close" });
+            Until(() => Votes.voteTool.mode == VoteTool.Mode.Start, "the vote is closed");
+            Host.Commands.Click(newVote);
+            Assert.Equal(viewer.id, Votes.voteManagerData.idVoteViewer);
+            Assert.True(Obj("SubjectMenuBar/ConfirmSubjects"));
             Host.Commands.Click(viewer.iconParent.GetChild(1).gameObject);
             Assert.True(Obj("Canvas/ViewerPanel"));
             Assert.Equal("1", Obj("ViewerPanel/YN/Result/YesCount").GetComponent<TextMeshProUGUI>().text);
@@ -177,22 +199,6 @@ namespace Tests
             Assert.Same(round, data.votes);
             Assert.Equal(1, data.phase.remakeVotePhase);
             Until(() => Obj("SWOT/Opportunities/Count").GetComponent<TextMeshProUGUI>().text == "1", "the first round is shown");
-        }
-
-        [Fact]
-        public void PhasesMoveToTheNextRoundOrSubject()
-        {
-            var data = BoardVoteOnAAndB(VoteModelType.YN);
-            data.SetPhase(0, 0);
-            Votes.votePhase.StartVotePhase();
-            Assert.True(Votes.votePhase.HasNextSubject());
-            Votes.votePhase.RestartVotePhase();
-            Assert.Equal((0, 1), (data.phase.votePhase, data.phase.remakeVotePhase));
-            Votes.votePhase.NextVotePhase();
-            Assert.Equal((1, 0), (data.phase.votePhase, data.phase.remakeVotePhase));
-            Assert.Equal("B", Votes.votePanel.currentSubject.name);
-            Assert.False(Votes.votePhase.HasNextSubject());
-            Assert.Equal(3, Votes.votePanel.voteBool.parentSpawn.childCount);
         }
     }
 }

@@ -56,8 +56,6 @@ public class ApiManager : MonoBehaviour
             }
             else
             {
-                // The log manager hooks the log first, so that the first failure gets its entry and pop-up too.
-                _ = UserLogManager.Instance;
                 Debug.LogError("Request " + url + " failed : " + request.error);
             }
         }

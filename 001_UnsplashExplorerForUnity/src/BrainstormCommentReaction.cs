@@ -93,6 +93,7 @@ public class BrainstormCommentReaction : MonoBehaviour
             {
                 var textList = transform.GetChild(i).GetComponentInChildren<TextMeshProUGUI>();
                 textList.text = reactionReceived.reactionList[i].usersId.Count.ToString();
+                commentObject.properties.reactionListWrapper.reactionList[i].usersId = reactionReceived.reactionList[i].usersId;
                 return;
             }
         }

@@ -425,8 +425,8 @@ public class BrainstormCommentsManager : MonoBehaviour
     }
     
     /// <summary>
-    /// ModifyComment edits actualComment, whichever object that currently is. The stored list entry
-    /// is replaced on the first idComment match.
+    /// ModifyComment edits the comment object with that idComment. The stored list entry is
+    /// replaced on the first idComment match.
     /// </summary>
     public void CheckUpdateCommentReceived (BrainstormCommentProperties updateComment)
     {
@@ -439,7 +439,12 @@ public class BrainstormCommentsManager : MonoBehaviour
                 if (actualBrainstormCode == updateComment.brainstormCode)
                 {
                     actualCommentProperties = updateComment;
-                    ModifyComment(true);
+                    foreach (var commentObject in commentParent.GetComponentsInChildren<BrainstormCommentObject>())
+                    {
+                        if (commentObject.properties.idComment != updateComment.idComment) continue;
+                        actualComment = commentObject.gameObject;
+                        ModifyComment(true);
+                    }
                 }
 
                 for (int j = 0; j < brainstorm.GetComponent<BrainstormInfo>().commentsList.Count; j++)

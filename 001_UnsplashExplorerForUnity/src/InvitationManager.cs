@@ -59,6 +59,7 @@ public class InvitationManager : MonoBehaviour
     {
         // Join shows only after the server replies.
         btnJoin.SetActive(true);
+        lobbyManager.actualBrainstormProperties.idInvState = int.Parse(argument["idInvState"]);
     }
     
     void CallbackDecline(string message,  SerializableDictionary<string, string> argument)

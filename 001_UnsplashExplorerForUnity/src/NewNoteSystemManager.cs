@@ -318,6 +318,7 @@ public class NewNoteSystemManager : MonoBehaviour
             // the unrounded transform value.
             localNoteProperties.position = localNoteToUpdate.transform.localPosition;
             jsonObject["isPicked"] = localNoteProperties.isPicked;
+            jsonObject["parentId"] = localNoteProperties.parentId;
 
             return jsonObject.ToString();
         }
@@ -611,6 +612,9 @@ public class NewNoteSystemManager : MonoBehaviour
                 receivedNoteProperties.parentId = parentId.ToString();
                 noteGestion.note.parentId = receivedNoteProperties.parentId;
                 noteMovement.noteInSection = (parentId.ToString() != string.Empty) ? true : false;
+                // The note goes into its section, or back among the board's notes, at its place there.
+                if(noteMovement.noteInSection) CheckIfParentExists(receivedNoteToUpdate, receivedNoteProperties.parentId);
+                else receivedNoteToUpdate.transform.SetParent(notesParent.transform, false);
             }
 
             if (newProperties.TryGetValue("isAnonymous", out var isAnonymous))

@@ -31,8 +31,10 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
             actualSectionObject = sectionUnder;
         }
         noteInSection = actualSectionObject;
-        if (isMoving || !actualSectionObject || transform.parent == actualSectionObject.notesParentInSection) return;
-        transform.SetParent(actualSectionObject.notesParentInSection);
+        // A note outside every section goes back among the board's notes.
+        var parent = actualSectionObject ? actualSectionObject.notesParentInSection : FindFirstObjectByType<NewNoteSystemManager>().notesParent.transform;
+        if (isMoving || transform.parent == parent) return;
+        transform.SetParent(parent);
         actualZAxis = transform.localPosition.z;
     }
 
@@ -51,6 +53,7 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
         }
         var updator = FindFirstObjectByType<UpdatorNote>(FindObjectsInactive.Include);
         if (updator.isVisible) return;
+        updator.newNoteSystemManager.ResetNote(false);
         updator.newNoteSystemManager.SetUpdateNote(gameObject, noteGestion);
         updator.cameraController.viewRotationManager.noteID = noteGestion.note.id;
         updator.noteText.text = noteGestion.note.text;
@@ -75,16 +78,17 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     }
 
     /// <summary>
-    /// Sends the new place, then puts the note into the section it was dropped on.
+    /// Puts the note into the section it was dropped on, then sends its section and its place there.
     /// </summary>
     public void OnEndDrag(PointerEventData eventData)
     {
         if (isSelectableSubject) return;
         var noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>();
+        CheckRaycastWithSectionObject(false);
+        GetComponent<NoteGestion>().note.parentId = actualSectionObject ? actualSectionObject.sectionProperties.id : "";
         noteSystemManager.SetUpdateNote(gameObject, GetComponent<NoteGestion>());
         noteSystemManager.NewPosition(transform.localPosition, false);
         noteSystemManager.ConfirmNote("update");
-        CheckRaycastWithSectionObject(false);
     }
 
     public void SetSelectSubject(bool selectable)

@@ -33,6 +33,15 @@ public class SectionManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Closes the modify panel, which a turn then leaves closed.
+    /// </summary>
+    public void ClosePanel()
+    {
+        viewRotationManager.isUpdatingSection = false;
+        modifySectionPanel.SetActive(false);
+    }
+
+    /// <summary>
     /// Makes instance the section being edited and fills the panel with its name and colour.
     /// </summary>
     public void ActiveSectionVariable()

@@ -89,6 +89,7 @@ public class Undo_Redo : MonoBehaviour
                     foreach (var entry in undoList.Concat(redoList).Where(entry => ReferenceEquals(entry.gameObject, hidden)))
                         entry.gameObject = noteSystemManager.notesDictionary[actualList[actualList.Count - 1].noteProperties.id];
                     tempNoteGestion = actualList[actualList.Count - 1].gameObject.GetComponent<NoteGestion>();
+                    noteSystemManager.ResetNote(true);
 
                     noteSystemManager.SendNote("create note", ToJson(actualList[actualList.Count - 1].noteProperties));
                     break;
@@ -98,6 +99,8 @@ public class Undo_Redo : MonoBehaviour
                     // Snapshot the current state before applying the stored one, so the inverse
                     // can restore it.
                     unDoProperties.noteProperties = noteSystemManager.GetNewNoteProperties(tempNoteGestion.note);
+                    // The note keeps the reactions it has now.
+                    actualList[actualList.Count - 1].noteProperties.reactionListWrapper = tempNoteGestion.note.reactionListWrapper;
                     noteSystemManager.SetUpdateNote(actualList[actualList.Count - 1].gameObject, tempNoteGestion);
                     noteSystemManager.SetNotePropertiesFromUpdate(ToJson(actualList[actualList.Count - 1].noteProperties), false);
                     noteSystemManager.SendNote("update note", ToJson(actualList[actualList.Count - 1].noteProperties));

@@ -310,6 +310,8 @@ public class ViewRotationManager : RotationManager
         // Camera interaction stays off while subjects are being picked.
         _creatorNote.cameraController.SetCanInteract(false);
 
+        // The reset clears the list this turn restores from.
+        var subjects = new List<string>(subjectSelected);
         voteManager.Reset();
 
         voteManager.subjectSelector.ToggleSelectSubject(true);
@@ -320,7 +322,7 @@ public class ViewRotationManager : RotationManager
 
         // subjectSelected must not be null here. IDs missing from the dictionary are skipped
         // without notice.
-        foreach (string note in subjectSelected)
+        foreach (string note in subjects)
         {
             if (_newNoteSystemManager.notesDictionary.TryGetValue(note, out var objectNote)) 
             {
@@ -336,9 +338,10 @@ public class ViewRotationManager : RotationManager
 
     private void CreatingVote()
     {
+        var subjects = new List<string>(subjectSelected);
         voteManager.Reset();
 
-        foreach (string note in subjectSelected)
+        foreach (string note in subjects)
         {
             if (_newNoteSystemManager.notesDictionary.TryGetValue(note, out var objectNote))
             {

@@ -10,6 +10,7 @@ public class VoteCommentManager : MonoBehaviour
     public GameObject commentInputPanel;
     public TMP_InputField commentInput;
     public TextMeshProUGUI commentShown;
+    AskingComment askedRound;
 
     public void ShowCommentInput() => commentInputPanel.SetActive(true);
 
@@ -32,24 +33,35 @@ public class VoteCommentManager : MonoBehaviour
             return;
         }
         var data = voteManager.voteManagerData;
-        var comment = new AskingComment
+        // An asked comment goes to the round it was asked on.
+        var comment = askedRound ?? new AskingComment
         {
-            idUser = voteManager.gameManager.idMember,
             idSubject = voteManager.votePanel.currentSubject.id,
-            remakePhase = data.phase.remakeVotePhase,
-            comment = commentInput.text
+            remakePhase = data.phase.remakeVotePhase
         };
+        askedRound = null;
+        comment.idUser = voteManager.gameManager.idMember;
+        comment.comment = commentInput.text;
         voteManager.wsClient.CreateRequest("voteComment", JsonUtility.ToJson(comment));
         HideCommentInput();
     }
 
     /// <summary>
-    /// The organiser asks the highlighted member for a comment on their vote.
+    /// The organiser asks the highlighted member for a comment on their vote in the round shown.
     /// </summary>
     public void AskComment()
     {
         var bubble = voteManager.votePanel.userBubbleManager.FindLastHighlight();
-        if (bubble) voteManager.wsClient.CreateRequest("askVoteComment", JsonUtility.ToJson(new VoteParticipant { id = bubble.idUser, name = bubble.nameUser }));
+        if (bubble) voteManager.wsClient.CreateRequest("askVoteComment", JsonUtility.ToJson(new AskingComment { idUser = bubble.idUser, idSubject = voteManager.votePanel.currentSubject.id, remakePhase = voteManager.voteManagerData.phase.remakeVotePhase }));
+    }
+
+    /// <summary>
+    /// The organiser asks this member for a comment on that round.
+    /// </summary>
+    public void AskedForComment(AskingComment round)
+    {
+        askedRound = round;
+        ShowCommentInput();
     }
 
     /// <summary>

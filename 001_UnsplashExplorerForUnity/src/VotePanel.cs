@@ -81,6 +81,8 @@ public class VotePanel : MonoBehaviour
         }
         userBubbleManager.SpawnBubbles(participants);
         myVote = NewVote(model);
+        buttonManager.SetInteractValidateVoteBtn(false);
+        buttonManager.SetInteractAddCommentBtn(false);
     }
 
     Vote NewVote(VoteModelType model)

@@ -15,6 +15,8 @@ public class VoteViewerNewVote : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
+        // Only a member with the vote right starts a vote, and only when none runs.
+        if (!voteManager.gameManager.userRole.vote || voteManager.voteTool.mode != VoteTool.Mode.Start) return;
         voteManager.voteTool.OnClick();
         voteManager.voteManagerData.SetIdVoteViewer(voteViewerManager.id);
     }

@@ -138,7 +138,7 @@ public class WS_ViewBrainstorm : WS_Client
                 votePhase.UpdateVoteComment(JsonUtility.FromJson<AskingComment>(properties));
                 break;
             case "askVoteComment":
-                votePanel.commentManager.ShowCommentInput();
+                votePanel.commentManager.AskedForComment(JsonUtility.FromJson<AskingComment>(properties));
                 break;
             case "voteViewers":
                 voteViewerCollector.GetVoteViewers(properties);

@@ -17,6 +17,7 @@ public class BoardRoom
 {
     public readonly List<JsonObject> Notes = new();
     public readonly Dictionary<int, JsonObject> Viewers = new();
+    public readonly Dictionary<string, JsonObject> Sections = new();
     public VoteRoom Vote;
     public int NextNote = 1, NextViewer = 1, NextViewerVote = 1;
 }
@@ -30,6 +31,8 @@ public class VoteRoom
     public readonly List<JsonObject> Participants = new();
     public List<JsonObject> Votes = new();
     public readonly List<List<JsonObject>> Results = new();
+    /// <summary>The ended vote as its viewer keeps it.</summary>
+    public JsonObject InViewer;
 }
 
 public class Hub
@@ -105,6 +108,7 @@ public class Hub
                 if (!rooms.TryGetValue(from.Room, out room)) rooms[from.Room] = room = new BoardRoom();
                 // Hidden notes too, which their creator and the organiser keep listed; as "create note", not the echo of a new one.
                 foreach (var note in room.Notes) output.Add((from, "create note", note.ToJsonString()));
+                foreach (var kept in room.Sections.Values) output.Add((from, "update section", kept.ToJsonString()));
                 if (room.Vote != null) output.Add((from, "roomVoteData", Snapshot(room.Vote)));
                 foreach (var viewer in room.Viewers.Values) output.Add((from, "voteViewers", viewer.ToJsonString()));
                 break;
@@ -128,6 +132,10 @@ public class Hub
                 break;
 
             case "update section":
+                if (room == null) break;
+                var sectionChange = JsonNode.Parse(properties).AsObject();
+                if (!room.Sections.TryGetValue((string)sectionChange["id"], out var section)) room.Sections[(string)sectionChange["id"]] = section = new JsonObject();
+                foreach (var field in sectionChange) section[field.Key] = field.Value?.DeepClone();
                 ToRoom(action, properties, others: true);
                 break;
 
@@ -210,16 +218,17 @@ public class Hub
             case "voteComment":
                 if (room?.Vote == null) break;
                 var comment = JsonNode.Parse(properties);
-                foreach (var v in room.Vote.Votes.Concat(room.Vote.Results.SelectMany(x => x)))
+                var inViewer = room.Vote.InViewer?["results"].AsArray().SelectMany(round => round.AsArray()).Select(v => v.AsObject()) ?? Enumerable.Empty<JsonObject>();
+                foreach (var v in room.Vote.Votes.Concat(room.Vote.Results.SelectMany(x => x)).Concat(inViewer))
                     if ((string)v["idUser"] == (string)comment["idUser"] && (int)v["subject"]["id"] == (int)comment["idSubject"] && (int)v["phase"]["remakeVotePhase"] == (int)comment["remakePhase"])
                         v["comment"] = (string)comment["comment"];
                 ToRoom("voteComment", properties);
                 break;
             case "askVoteComment":
                 if (room?.Vote == null) break;
-                var askedId = (string)JsonNode.Parse(properties)["id"];
+                var askedId = (string)JsonNode.Parse(properties)["idUser"];
                 foreach (var c in InRoom(from.Room).Where(c => c.IdMember.ToString() == askedId && room.Vote.Participants.Any(p => (string)p["id"] == askedId)))
-                    output.Add((c, "askVoteComment", ""));
+                    output.Add((c, "askVoteComment", properties));
                 break;
 
             case "moveVoteViewer":
@@ -251,6 +260,7 @@ public class Hub
                 vote.VotingStarted = DateTime.UtcNow;
                 break;
             case "result":
+                if (vote.State == "result") return;
                 vote.Results.Add(vote.Votes);
                 break;
             case "remake":
@@ -305,7 +315,8 @@ public class Hub
         var results = Rounds(vote);
         var participants = new JsonArray(vote.Participants.Select(p => (JsonNode)p.DeepClone()).ToArray());
         int idVote = room.NextViewerVote++;
-        viewer["votes"].AsArray().Add(new JsonObject { ["id"] = idVote, ["modelTypeSelected"] = (int)vote.Config["modelType"], ["participants"] = participants.DeepClone(), ["results"] = results.DeepClone() });
+        vote.InViewer = new JsonObject { ["id"] = idVote, ["modelTypeSelected"] = (int)vote.Config["modelType"], ["participants"] = participants.DeepClone(), ["results"] = results.DeepClone() };
+        viewer["votes"].AsArray().Add(vote.InViewer);
         return new JsonObject
         {
             ["idVoteViewerManager"] = id, ["position"] = viewer["position"].DeepClone(), ["subjects"] = viewer["subjects"].DeepClone(),

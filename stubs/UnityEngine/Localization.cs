@@ -8,7 +8,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal TObject result;
         public TObject Result => result;
-        public bool IsDone => true;
         // Already complete: a new subscriber is called at once, as the package does.
         public event Action<AsyncOperationHandle<TObject>> Completed
         {

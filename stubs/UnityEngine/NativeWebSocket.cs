@@ -10,12 +10,9 @@ using System.Threading.Tasks;
 namespace NativeWebSocket
 {
     public enum WebSocketState { Connecting, Open, Closing, Closed }
-    public enum WebSocketCloseCode { Normal = 1000, Abnormal = 1006 }
 
-    public delegate void WebSocketOpenEventHandler();
     public delegate void WebSocketMessageEventHandler(byte[] data);
     public delegate void WebSocketErrorEventHandler(string errorMsg);
-    public delegate void WebSocketCloseEventHandler(WebSocketCloseCode closeCode);
 
     public class WebSocket
     {
@@ -24,10 +21,8 @@ namespace NativeWebSocket
         readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
         readonly SemaphoreSlim sending = new SemaphoreSlim(1, 1);
 
-        public event WebSocketOpenEventHandler OnOpen;
         public event WebSocketMessageEventHandler OnMessage;
         public event WebSocketErrorEventHandler OnError;
-        public event WebSocketCloseEventHandler OnClose;
 
         public WebSocket(string url) { uri = new Uri(url); }
 
@@ -46,13 +41,11 @@ namespace NativeWebSocket
             try
             {
                 await socket.ConnectAsync(uri, CancellationToken.None).ConfigureAwait(false);
-                queue.Enqueue(() => OnOpen?.Invoke());
                 await Receive().ConfigureAwait(false);
             }
             catch (Exception e)
             {
                 queue.Enqueue(() => OnError?.Invoke(e.Message));
-                queue.Enqueue(() => OnClose?.Invoke(WebSocketCloseCode.Abnormal));
             }
         }
 
@@ -68,11 +61,7 @@ namespace NativeWebSocket
                     result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).ConfigureAwait(false);
                     message.Write(buffer, 0, result.Count);
                 } while (!result.EndOfMessage);
-                if (result.MessageType == WebSocketMessageType.Close)
-                {
-                    queue.Enqueue(() => OnClose?.Invoke(WebSocketCloseCode.Normal));
-                    return;
-                }
+                if (result.MessageType == WebSocketMessageType.Close) return;
                 var data = message.ToArray();
                 queue.Enqueue(() => OnMessage?.Invoke(data));
             }

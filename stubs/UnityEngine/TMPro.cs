@@ -20,7 +20,6 @@ namespace TMPro
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public int characterCount;
     }
 
     public class TMP_Text : MaskableGraphic
@@ -49,7 +48,7 @@ namespace TMPro
                     linkTextfirstCharacterIndex = Tag.Replace(value.Substring(0, m.Index), "").Length,
                     linkTextLength = Tag.Replace(m.Groups[2].Value, "").Length
                 });
-            textInfo = new TMP_TextInfo { linkInfo = links.ToArray(), characterCount = Tag.Replace(value, "").Length };
+            textInfo = new TMP_TextInfo { linkInfo = links.ToArray() };
         }
     }
 
@@ -83,7 +82,6 @@ namespace TMPro
         public TMP_Text textComponent;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public bool isFocused { get; private set; }
 
         public string text
         {
@@ -97,7 +95,7 @@ namespace TMPro
             }
         }
 
-        public void ActivateInputField() => isFocused = true;
+        public void ActivateInputField() { }
     }
 
     public class TMP_Dropdown : Selectable
