@@ -21,15 +21,17 @@ namespace Tests
             ["reaction"] = new JArray(rows.Select(r => new JObject { ["id_react"] = r.react, ["id_mb"] = r.member }))
         });
 
-        /// <summary>The first session selected with its options open (they join the session grid), on its comments tab.</summary>
+        /// <summary>The first session's comments tab, then its options open (they join the session grid) and the tab reloaded.</summary>
         BrainstormCommentsManager OpenComments()
         {
             StartProgram();
             var comments = Find<BrainstormCommentsManager>();
-            Click("Sessions/Brainstorm(Clone)/Tool");
-            Frames(1);
+            Click("Sessions/Brainstorm(Clone)");
             Click("Canvas/RightPanel/Tabs/CommentsTab");
             Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed");
+            Click("Sessions/Brainstorm(Clone)/Tool");
+            Frames(1);
+            Until(() => comments.commentParent.transform.childCount == 2, "the comments are listed again");
             return comments;
         }
 

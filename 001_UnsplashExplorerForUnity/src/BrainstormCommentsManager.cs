@@ -74,6 +74,7 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         var comments = JArray.Parse(brainstormComments).Select(brainstorm => brainstorm.ToString()).ToList();
         ClearComments();
+        actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.Clear();
         foreach (var comment in comments)
         {
             var json = JObject.Parse(comment);
