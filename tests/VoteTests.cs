@@ -109,6 +109,7 @@ namespace Tests
             Obj("CommentInput/Text").GetComponent<TMP_InputField>().text = "On A";
             Click("CommentInput/Send");
             Until(() => Votes.voteManagerData.results[0].Find(v => v.idUser == "1").comment == "On A", "the answer joins the asked round");
+            Assert.Contains(Find<VoteViewerCollector>().managerList[0].voteViewerDatas[0].results.SelectMany(round => round), v => v.comment == "Later");
             // The viewer keeps the comments given at the end.
             chloe.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
             var kept = chloe.WaitFor("voteViewers");

@@ -169,6 +169,8 @@ public class VoteViewerCollector : MonoBehaviour
                 ProcessVotes<BoolVote>(voteViewerData, jsonData);
                 break;
         }
+        // A participant's ended vote keeps its rounds here, so comments given at the end reach the viewer too.
+        if (voteManager.voteTime == VoteTime.END) voteViewerData.results = voteManager.voteManagerData.results;
         
         voteViewerManager.voteViewerDatas.Add(voteViewerData);
         StartCoroutine(WaitForUpdateSize(voteViewerManager));
