@@ -205,8 +205,8 @@ public class VotePhase : MonoBehaviour
 
     /// <summary>
     /// Rebuilds local state from a server snapshot. In the waiting room the config and the
-    /// participants are stored and the join notice shown. Every other state is applied only if the local member is a
-    /// participant. The tool button mode is set for everyone.
+    /// participants are stored and the join notice shown. Every other state is applied only if the
+    /// local member is a participant. The tool button mode is set for everyone.
     /// </summary>
     public void ManageRoomVoteData<T>(RoomVoteData<T> data) where T : Vote
     {
