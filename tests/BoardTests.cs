@@ -207,9 +207,10 @@ namespace Tests
                 Commands.Drag(CreateNote("Dragged"), new Vector2(1296, 0));
                 Assert.Equal(section.notesParentInSection, Notes.notesDictionary["1#3"].transform.parent);
                 // The server keeps the note's section and its place there, for who joins later.
+                bob.WaitFor("update note");
                 bob.Send("get full json", "");
                 Until(() => bob.Received.Count(m => m.action == "full json") == 2, "the board is sent");
-                var dragged = JArray.Parse(bob.Received.Last().properties).Single(n => (string)n["id"] == "1#3");
+                var dragged = JArray.Parse(bob.Received.Last(m => m.action == "full json").properties).Single(n => (string)n["id"] == "1#3");
                 Assert.Equal(("section-1", 0f), ((string)dragged["parentId"], (float)dragged["position"]["x"]));
                 bob.Send("update note", new JObject { ["id"] = "1#1", ["position"] = new JObject { ["x"] = 12, ["y"] = 1, ["z"] = 0 } });
                 Until(() => Notes.notesDictionary["1#1"].transform.parent == section.notesParentInSection, "another member's move into the section is shown");
