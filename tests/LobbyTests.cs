@@ -128,14 +128,16 @@ namespace Tests
             comments.commentAction.CheckCommentAccessibility(mine);
             Assert.True(comments.commentAction.modifyBtn.activeSelf);
             comments.commentAction.CommentMenuModificationInteraction();
+            // Another member's edit arriving meanwhile goes to the comment it names, not to the one being edited.
+            bob.Send("update brainstorm comment", new JObject { ["idComment"] = "1", ["brainstormCode"] = "KICKOFF", ["comment"] = "Edited by Bob" });
+            var first = comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>();
+            Until(() => first.classicCommentText.text == "Edited by Bob", "bob's edit is shown");
+            Assert.Equal("Edited by Bob", first.properties.comment);
             comments.commentsInputField.text = "A better idea";
             comments.CommentInteraction();
             Assert.Contains("A better idea", bob.WaitFor("update brainstorm comment"));
             Assert.Equal("A better idea", mine.classicCommentText.text);
-            // Another member's edit goes to the comment it names.
-            bob.Send("update brainstorm comment", new JObject { ["idComment"] = "1", ["brainstormCode"] = "KICKOFF", ["comment"] = "Edited by Bob" });
-            Until(() => comments.commentParent.transform.GetChild(0).GetComponent<BrainstormCommentObject>().classicCommentText.text == "Edited by Bob", "bob's edit is shown");
-            Assert.Equal("A better idea", mine.classicCommentText.text);
+            Assert.Equal("Edited by Bob", first.classicCommentText.text);
 
             mine.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
             Click("Comments/CommentMenu/More");
@@ -175,6 +177,7 @@ namespace Tests
             Assert.Equal(3, first.commentReaction.transform.childCount);
             // Each received count is kept, so a reaction taken back after it lowers the count.
             var count = first.commentReaction.transform.GetChild(0).GetComponentInChildren<TextMeshProUGUI>();
+            bob.Send("update brainstorm comment", new JObject { ["idComment"] = first.properties.idComment, ["brainstormCode"] = "KICKOFF", ["comment"] = "Edited by Bob" });
             SendReactions(bob, (1, 1), (1, 3), (1, 2), (2, 1), (3, 1));
             Until(() => count.text == "3", "bob's reaction is counted");
             SendReactions(bob, (1, 1), (1, 3), (2, 1), (3, 1));

@@ -426,8 +426,8 @@ public class BrainstormCommentsManager : MonoBehaviour
     }
     
     /// <summary>
-    /// ModifyComment edits the comment object with that idComment. The stored list entry is
-    /// replaced on the first idComment match.
+    /// The text goes to the comment object with that idComment, leaving actualComment to the
+    /// member's own edit or reply. The stored list entry keeps its reactions; only its text changes.
     /// </summary>
     public void CheckUpdateCommentReceived (BrainstormCommentProperties updateComment)
     {
@@ -439,12 +439,11 @@ public class BrainstormCommentsManager : MonoBehaviour
             {
                 if (actualBrainstormCode == updateComment.brainstormCode)
                 {
-                    actualCommentProperties = updateComment;
                     foreach (var commentObject in commentParent.GetComponentsInChildren<BrainstormCommentObject>())
                     {
                         if (commentObject.properties.idComment != updateComment.idComment) continue;
-                        actualComment = commentObject.gameObject;
-                        ModifyComment(true);
+                        commentObject.properties.comment = updateComment.comment;
+                        (commentObject.classicComment.activeSelf ? commentObject.classicCommentText : commentObject.answerCommentText).text = updateComment.comment;
                     }
                 }
 
@@ -452,7 +451,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                 {
                     if (brainstorm.GetComponent<BrainstormInfo>().commentsList[j].idComment == updateComment.idComment)
                     {
-                       brainstorm.GetComponent<BrainstormInfo>().commentsList[j] = updateComment;
+                       brainstorm.GetComponent<BrainstormInfo>().commentsList[j].comment = updateComment.comment;
                        return;
                     }
                 }

@@ -269,8 +269,14 @@ public class BrainstormInfo : MonoBehaviour
             lobbyManager.rightPanel.transform.GetChild(1).gameObject.SetActive(true);
         
             brainstormCommentsManager.ClickOnBrainstorm(properties.code, this.gameObject);
-            if (lobbyManager.dashboardRotationManager.isInParticipantsPanel) lobbyManager.rightPanelManager.ongletParticipant.onClick.Invoke();
-            if (lobbyManager.dashboardRotationManager.isInCommentsPanel) lobbyManager.rightPanelManager.ongletComment.onClick.Invoke();
+            if (lobbyManager.dashboardRotationManager.isInParticipantsPanel)
+            {
+                lobbyManager.rightPanelManager.ongletParticipant.onClick.Invoke();
+            }
+            if (lobbyManager.dashboardRotationManager.isInCommentsPanel)
+            {
+                lobbyManager.rightPanelManager.ongletComment.onClick.Invoke();
+            }
         }
         
         brainstormOptionsManager.SetBrainstormInfoRef(this);
