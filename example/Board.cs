@@ -12,6 +12,17 @@ namespace Host
     {
         public static readonly Color[] NoteColors = { new Color(1, 0.92f, 0.4f), new Color(0.55f, 0.8f, 1), new Color(0.2f, 0.25f, 0.35f) };
 
+        /// <summary>A themed object: white in light mode and near black in dark, or the other way round.</summary>
+        static LightDarkObjectState Theme(GameObject target, LightDarkObject.Type type, bool inverted = false)
+        {
+            var theme = target.Add<LightDarkObjectState>();
+            theme.objectType = type;
+            var dark = new Color(0.1f, 0.1f, 0.12f);
+            theme.LightColor = inverted ? dark : Color.white;
+            theme.darkColor = inverted ? Color.white : dark;
+            return theme;
+        }
+
         /// <summary>The board: camera, notes and their panels, sections, notifications, theme, votes.</summary>
         static void BuildBoard()
         {
@@ -24,11 +35,10 @@ namespace Host
             var cameraObject = Go("Main Camera");
             cameraObject.tag = "MainCamera";
             var camera = cameraObject.Add<Camera>();
-            var cameraTheme = cameraObject.Add<LightDarkObjectState>();
-            cameraTheme.objectType = LightDarkObject.Type.Camera;
-            cameraTheme.LightColor = Color.white;
-            cameraTheme.darkColor = new Color(0.1f, 0.1f, 0.12f);
-            Button("ToggleTheme", canvas, lightDark, nameof(LightDarkModeManager.ToggleMode));
+            Theme(cameraObject, LightDarkObject.Type.Camera);
+            var themeIcon = Theme(Button("ToggleTheme", canvas, lightDark, nameof(LightDarkModeManager.ToggleMode)).gameObject, LightDarkObject.Type.Icon);
+            themeIcon.lightIcon = Sprite("Sun");
+            themeIcon.darkIcon = Sprite("Moon");
 
             var client = Go("Client").Add<WS_ViewBrainstorm>();
             var colorConverter = Go("ColorConverter").Add<ColorConverter>();
@@ -88,6 +98,9 @@ namespace Host
             foreach (var reaction in noteSystem.noteReactions) Button("React" + reaction.name, noteViewPanel.transform, noteView, nameof(NoteViewManager.ReactToOpenNote), reaction);
             var noteViewButton = Button("NoteViewButton", canvas, noteView.flexibleAnimationController, nameof(FlexibleAnimationController.ToggleAnimation));
             noteViewButton.onClick.AddPersistentListener(noteView, nameof(NoteViewManager.UpdateNoteViewState));
+            var noteViewImage = Theme(noteViewButton.gameObject, LightDarkObject.Type.ComplexImage);
+            noteViewImage.complexImageLight = Sprite("NotesLight");
+            noteViewImage.complexImageDark = Sprite("NotesDark");
 
             var colorPicker = Go("ColorPicker").Add<ColorPickerExampleScript>();
             colorPicker.colorPicker = Ui("ColorPickerPanel", canvas, false);
@@ -124,6 +137,10 @@ namespace Host
             section.sectionName = Go("Name", section.transform).Add<TextMeshPro>();
             section.sectionName.text = "Ideas";
             section.background = section.gameObject.Add<SpriteRenderer>();
+            Theme(section.sectionName.gameObject, LightDarkObject.Type.Text3D, true);
+            // The background takes the section's own colour; the themed sprite is its frame.
+            Go("Frame", section.transform).Add<SpriteRenderer>();
+            Theme(section.transform.Find("Frame").gameObject, LightDarkObject.Type.Sprite);
             Button("EditSection", canvas, sections, nameof(SectionManager.EditSection), section.gameObject);
 
             // Notifications, and the organiser's review of anonymous notes.
@@ -156,7 +173,13 @@ namespace Host
             Button("BeAdministrator", canvas, administrator, nameof(Administrator.BeAdministrator));
             var share = Ui("Share", canvas);
             Set(share.Add<QrCodeGenerator>(), "_rawImageReceiver", Ui("QrCode", share.transform).Add<RawImage>());
+            share.Add<Image>();
+            share.Add<Outline>();
+            share.Add<LeTai.TrueShadow.TrueShadow>().Inset = true;
+            foreach (var kind in new[] { LightDarkObject.Type.Image, LightDarkObject.Type.Outline, LightDarkObject.Type.Shadow }) Theme(share, kind, kind != LightDarkObject.Type.Image);
+            Theme(share.transform.Find("QrCode").gameObject, LightDarkObject.Type.RawImage);
             var credits = Text("Credits", canvas, "Photo by <link=\"https://unsplash.com\">Unsplash</link>");
+            Theme(credits.gameObject, LightDarkObject.Type.Text, true);
             credits.gameObject.Add<UnsplashLinkOpener>();
             var fonts = Go("UpdateTMP").Add<UpdateTMP>();
             fonts.newFont = new TMP_FontAsset { name = "Roboto" };

@@ -208,8 +208,11 @@ namespace Host
                 var camera = t.GetComponent<Camera>();
                 var on = t.GetComponent<Toggle>()?.isOn ?? t.GetComponent<Michsky.UI.ModernUIPack.SwitchManager>()?.isOn;
                 var sprite = t.GetComponent<Image>()?.sprite;
+                var outline = t.GetComponent<Outline>();
+                var shadow = t.GetComponents<LeTai.TrueShadow.TrueShadow>().FirstOrDefault(s => s.Inset);
                 text.Append(new string(' ', depth * 2)).Append(t.name).Append(suffix).Append(label != null ? " \"" + label + "\"" : "")
                     .Append(color != null ? " " + Hex(color.Value) : "").Append(on == null ? "" : on.Value ? " [x]" : " [ ]").Append(sprite ? " <" + sprite.name + ">" : "")
+                    .Append(outline ? " outline " + Hex(outline.effectColor) : "").Append(shadow ? " shadow " + Hex(shadow.Color) : "")
                     .Append(camera ? $" at ({camera.transform.position.x:0.##}, {camera.transform.position.y:0.##}) size {camera.orthographicSize:0.##} {Hex(camera.backgroundColor)}" : "").AppendLine();
                 var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).ToList();
                 foreach (var child in children) Walk(child, depth + 1, Suffix(children, child));

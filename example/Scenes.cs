@@ -64,13 +64,18 @@ namespace Host
             var api = Go("ApiManager").Add<ApiManager>();
             api.apiUrl = settings.server;
 
-            var errorPopUp = Ui("ErrorPopUp", null, false);
-            Text("Message", errorPopUp.transform, "Une erreur est survenue");
-            var popUpAnimation = Go("ErrorPopUpAnimation").Add<FlexibleAnimationController>();
-            popUpAnimation.panel = errorPopUp;
-            Object.DontDestroyOnLoad(errorPopUp);
-            Object.DontDestroyOnLoad(popUpAnimation);
-            UserLogManager.errorPopUp = new List<FlexibleAnimationController> { popUpAnimation };
+            // The mobile pop-up first, then the desktop one, as the log manager picks them.
+            UserLogManager.errorPopUp = new List<FlexibleAnimationController>();
+            foreach (var kind in new[] { " - Mobile", "" })
+            {
+                var errorPopUp = Ui("ErrorPopUp" + kind, null, false);
+                Text("Message", errorPopUp.transform, "Une erreur est survenue");
+                var popUpAnimation = Go("ErrorPopUpAnimation" + kind).Add<FlexibleAnimationController>();
+                popUpAnimation.panel = errorPopUp;
+                Object.DontDestroyOnLoad(errorPopUp);
+                Object.DontDestroyOnLoad(popUpAnimation);
+                UserLogManager.errorPopUp.Add(popUpAnimation);
+            }
             // The log manager hooks the log from the first frame on.
             _ = UserLogManager.Instance;
 

@@ -93,6 +93,7 @@ namespace Tests
 
         [Theory]
         [InlineData("alice", true)]
+        [InlineData("bob", false)]
         public void Job18_AHiddenNoteStaysListedOnlyForItsCreatorAndTheOrganiser(string login, bool kept)
         {
             server = new Server();
@@ -357,19 +358,22 @@ namespace Tests
             Assert.Equal(new[] { "Kept" }, Find<VoteManager>().voteManagerData.subjects.Select(s => s.name));
         }
 
-        [Fact]
-        public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem()
+        [Theory]
+        [InlineData("Adwaita:dark", 1)]
+        [InlineData("Adwaita", 0)]
+        public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem(string gtkTheme, int mode)
         {
-            // A dark system, as GTK_THEME tells it.
+            // The system's mode, as GTK_THEME tells it.
             var theme = System.Environment.GetEnvironmentVariable("GTK_THEME");
-            System.Environment.SetEnvironmentVariable("GTK_THEME", "Adwaita:dark");
+            System.Environment.SetEnvironmentVariable("GTK_THEME", gtkTheme);
             JoinBoard();
             System.Environment.SetEnvironmentVariable("GTK_THEME", theme);
-            Assert.Equal(1, PlayerPrefs.GetInt("Mode"));
-            Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);
+            Assert.Equal(mode, PlayerPrefs.GetInt("Mode"));
+            var dark = new Color(0.1f, 0.1f, 0.12f);
+            Assert.Equal(mode == 1 ? dark : Color.white, Camera.main.backgroundColor);
             PlayerPrefs.SetInt("Mode", 0);
             Click("Canvas/ToggleTheme");
-            Assert.Equal(new Color(0.1f, 0.1f, 0.12f), Camera.main.backgroundColor);
+            Assert.Equal(dark, Camera.main.backgroundColor);
             Click("Canvas/ToggleTheme");
             Assert.Equal(Color.white, Camera.main.backgroundColor);
         }

@@ -298,7 +298,7 @@ namespace Tests
             bob.Send("new comment reaction", new JObject { ["brainstormCode"] = "KICKOFF", ["idComment"] = "1", ["reaction"] = new JArray() });
             bob.Send("new note", new NewNoteProperties { id = "2", text = "After", isVisible = true, color = "#FFFFFFFF" });
             Until(() => Find<NewNoteSystemManager>().notesDictionary.ContainsKey("2#2"), "the messages are handled");
-            Assert.False(UserLogManager.errorPopUp[0].GetAnimationState());
+            Assert.DoesNotContain(UserLogManager.errorPopUp, popUp => popUp.GetAnimationState());
         }
 
         [Fact]

@@ -113,7 +113,8 @@ namespace Tests
             Until(() => File.Exists(file) && File.ReadAllText(file).Contains("missing.php failed"), "the failed request is logged");
             Assert.Single(Regex.Matches(File.ReadAllText(file), "missing.php failed"));
             Assert.Contains("[Error] Request /v1/missing.php failed", File.ReadAllText(file));
-            Assert.True(UserLogManager.errorPopUp[0].GetAnimationState());
+            // The desktop one of the two pop-ups, as the GameManager's platform picks it.
+            Assert.True(UserLogManager.errorPopUp[1].GetAnimationState());
             UserLogManager.Instance.AddLog("hello log");
             Assert.Contains("hello log", File.ReadAllText(file));
             Application.Quit();

@@ -12,8 +12,8 @@ public class UserLogManager : MonoBehaviour
 
     /// <summary>
     /// Lazy singleton that returns null outside play mode. Only an instance created here gets the
-    /// log path, the GameManager and the log and exception hooks; one found in the scene is
-    /// returned as is.
+    /// log path and the log and exception hooks; one found in the scene is returned as is. The
+    /// GameManager, which may come after it, is looked up again when two pop-ups need it.
     /// </summary>
     public static UserLogManager Instance {
         get {
@@ -122,7 +122,7 @@ public class UserLogManager : MonoBehaviour
                         popUp.ToggleAnimation();
                     }
                     
-
+                    if (gameManager == null) gameManager = FindFirstObjectByType<GameManager>();
                     if (!errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
                         errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
                 break;
@@ -155,7 +155,7 @@ public class UserLogManager : MonoBehaviour
                         popUp.ToggleAnimation();
                     }
 
-
+                    if (gameManager == null) gameManager = FindFirstObjectByType<GameManager>();
                     if (!errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
                         errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
                     break;

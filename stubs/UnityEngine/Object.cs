@@ -46,6 +46,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.Children().ToList()) DestroyNow(child.gameObject);
+                // Every behaviour's OnDisable runs while all the object's components are still there.
+                go.SetActive(false);
                 foreach (var c in go.components.ToList()) DestroyNow(c);
                 go.transform.SetParent(null);
                 Engine.roots.Remove(go);
