@@ -31,7 +31,9 @@ namespace Host
             // Seeds the saved mode before any themed object reads it.
             var lightDark = Go("LightDarkModeManager").Add<LightDarkModeManager>();
             EventSystemAndCanvas(out var canvas);
+            // Unity's prefabs are assets that outlive the scene: a note or vote viewer kept across a turn instantiates from them.
             var prefabs = Prefabs();
+            Object.DontDestroyOnLoad(prefabs);
             var cameraObject = Go("Main Camera");
             cameraObject.tag = "MainCamera";
             var camera = cameraObject.Add<Camera>();

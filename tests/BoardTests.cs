@@ -187,6 +187,13 @@ namespace Tests
                 Assert.Single(bob.Received, m => m.action == "create note");
                 Step(false, "create note", 2);
                 Assert.Contains("Second idea", bob.Received.Last().properties);
+                // An undone move puts the note back at its place outside the section.
+                var place = note.transform.position;
+                Commands.Drag(note, new Vector2(1296, 0));
+                Step(true, "update note", 4);
+                Assert.Equal((Notes.notesParent.transform, place), (note.transform.parent, note.transform.position));
+                // A note created after the undo carries nothing of the undone one.
+                Assert.Empty(CreateNote("Fresh").GetComponent<NoteGestion>().note.reactionListWrapper.reactionList);
             }
         }
 
@@ -213,7 +220,7 @@ namespace Tests
                 Until(() => bob.Received.Count(m => m.action == "full json") == 2, "the board is sent");
                 var dragged = JArray.Parse(bob.Received.Last(m => m.action == "full json").properties).Single(n => (string)n["id"] == "1#3");
                 Assert.Equal(("section-1", 0f), ((string)dragged["parentId"], (float)dragged["position"]["x"]));
-                bob.Send("update note", new JObject { ["id"] = "1#1", ["position"] = new JObject { ["x"] = 12, ["y"] = 1, ["z"] = 0 } });
+                bob.Send("update note", new JObject { ["id"] = "1#1", ["position"] = new JObject { ["x"] = 0, ["y"] = 1, ["z"] = 0 }, ["parentId"] = "section-1" });
                 Until(() => Notes.notesDictionary["1#1"].transform.parent == section.notesParentInSection, "another member's move into the section is shown");
 
                 bob.Send("update section", new JObject { ["id"] = "section-1", ["name"] = "Bob's ideas" });
@@ -344,7 +351,13 @@ namespace Tests
             Turn(1920, 1080, "Brainstorm-View");
             Assert.False(Find<CreatorNote>().gameObject.activeSelf || Find<SectionManager>().modifySectionPanel.activeSelf);
             Assert.Equal(3, Camera.main.transform.position.x);
-            Assert.Contains(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
+            Assert.Equal("Renamed", Find<SectionObject>().sectionName.text);
+            var kept = Notes.notesDictionary.Values.First(n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
+            Click("Canvas/NoteViewButton");
+            Click("NoteView/Notes/" + kept.GetComponent<NoteGestion>().note.id);
+            Click("NoteView/ReactLove");
+            Assert.Equal(1, kept.GetComponentInChildren<NoteReaction>().transform.childCount);
+            Click("Canvas/NoteViewButton");
 
             // A note picked for a vote stays picked across a turn, and is the subject of the vote being created after another.
             Click("Canvas/OpenVoteTool");

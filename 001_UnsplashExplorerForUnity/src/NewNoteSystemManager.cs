@@ -94,6 +94,12 @@ public class NewNoteSystemManager : MonoBehaviour
         positionChanged = true;
     }
 
+    // The section a moved note is sent with, next to its position in that section
+    public void NewParent(string parentId)
+    {
+        localNoteProperties.parentId = parentId;
+    }
+
     // Modifie le texte de la nouvelle 
     public void NewText(string text)
     {
@@ -303,7 +309,7 @@ public class NewNoteSystemManager : MonoBehaviour
         TMPDistribution(localNoteToUpdate);  
         
         
-        // A position change returns here with only id, position and isPicked. Text, colour, shape
+        // A position change returns here with only id, position, isPicked and parentId. Text, colour, shape
         // and anonymity branches, the list refresh and the rotation-manager reset do not run on
         // this path.
         if(positionChanged)
@@ -529,6 +535,8 @@ public class NewNoteSystemManager : MonoBehaviour
                 noteGestion.note.parentId = localNoteProperties.parentId;
                 // An empty parentId means the note is outside any section.
                 noteMovement.noteInSection = (parentId.ToString() != string.Empty) ? true : false;
+                if(noteMovement.noteInSection) CheckIfParentExists(localNoteToUpdate, localNoteProperties.parentId);
+                else localNoteToUpdate.transform.SetParent(notesParent.transform, false);
             }
 
             if(newProperties.TryGetValue("reactionListWrapper", out var reactionList))

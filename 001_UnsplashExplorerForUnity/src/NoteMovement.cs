@@ -84,11 +84,15 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     {
         if (isSelectableSubject) return;
         var noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>();
+        var note = GetComponent<NoteGestion>().note;
         CheckRaycastWithSectionObject(false);
-        GetComponent<NoteGestion>().note.parentId = actualSectionObject ? actualSectionObject.sectionProperties.id : "";
         noteSystemManager.SetUpdateNote(gameObject, GetComponent<NoteGestion>());
         noteSystemManager.NewPosition(transform.localPosition, false);
+        noteSystemManager.NewParent(actualSectionObject ? actualSectionObject.sectionProperties.id : "");
+        // The undo entry takes the note as it stood; then the note holds its new section and place.
         noteSystemManager.ConfirmNote("update");
+        note.parentId = actualSectionObject ? actualSectionObject.sectionProperties.id : "";
+        note.position = transform.localPosition;
     }
 
     public void SetSelectSubject(bool selectable)

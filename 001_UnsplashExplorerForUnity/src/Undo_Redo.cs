@@ -117,7 +117,8 @@ public class Undo_Redo : MonoBehaviour
                     UserLogManager.Instance.AddLog("Action not recognized : " + actualList[actualList.Count - 1].action);
                     break;
             }
-
+            // The local slot is left reset, as it was found.
+            noteSystemManager.ResetNote(false);
 
             unDoProperties.gameObject = actualList[actualList.Count - 1].gameObject;
 

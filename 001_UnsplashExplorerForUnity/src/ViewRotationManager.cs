@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -60,6 +62,7 @@ public class ViewRotationManager : RotationManager
     public Dictionary<string, GameObject> keptNotes = new Dictionary<string, GameObject>();
     public List<NewNoteProperties> keptNoteList = new List<NewNoteProperties>();
     public List<VoteViewerManager> keptVoteViewers = new List<VoteViewerManager>();
+    public List<SectionProperties> keptSections = new List<SectionProperties>();
 
     /// <summary>
     /// Everything Init and the restore steps use is looked up here, so this must run before any of
@@ -77,7 +80,8 @@ public class ViewRotationManager : RotationManager
     }
 
     /// <summary>
-    /// The board's notes (taken out of their sections) and vote viewers are kept across the turn.
+    /// The board's notes (taken out of their sections), vote viewers and sections' names and colours
+    /// are kept across the turn.
     /// </summary>
     protected override void OnOrientationChanged(ScreenOrientation orientation)
     {
@@ -86,6 +90,7 @@ public class ViewRotationManager : RotationManager
         keptNotes = noteSystem.notesDictionary;
         keptNoteList = noteSystem.noteViewManager.noteViewNotesList;
         keptVoteViewers = FindFirstObjectByType<VoteViewerCollector>().managerList;
+        keptSections = FindObjectsByType<SectionObject>(FindObjectsSortMode.None).Select(section => section.sectionProperties).ToList();
         if (keptNotesParent)
         {
             foreach (var note in keptNotes.Values) if (note) note.transform.SetParent(keptNotesParent.transform);
@@ -100,10 +105,17 @@ public class ViewRotationManager : RotationManager
     }
 
     /// <summary>
-    /// The kept board goes into the new scene, its notes back into the sections under them.
+    /// The kept board goes into the new scene, its notes back into the sections under them, and
+    /// each section takes its kept name and colour.
     /// </summary>
     void RestoreBoard()
     {
+        foreach (var section in keptSections)
+        {
+            var changes = new JObject { ["id"] = section.id, ["name"] = section.name };
+            if (!string.IsNullOrEmpty(section.color)) changes["color"] = section.color;
+            _sectionManager.SectionUpdated(changes.ToString());
+        }
         _newNoteSystemManager.notesParent = keptNotesParent;
         _newNoteSystemManager.notesDictionary = keptNotes;
         _newNoteSystemManager.noteViewManager.noteViewNotesList = keptNoteList;
