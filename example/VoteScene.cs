@@ -116,6 +116,9 @@ namespace Host
             collector.prefabVoteViewerManager = VoteViewerPrefab(prefabs);
             var viewer = Go("VoteViewer").Add<VoteViewer>();
             viewer.votePanel = VotePanelUi("ViewerPanel", canvas, prefabs, voteManager, viewer, VoteButtons("ViewerButtons", canvas, phase));
+            // A replay shows the comment of the member highlighted.
+            viewer.votePanel.buttonManager.animationControllerShowComment.panel.SetActive(true);
+            viewer.votePanel.buttonManager.showCommentBtn.onClick.AddPersistentListener(viewer.votePanel.commentManager, nameof(VoteCommentManager.ShowHighlightedComment));
             Button("CloseViewer", viewer.votePanel.transform, viewer.votePanel.gameObject, nameof(GameObject.SetActive), false);
         }
 
@@ -179,6 +182,7 @@ namespace Host
             comment.commentInputPanel = Ui("CommentInput", comment.transform, false);
             comment.commentInput = Input("Text", comment.commentInputPanel.transform);
             Button("Send", comment.commentInputPanel.transform, comment, nameof(VoteCommentManager.SendComment));
+            Button("Close", comment.commentInputPanel.transform, comment, nameof(VoteCommentManager.HideCommentInput));
             comment.commentShown = Text("Shown", comment.transform);
 
             // YN: a card to swipe, or the yes and no buttons.

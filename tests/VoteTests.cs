@@ -94,6 +94,10 @@ namespace Tests
             Assert.Equal(new[] { "A", "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
             Assert.True(Votes.votePanel.userBubbleManager.bubbles[0].iconComment.activeSelf);
 
+            // A member with no vote in the round shown cannot be asked about it.
+            Votes.votePanel.subjectDd.value = 1;
+            Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[0].gameObject);
+            Assert.False(Votes.votePanel.buttonManager.askCommentBtn.interactable);
             // The organiser asks bob, who gave no comment, for one on the round shown.
             Votes.votePanel.subjectDd.value = 2;
             Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[1].gameObject);
@@ -109,11 +113,20 @@ namespace Tests
             Obj("CommentInput/Text").GetComponent<TMP_InputField>().text = "On A";
             Click("CommentInput/Send");
             Until(() => Votes.voteManagerData.results[0].Find(v => v.idUser == "1").comment == "On A", "the answer joins the asked round");
+            // An ask closed unanswered is dropped: the member's next comment goes to the round shown.
+            bob.Send("askVoteComment", new JObject { ["idUser"] = "1", ["idSubject"] = 1, ["remakePhase"] = 0 });
+            Until(() => Obj("CommentInput/Text"), "the member is asked again");
+            Click("CommentInput/Close");
+            Votes.votePanel.subjectDd.value = 0;
+            Votes.votePanel.commentManager.ShowCommentInput();
+            Obj("CommentInput/Text").GetComponent<TMP_InputField>().text = "Still A";
+            Click("CommentInput/Send");
+            Until(() => Votes.voteManagerData.results[0].Find(v => v.idUser == "1").comment == "Still A", "the comment joins the round shown");
             Assert.Contains(Find<VoteViewerCollector>().managerList[0].voteViewerDatas[0].results.SelectMany(round => round), v => v.comment == "Later");
             // The viewer keeps the comments given at the end.
             chloe.Send("brainstorm joined", new JObject { ["code"] = "KICKOFF" });
             var kept = chloe.WaitFor("voteViewers");
-            Assert.True(kept.Contains("Later") && kept.Contains("On A"));
+            Assert.True(kept.Contains("Later") && kept.Contains("Still A"));
             Click("End/CloseVote");
             Until(() => Votes.voteTool.mode == VoteTool.Mode.Start && !Obj("Canvas/VotePanel"), "the tool can start a new vote");
             Assert.Contains(chloe.Received, m => m.action == "changeVoteState" && m.properties.Contains("close"));

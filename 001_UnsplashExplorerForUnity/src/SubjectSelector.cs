@@ -48,6 +48,7 @@ public class SubjectSelector : MonoBehaviour
         if (selectedNotes.Count == 0) return;
         SetSubjectsFromSelection();
         ToggleSelectSubject(false);
+        foreach (var note in selectedNotes) note.GetComponent<NoteMovement>().SetAlphaBorder(0f);
         voteManager.voteTool.ToggleVisibleVoteTool();
         voteManager.voteTool.SetStateAnimationMenuBar(false);
         voteManager.cameraController.viewRotationManager.isSelectingVoteSubjects = false;

@@ -14,7 +14,15 @@ public class VoteCommentManager : MonoBehaviour
 
     public void ShowCommentInput() => commentInputPanel.SetActive(true);
 
-    public void HideCommentInput() => commentInputPanel.SetActive(false);
+    /// <summary>
+    /// Closing the input drops an ask and the text typed, so that it opens empty.
+    /// </summary>
+    public void HideCommentInput()
+    {
+        askedRound = null;
+        commentInput.text = "";
+        commentInputPanel.SetActive(false);
+    }
 
     public void ResetAll()
     {
@@ -52,7 +60,12 @@ public class VoteCommentManager : MonoBehaviour
     public void AskComment()
     {
         var bubble = voteManager.votePanel.userBubbleManager.FindLastHighlight();
-        if (bubble) voteManager.wsClient.CreateRequest("askVoteComment", JsonUtility.ToJson(new AskingComment { idUser = bubble.idUser, idSubject = voteManager.votePanel.currentSubject.id, remakePhase = voteManager.voteManagerData.phase.remakeVotePhase }));
+        if (bubble) voteManager.wsClient.CreateRequest("askVoteComment", JsonUtility.ToJson(new AskingComment
+        {
+            idUser = bubble.idUser,
+            idSubject = voteManager.votePanel.currentSubject.id,
+            remakePhase = voteManager.voteManagerData.phase.remakeVotePhase
+        }));
     }
 
     /// <summary>
@@ -65,12 +78,13 @@ public class VoteCommentManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the comment of the highlighted member's vote.
+    /// Shows the comment of the vote of the member highlighted in this panel (the vote's or a replay's).
     /// </summary>
     public void ShowHighlightedComment()
     {
-        var bubble = voteManager.votePanel.userBubbleManager.FindLastHighlight();
+        var panel = GetComponentInParent<VotePanel>();
+        var bubble = panel.userBubbleManager.FindLastHighlight();
         if (!bubble) return;
-        commentShown.text = voteManager.voteManagerData.votes.Find(v => v.idUser == bubble.idUser)?.comment ?? "";
+        commentShown.text = panel.voteManagerData.votes.Find(v => v.idUser == bubble.idUser)?.comment ?? "";
     }
 }

@@ -402,6 +402,7 @@ public class VotePhase : MonoBehaviour
             voteManager.voteManagerData.subjects[voteManager.voteManagerData.phase.votePhase];
 
         voteManager.votePanel.StartTimer();
+        voteManager.votePanel.commentManager.ResetAll();
         if (voteManager.voteManagerData.modelTypeSelected == VoteModelType.YN)
         {
             voteManager.votePanel.voteBool.SpawnSubjectBox(voteManager.votePanel.currentSubject.name);
