@@ -141,8 +141,9 @@ namespace Host
             section.background = section.gameObject.Add<SpriteRenderer>();
             Theme(section.sectionName.gameObject, LightDarkObject.Type.Text3D, true);
             // The background takes the section's own colour; the themed sprite is its frame.
-            Go("Frame", section.transform).Add<SpriteRenderer>();
-            Theme(section.transform.Find("Frame").gameObject, LightDarkObject.Type.Sprite);
+            var frame = Go("Frame", section.transform);
+            frame.Add<SpriteRenderer>();
+            Theme(frame, LightDarkObject.Type.Sprite);
             Button("EditSection", canvas, sections, nameof(SectionManager.EditSection), section.gameObject);
 
             // Notifications, and the organiser's review of anonymous notes.
@@ -174,12 +175,15 @@ namespace Host
             administrator.saveBtn.SetActive(false);
             Button("BeAdministrator", canvas, administrator, nameof(Administrator.BeAdministrator));
             var share = Ui("Share", canvas);
-            Set(share.Add<QrCodeGenerator>(), "_rawImageReceiver", Ui("QrCode", share.transform).Add<RawImage>());
+            var qrCode = Ui("QrCode", share.transform);
+            Set(share.Add<QrCodeGenerator>(), "_rawImageReceiver", qrCode.Add<RawImage>());
+            Theme(qrCode, LightDarkObject.Type.RawImage);
             share.Add<Image>();
             share.Add<Outline>();
             share.Add<LeTai.TrueShadow.TrueShadow>().Inset = true;
-            foreach (var kind in new[] { LightDarkObject.Type.Image, LightDarkObject.Type.Outline, LightDarkObject.Type.Shadow }) Theme(share, kind, kind != LightDarkObject.Type.Image);
-            Theme(share.transform.Find("QrCode").gameObject, LightDarkObject.Type.RawImage);
+            Theme(share, LightDarkObject.Type.Image);
+            Theme(share, LightDarkObject.Type.Outline, true);
+            Theme(share, LightDarkObject.Type.Shadow, true);
             var credits = Text("Credits", canvas, "Photo by <link=\"https://unsplash.com\">Unsplash</link>");
             Theme(credits.gameObject, LightDarkObject.Type.Text, true);
             credits.gameObject.Add<UnsplashLinkOpener>();

@@ -84,15 +84,16 @@ public class NoteMovement : MonoBehaviour, IPointerClickHandler, IDragHandler, I
     {
         if (isSelectableSubject) return;
         var noteSystemManager = FindFirstObjectByType<NewNoteSystemManager>();
-        var note = GetComponent<NoteGestion>().note;
+        var noteGestion = GetComponent<NoteGestion>();
         CheckRaycastWithSectionObject(false);
-        noteSystemManager.SetUpdateNote(gameObject, GetComponent<NoteGestion>());
+        var parentId = actualSectionObject ? actualSectionObject.sectionProperties.id : "";
+        noteSystemManager.SetUpdateNote(gameObject, noteGestion);
         noteSystemManager.NewPosition(transform.localPosition, false);
-        noteSystemManager.NewParent(actualSectionObject ? actualSectionObject.sectionProperties.id : "");
+        noteSystemManager.NewParent(parentId);
         // The undo entry takes the note as it stood; then the note holds its new section and place.
         noteSystemManager.ConfirmNote("update");
-        note.parentId = actualSectionObject ? actualSectionObject.sectionProperties.id : "";
-        note.position = transform.localPosition;
+        noteGestion.note.parentId = parentId;
+        noteGestion.note.position = transform.localPosition;
     }
 
     public void SetSelectSubject(bool selectable)

@@ -26,7 +26,6 @@ public class VoteCommentManager : MonoBehaviour
 
     public void ResetAll()
     {
-        commentInput.text = "";
         commentShown.text = "";
         HideCommentInput();
     }
