@@ -180,9 +180,12 @@ namespace Tests
                 Step(true, "update note", 2);
                 Assert.Equal("First idea", note.GetComponent<NoteGestion>().note.text);
                 Assert.Single(JObject.Parse(bob.Received.Last().properties)["reactionListWrapper"]["reactionList"]);
-                Step(true, "hide note", 2);
-                Assert.DoesNotContain(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Second idea");
+                // A Redo clicked in the Undo's 0.3 s is dropped.
+                Frames(8);
+                Click("Canvas/Undo");
                 Click("Canvas/Redo");
+                Until(() => bob.Received.Count(m => m.action == "hide note") == 2, "hide note is sent");
+                Assert.DoesNotContain(Notes.notesDictionary.Values, n => n && n.GetComponent<NoteGestion>().note.text == "Second idea");
                 Frames(2);
                 Assert.Single(bob.Received, m => m.action == "create note");
                 Step(false, "create note", 2);
@@ -351,7 +354,8 @@ namespace Tests
             Turn(1920, 1080, "Brainstorm-View");
             Assert.False(Find<CreatorNote>().gameObject.activeSelf || Find<SectionManager>().modifySectionPanel.activeSelf);
             Assert.Equal(3, Camera.main.transform.position.x);
-            Assert.Equal("Renamed", Find<SectionObject>().sectionName.text);
+            var colors = Find<ColorConverter>();
+            Assert.Equal(("Renamed", colors.ColorToString(Scenes.NoteColors[0])), (Find<SectionObject>().sectionName.text, colors.ColorToString(Find<SectionObject>().background.color)));
             var kept = Notes.notesDictionary.Values.First(n => n && n.GetComponent<NoteGestion>().note.text == "Kept");
             Click("Canvas/NoteViewButton");
             Click("NoteView/Notes/" + kept.GetComponent<NoteGestion>().note.id);

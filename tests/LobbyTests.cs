@@ -94,6 +94,9 @@ namespace Tests
         {
             Screen.width = 1080; Screen.height = 1920;
             StartProgram();
+            // An entry's Comments tab tapped before any session is selected.
+            Click("Sessions/Brainstorm(Clone)/CommentsTab");
+            Assert.False(Engine.RunUntil(() => UserLogManager.errorPopUp.Any(popUp => popUp.GetAnimationState()), 40));
             Click("Sessions/Brainstorm(Clone)");
             Assert.True(Obj("Canvas/RightPanel/Tabs").activeSelf);
             Assert.Equal("Kick-off", Find<LobbyManager>().actualBrainstormProperties.name);
@@ -136,7 +139,7 @@ namespace Tests
             comments.commentsInputField.text = "A better idea";
             comments.CommentInteraction();
             Assert.Contains("A better idea", bob.WaitFor("update brainstorm comment"));
-            Assert.Equal("A better idea", mine.classicCommentText.text);
+            Assert.Equal(("A better idea", "A better idea"), (mine.classicCommentText.text, mine.properties.comment));
             Assert.Equal("Edited by Bob", first.classicCommentText.text);
 
             mine.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);

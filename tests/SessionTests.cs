@@ -107,18 +107,35 @@ namespace Tests
         [Fact]
         public void Job05_UserLogKeepsEntriesAndOpensThePopUpOnErrors()
         {
-            StartProgram();
+            // No server answers the launch scene's version request, and no GameManager exists yet.
+            var settings = Settings();
+            server.Dispose();
+            server = null;
+            Scenes.Register(settings);
+            Application.platform = RuntimePlatform.Android;
+            SceneManager.LoadScene(Scenes.Launch);
             var file = System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt");
-            ApiManager.Instance.SendRequest("/v1/missing.php", _ => { }, new SerializableDictionary<string, string>());
-            Until(() => File.Exists(file) && File.ReadAllText(file).Contains("missing.php failed"), "the failed request is logged");
-            Assert.Single(Regex.Matches(File.ReadAllText(file), "missing.php failed"));
-            Assert.Contains("[Error] Request /v1/missing.php failed", File.ReadAllText(file));
-            // The desktop one of the two pop-ups, as the GameManager's platform picks it.
+            Until(() => File.Exists(file) && File.ReadAllText(file).Contains("plateformVersion.php failed"), "the failed request is logged");
+            Frames(5);
+            Assert.Single(Regex.Matches(File.ReadAllText(file), "plateformVersion.php failed"));
+            Assert.Contains("[Error] Request /v1/versioning/plateformVersion.php failed", File.ReadAllText(file));
+            // The desktop one of the two pop-ups, while no GameManager has chosen the platform.
             Assert.True(UserLogManager.errorPopUp[1].GetAnimationState());
+            Assert.Equal(Scenes.Launch, Scene);
             UserLogManager.Instance.AddLog("hello log");
             Assert.Contains("hello log", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void AnErrorOnTheMobileDashboardOpensTheMobilePopUpAndQuitIsLogged()
+        {
+            Screen.width = 1080; Screen.height = 1920;
+            StartProgram();
+            ApiManager.Instance.SendRequest("/v1/missing.php", _ => { }, new SerializableDictionary<string, string>());
+            Until(() => UserLogManager.errorPopUp[0].GetAnimationState(), "the mobile pop-up opens");
+            Assert.False(UserLogManager.errorPopUp[1].GetAnimationState());
             Application.Quit();
-            Assert.Contains("Quit Application!", File.ReadAllText(file));
+            Assert.Contains("Quit Application!", File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "LogFile.txt")));
         }
 
         [Fact]

@@ -93,9 +93,13 @@ namespace Tests
             Until(() => Votes.voteTime == VoteTime.END, "the vote ends");
             Assert.Equal(new[] { "A", "A", "B" }, Votes.votePanel.subjectDd.options.Select(o => o.text));
             Assert.True(Votes.votePanel.userBubbleManager.bubbles[0].iconComment.activeSelf);
+            Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[0].gameObject);
+            Votes.votePanel.buttonManager.showCommentBtn.onClick.Invoke();
+            Assert.Equal("Mine", Votes.votePanel.commentManager.commentShown.text);
 
-            // A member with no vote in the round shown cannot be asked about it.
+            // Another round shown empties the comment box. A member with no vote in it cannot be asked about it.
             Votes.votePanel.subjectDd.value = 1;
+            Assert.Empty(Votes.votePanel.commentManager.commentShown.text);
             Host.Commands.Click(Votes.votePanel.userBubbleManager.bubbles[0].gameObject);
             Assert.False(Votes.votePanel.buttonManager.askCommentBtn.interactable);
             // The organiser asks bob, who gave no comment, for one on the round shown.
@@ -130,6 +134,15 @@ namespace Tests
             Click("End/CloseVote");
             Until(() => Votes.voteTool.mode == VoteTool.Mode.Start && !Obj("Canvas/VotePanel"), "the tool can start a new vote");
             Assert.Contains(chloe.Received, m => m.action == "changeVoteState" && m.properties.Contains("close"));
+            // The replay shows a member's comment until it is opened again.
+            var replayIcon = Find<VoteViewerCollector>().managerList[0].iconParent.GetChild(1).gameObject;
+            var replay = Find<VoteViewer>().votePanel;
+            Host.Commands.Click(replayIcon);
+            Host.Commands.Click(replay.userBubbleManager.bubbles[0].gameObject);
+            replay.buttonManager.showCommentBtn.onClick.Invoke();
+            Assert.Equal("Still A", replay.commentManager.commentShown.text);
+            Host.Commands.Click(replayIcon);
+            Assert.Empty(replay.commentManager.commentShown.text);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         var comments = JArray.Parse(brainstormComments).Select(brainstorm => brainstorm.ToString()).ToList();
         ClearComments();
-        actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.Clear();
+        if (actualBrainstorm) actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.Clear();
         foreach (var comment in comments)
         {
             var json = JObject.Parse(comment);
@@ -442,7 +442,6 @@ public class BrainstormCommentsManager : MonoBehaviour
                     foreach (var commentObject in commentParent.GetComponentsInChildren<BrainstormCommentObject>())
                     {
                         if (commentObject.properties.idComment != updateComment.idComment) continue;
-                        commentObject.properties.comment = updateComment.comment;
                         (commentObject.classicComment.activeSelf ? commentObject.classicCommentText : commentObject.answerCommentText).text = updateComment.comment;
                     }
                 }

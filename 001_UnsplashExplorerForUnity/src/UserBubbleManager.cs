@@ -41,7 +41,8 @@ public class UserBubbleManager : MonoBehaviour
         votePanel.ShowChoiceUser(bubble.idUser, bubble.nameUser);
         votePanel.buttonManager.SetInteractShowCommentBtn(bubble.iconComment.activeSelf);
         // A member who voted in the round shown and gave no comment can be asked for one.
-        votePanel.buttonManager.SetInteractAskCommentBtn(!bubble.iconComment.activeSelf && votePanel.voteManagerData.votes.Exists(v => v.idUser == bubble.idUser));
+        votePanel.buttonManager.SetInteractAskCommentBtn(!bubble.iconComment.activeSelf
+            && votePanel.voteManagerData.votes.Exists(v => v.idUser == bubble.idUser));
     }
 
     /// <summary>

@@ -12,8 +12,10 @@ public class UserLogManager : MonoBehaviour
 
     /// <summary>
     /// Lazy singleton that returns null outside play mode. Only an instance created here gets the
-    /// log path and the log and exception hooks; one found in the scene is returned as is. The
-    /// GameManager, which may come after it, is looked up again when two pop-ups need it.
+    /// log path, the GameManager and the log and exception hooks; one found in the scene is
+    /// returned as is.
+    /// A GameManager made later is looked up when two pop-ups need it; until one exists, the
+    /// desktop pop-up opens.
     /// </summary>
     public static UserLogManager Instance {
         get {
@@ -123,8 +125,8 @@ public class UserLogManager : MonoBehaviour
                     }
                     
                     if (gameManager == null) gameManager = FindFirstObjectByType<GameManager>();
-                    if (!errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
-                        errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
+                    if (!errorPopUp[gameManager != null && gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
+                        errorPopUp[gameManager != null && gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
                 break;
             }
         }
@@ -156,8 +158,8 @@ public class UserLogManager : MonoBehaviour
                     }
 
                     if (gameManager == null) gameManager = FindFirstObjectByType<GameManager>();
-                    if (!errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
-                        errorPopUp[gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
+                    if (!errorPopUp[gameManager != null && gameManager.plateforme == "Mobile" ? 0 : 1].GetAnimationState())
+                        errorPopUp[gameManager != null && gameManager.plateforme == "Mobile" ? 0 : 1].ToggleAnimation();
                     break;
             }
         }

@@ -46,7 +46,6 @@ public class VoteCommentManager : MonoBehaviour
             idSubject = voteManager.votePanel.currentSubject.id,
             remakePhase = data.phase.remakeVotePhase
         };
-        askedRound = null;
         comment.idUser = voteManager.gameManager.idMember;
         comment.comment = commentInput.text;
         voteManager.wsClient.CreateRequest("voteComment", JsonUtility.ToJson(comment));

@@ -123,6 +123,7 @@ public class VotePanel : MonoBehaviour
         data.votes = data.results[index];
         currentSubject = data.results[index][0].subject;
         data.SetPhase(data.results[index][0].phase.votePhase, data.results[index][0].phase.remakeVotePhase);
+        commentManager.commentShown.text = "";
     }
 
     public void ToggleDdSubject(bool state) => subjectDd.gameObject.SetActive(state);

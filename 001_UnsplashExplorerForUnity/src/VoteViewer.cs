@@ -19,6 +19,7 @@ public class VoteViewer : VoteManager_Data
         modelTypeSelected = a_modelType;
         
         votePanel.InitializeVote(modelTypeSelected, participants);
+        votePanel.commentManager.commentShown.text = "";
         votePanel.buttonManager.ToggleAskCommentBtn(false);
         votePanel.buttonManager.SetInteractShowCommentBtn(false);
         votePanel.gameObject.SetActive(true);
