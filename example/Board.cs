@@ -232,7 +232,7 @@ namespace Host
             var text = Input("Text", panel.transform, rotation, nameof(ViewRotationManager.SetNoteText));
             Set(script, "noteText", text);
             Set(script, "confirmBtn", Button("Confirm", panel.transform, script, "Confirm"));
-            Button("Close", panel.transform, script, script is CreatorNote ? "ClosePanel" : nameof(UpdatorNote.TogglePanelVisibility));
+            Button("Close", panel.transform, script, "ClosePanel");
             ColorButtons(panel.transform, preview, rotation, nameof(ViewRotationManager.SetNoteColor));
             var creator = script as CreatorNote;
             if (creator)

@@ -63,6 +63,9 @@ namespace Tests
             using (bob)
             {
                 Commands.Click(note);
+                Click("UpdatorNote/Close");
+                Commands.Click(note);
+                Assert.True(Find<UpdatorNote>().gameObject.activeSelf);
                 Find<UpdatorNote>().noteText.text = "Better idea";
                 Click("UpdatorNote/Confirm");
                 var update = JObject.Parse(bob.WaitFor("update note"));
@@ -82,6 +85,13 @@ namespace Tests
                 update = JObject.Parse(bob.Received.Last().properties);
                 Assert.Equal(new[] { "id", "position", "isPicked", "parentId" }, update.Properties().Select(p => p.Name));
                 Assert.Equal(1, (float)update["position"]["x"], 1);
+                // An anonymous note switched back to named sends the change.
+                note.GetComponent<NoteGestion>().note.isAnonymous = true;
+                Notes.SetUpdateNote(note, note.GetComponent<NoteGestion>());
+                Notes.NewAnonymeState(Find<CreatorNote>().switchAnonym);
+                Notes.ConfirmNote("update");
+                Until(() => bob.Received.Count(m => m.action == "update note") == 4, "the anonymity change is sent");
+                Assert.False((bool)JObject.Parse(bob.Received.Last().properties)["isAnonymous"]);
 
                 bob.Send("new note", new NewNoteProperties { id = "2", text = "Bob's own", isVisible = true, color = "#FFFFFFFF" });
                 bob.Send("update note", new JObject { ["id"] = "1#1", ["text"] = "Bob's edit", ["color"] = "#FF0000FF" });
@@ -103,7 +113,7 @@ namespace Tests
             other.Send("new note", new NewNoteProperties { id = "3", text = "Chloe's", isVisible = true, color = "#FFFFFFFF" });
             Until(() => Notes.notesDictionary.ContainsKey("3#1"), "the note arrives");
             other.Send("hide note", new JObject { ["id"] = "3#1", ["isVisible"] = false });
-            Until(() => !Notes.notesDictionary["3#1"], "the hidden note's object goes");
+            Until(() => !Notes.notesDictionary.ContainsKey("3#1"), "the hidden note's object goes");
             Assert.Equal(kept, Notes.noteViewManager.noteViewNotesList.Any(n => n.id == "3#1"));
 
             var mine = CreateNote("Mine");

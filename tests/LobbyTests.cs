@@ -56,19 +56,17 @@ namespace Tests
             StartProgram(Settings("chloe", "Chloe Petit"));
             var entry = Entry("Kick-off");
             Assert.False(entry.tool.activeSelf);
-            PermissionManager.Instance.SetEntityPermissions("10", new Dictionary<string, bool> { ["D_ALL_BR"] = true });
-            Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10"));
-            Assert.True(entry.tool.activeSelf);
-            PermissionInvoker.InvokeIfPermitted(entry, "ActiveOptions", null, "10");
-            Assert.False(entry.tool.activeSelf);
             entry.tool.SetActive(true);
             PermissionInvoker.InvokeIfPermitted(entry, "ActiveOptions", null, "11");
             Assert.False(entry.tool.activeSelf);
-            PermissionManager.Instance.ClearEntityPermissions();
-            entry.tool.SetActive(true);
             PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10");
-            PermissionInvoker.InvokeIfPermitted(entry, "DeactivateOptions", null, "10");
             Assert.False(entry.tool.activeSelf);
+            PermissionManager.Instance.SetEntityPermissions("10", new Dictionary<string, bool> { ["D_ALL_BR"] = true });
+            Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10"));
+            Assert.True(entry.tool.activeSelf);
+            // Without MAN_BR the fallback drops the update right and keeps the tool for the delete.
+            PermissionInvoker.InvokeIfPermitted(entry, "ActiveOptions", null, "10");
+            Assert.True(entry.tool.activeSelf);
             Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "NoSuchMethod", null, "10"));
         }
 
@@ -156,14 +154,30 @@ namespace Tests
         {
             var comments = OpenComments();
             using var bob = new Peer(server, "bob");
-            var comment = new JObject { ["idMember"] = "2", ["idComment"] = "40", ["firstname"] = "Bob", ["lastname"] = "Durand", ["brainstormCode"] = "KICKOFF", ["comment"] = "From Bob", ["idParentComment"] = "" };
+            var first = comments.commentParent.transform.GetChild(0).GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            first.OnPointerEnter(null);
+            Click("Comments/CommentMenu/Answer");
+            // Another member's reply arriving meanwhile leaves the member's reply a reply.
+            var comment = new JObject { ["idMember"] = "2", ["idComment"] = "40", ["firstname"] = "Bob", ["lastname"] = "Durand", ["brainstormCode"] = "KICKOFF", ["comment"] = "From Bob", ["idParentComment"] = "2" };
             bob.Send("new brainstorm comment", comment);
             Until(() => comments.commentParent.transform.childCount == 3, "the new comment is shown");
+            comments.commentsInputField.text = "My answer";
+            comments.CommentInteraction();
+            Assert.Equal("1", (string)JObject.Parse(bob.WaitFor("new brainstorm comment"))["idParentComment"]);
+            Until(() => comments.commentParent.transform.childCount == 4, "the answer is shown");
             comment["comment"] = "Edited by Bob";
             bob.Send("update brainstorm comment", comment);
-            Until(() => comments.commentParent.transform.GetChild(2).GetComponent<BrainstormCommentObject>().classicCommentText.text == "Edited by Bob", "the edit is shown");
+            Until(() => comments.commentParent.transform.GetChild(2).GetComponent<BrainstormCommentObject>().answerCommentText.text == "Edited by Bob", "the edit is shown");
+            // The comment last hovered stays listed when another one is deleted.
+            first.OnPointerEnter(null);
             bob.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = "KICKOFF", ["comments"] = "[{\"idComment\":40}]" });
-            Until(() => comments.commentParent.transform.childCount == 2, "the deleted comment goes");
+            Until(() => comments.commentParent.transform.childCount == 3, "the deleted comment goes");
+            Assert.Equal(new[] { "1", "2" }, Entry("Kick-off").commentsList.Take(2).Select(c => c.idComment));
+            Assert.Equal(3, Entry("Kick-off").commentsList.Count);
+            // A deletion in a session whose comments are not open only updates its list.
+            Click("Invitations/Brainstorm(Clone)");
+            bob.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = "KICKOFF", ["comments"] = "[{\"idComment\":1}]" });
+            Until(() => Entry("Kick-off").commentsList.Count == 2, "the closed session's list drops the comment");
         }
 
         [Fact]
@@ -200,8 +214,14 @@ namespace Tests
             Until(() => row.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text == "3", "an update changes the count");
             SendReactions(bob, (1, 1), (1, 3), (1, 2), (2, 1), (3, 2));
             Until(() => row.childCount == 3, "an added kind gets a row");
+            var idea = row.GetChild(2).GetComponent<CommentReactionUIObject>();
+            Assert.Equal(comments.commentReactionSprites[2], idea.reactionImage.sprite);
             SendReactions(bob, (1, 1));
             Until(() => row.childCount == 2, "a removed kind loses its row");
+            row.parent.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            Commands.Click(idea.gameObject);
+            bob.WaitFor("new comment reaction");
+            Assert.Equal("2", idea.GetComponentInChildren<TextMeshProUGUI>().text);
             var reaction = row.parent.GetComponentInChildren<BrainstormCommentReaction>();
             reaction.NewServerReaction(5, new ReactionWrapper());
             Application.logMessageReceived -= record;
@@ -261,6 +281,7 @@ namespace Tests
             Assert.True(members.memberSelectors[0].toggle.isOn);
             Assert.Equal("Grid", Obj("BrainstormForm/BackgroundTitle").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal(1, members.memberSelectors[0].dropdown.value);
+            Assert.Equal("[]", members.GetUpdatedParticipants(entry.properties.participants.ToList()));
             members.memberSelectors[0].dropdown.value = 0;
             Click("BrainstormForm/Confirm");
             Until(() => Obj("RightPanel/Tabs/Participants")?.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "Bob Durand - Observateur") == true, "the changed role is listed");
@@ -268,6 +289,12 @@ namespace Tests
             Commands.Click(members.memberSelectors[0].toggle.gameObject);
             Click("BrainstormForm/Confirm");
             Until(() => Obj("RightPanel/Tabs/Participants")?.transform.childCount == 1, "the removed member leaves the list");
+            // Members spawned before the selector's Start are kept.
+            var early = new GameObject("Early").AddComponent<MemberSelectorManager>();
+            early.prefabMember = members.prefabMember;
+            early.SpawnMember("[{\"idMember\":2,\"firstname\":\"Bob\",\"lastname\":\"Durand\"}]");
+            Frames(1);
+            Assert.Equal(1, early.transform.childCount);
 
             using var bob = new Peer(server, "bob");
             Commands.Click(entry.tool);

@@ -79,7 +79,7 @@ public class BoolVoteBehavior : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         if (Vector2.Distance(originalPosition, rectTransform.anchoredPosition) > 100f)
         {
             // Concluant
-            StartCoroutine(Disappear(originalPosition.x < rectTransform.anchoredPosition.x));
+            Vote(originalPosition.x < rectTransform.anchoredPosition.x);
 
         } else
         {
@@ -91,7 +91,7 @@ public class BoolVoteBehavior : MonoBehaviour, IBeginDragHandler, IDragHandler, 
     }
 
     /// <summary>
-    /// The voted flag makes repeated button presses start only one exit.
+    /// The voted flag makes repeated button presses and swipes start only one exit.
     /// </summary>
     public void Vote(bool isTrue)
     {

@@ -54,9 +54,11 @@ public class BrainstormCommentReaction : MonoBehaviour
                 
                 commentObject.properties.reactionListWrapper.reactionList.Add(reactionReceived.reactionList[i]);
 
-                // The new row gets its count here, but no sprite or click listener.
+                // The new row gets its count, sprite and click listener here.
                 var ui = Instantiate(reactionPrefab, this.transform);
                 var textMesh = ui.GetComponentInChildren<TextMeshProUGUI>();
+                ui.GetComponent<Button>().onClick.AddListener(()=>brainstormCommentsManager.commentAction.CommentMenuReactionInteraction(ui.GetComponent<CommentReactionUIObject>().reactionImage.gameObject));
+                ui.GetComponent<CommentReactionUIObject>().reactionImage.sprite = brainstormCommentsManager.commentReactionSprites[reactionReceived.reactionList[i].reactionIndex];
 
                 var reactionCount = reactionReceived.reactionList[i].usersId.Count;
                 textMesh.text = reactionCount.ToString();

@@ -179,6 +179,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                 if (answerToComment)
                     argument.Add("idParentComment", baseCommentId);
                 ApiManager.Instance.SendRequest("/v1/entity/brainstorms/comments/create.php", CommentCreatedOnBDD, argument);
+                answerToComment = false;
             }
             // The field is cleared only after its text has been copied into the request and the
             // view.
@@ -241,7 +242,6 @@ public class BrainstormCommentsManager : MonoBehaviour
                 commentScript.answerName.text = actualCommentProperties.firstname + " " + actualCommentProperties.lastname;
                 actualCommentProperties.answerComment = true;
                 actualComment.GetComponent<TMPSizeFitter>().isAnswer = true;
-                answerToComment = false;
             }
             else
             {
@@ -371,7 +371,7 @@ public class BrainstormCommentsManager : MonoBehaviour
         {
             SendDeleteComment();
         }
-        actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.Remove(actualCommentProperties);
+        actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.Remove(actualComment.GetComponent<BrainstormCommentObject>().properties);
         Destroy(actualComment);
     }
     
@@ -516,6 +516,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                 var infoScript = brainstormGrid.transform.GetChild(i).gameObject.GetComponent<BrainstormInfo>();
                 if (infoScript.properties.code == comments["brainstormCode"]?.ToString())
                 {
+                    var found = false;
                     for (var k = 0; k < infoScript.commentsList.Count; k++)
                     {
                         if (infoScript.commentsList[k].idComment == commentID.ToString())
@@ -524,15 +525,17 @@ public class BrainstormCommentsManager : MonoBehaviour
                             // children still hold their indexes while list entries shift down. j
                             // offsets for that. Deleting list items 0 then 1 first picks child 0;
                             // the second item is then at list index 0 and is found as child 0+1.
-                            actualComment = commentParent.transform.GetChild(k + j).gameObject;
+                            // The children are the open board's comments only.
+                            if(actualBrainstormCode == comments["brainstormCode"]?.ToString()) actualComment = commentParent.transform.GetChild(k + j).gameObject;
                             infoScript.commentsList.Remove(infoScript.commentsList[k]);
+                            found = true;
                             break;
                         }
                     }
 
-                    // If the board is not open, only the list is updated, and j counts destroyed
-                    // objects only.
-                    if(actualBrainstormCode == comments["brainstormCode"]?.ToString())
+                    // If the board is not open, or the comment is not listed, only the list is
+                    // updated, and j counts destroyed objects only.
+                    if(found && actualBrainstormCode == comments["brainstormCode"]?.ToString())
                     {
                         DeleteComment(true);
                         j++;

@@ -249,12 +249,13 @@ public class BrainstormInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// Undoes ActiveOptions by clearing the update right and hiding the tool.
+    /// Undoes ActiveOptions by clearing the update right and hiding the tool, unless the delete
+    /// right keeps it.
     /// </summary>
     public void DeactivateOptions()
     {
         canUpd = false;
-        tool.SetActive(false);
+        tool.SetActive(canDel);
     }
 
     public void ShowOptions()

@@ -16,7 +16,8 @@ public class MemberSelectorManager : MonoBehaviour
 
     private void Start()
     {
-        ClearChild();
+        // Members spawned before Start are kept.
+        if (memberSelectors.Count == 0) ClearChild();
         gameManager = FindFirstObjectByType<GameManager>();
     }
 
@@ -117,7 +118,7 @@ public class MemberSelectorManager : MonoBehaviour
     
     /// <summary>
     /// Selected members who are already participants and whose idBrainstormRole differs from the
-    /// dropdown's position value.
+    /// role their dropdown maps to.
     /// </summary>
     public string GetUpdatedParticipants(List<BrainstormParticipantsProperties> participants)
     {
@@ -125,7 +126,7 @@ public class MemberSelectorManager : MonoBehaviour
 
         foreach (var memberSelector in memberSelectors)
         {
-            if (memberSelector.toggle.isOn && participants.Exists(x => x.idMember == memberSelector.idMember && x.idBrainstormRole != memberSelector.dropdown.value))
+            if (memberSelector.toggle.isOn && participants.Exists(x => x.idMember == memberSelector.idMember && x.idBrainstormRole != (memberSelector.dropdown.value == 1 ? 2 : 3)))
             {
                 int roleId = memberSelector.dropdown.value;
                 roleId = roleId == 0 ? 3 : roleId == 1 ? 2 : 3;

@@ -126,9 +126,9 @@ public class NewNoteSystemManager : MonoBehaviour
         // Modifie l'etat anonyme de la nouvelle 
     public void NewAnonymeState(SwitchManager anonymeToggle)
     {
+        // The flag is set when the switch differs from the note, to anonymous or back to named.
+        isAnonymeChanged = localNoteProperties.isAnonymous != anonymeToggle.isOn;
         localNoteProperties.isAnonymous = anonymeToggle.isOn;
-        // The flag follows the switch value itself.
-        isAnonymeChanged = anonymeToggle.isOn;
     }
 
     public void NewShape(int shapeIndex)
@@ -427,6 +427,7 @@ public class NewNoteSystemManager : MonoBehaviour
 
             }
 
+            notesDictionary.Remove(noteGestion.note.id);
             Destroy(receivedNoteToUpdate);
         }
     }
@@ -659,7 +660,7 @@ public class NewNoteSystemManager : MonoBehaviour
             return;
         } 
 
-        localNoteProperties.reactionListWrapper = new ()
+        noteProperties.reactionListWrapper = new ()
         {
             reactionList = new ()
         };

@@ -51,7 +51,7 @@ public class SetCommentMenu : MonoBehaviour
         argument.Add("idComment", commentManager.actualCommentProperties.idComment);
 
         ApiManager.Instance.SendRequest(
-                                    "/v1/entity/brainstorms/comments/reaction/update.php \n", // url
+                                    "/v1/entity/brainstorms/comments/reaction/update.php", // url
                                     ReactionUpdatedOnBDD,
                                     argument
                                   );

@@ -27,6 +27,8 @@ public class UpdatorNote : MonoBehaviour
 
     public void ClosePanel()
     {
+        isVisible = false;
+        cameraController.viewRotationManager.isUpdatingNote = false;
         cameraController.SetCanInteract(true);
 
         gameObject.SetActive(false);

@@ -259,6 +259,7 @@ public class VoteViewerCollector : MonoBehaviour
         var wrapper = JObject.Parse(data);
         // The id is read as int? and compared against each manager id.
         var viewerManager = managerList.Find(x => x.id == wrapper["id"].ToObject<int?>());
-        viewerManager.SetTitle(wrapper["title"].ToString());
+        // An unknown id is ignored.
+        if (viewerManager != null) viewerManager.SetTitle(wrapper["title"].ToString());
     }
 }
