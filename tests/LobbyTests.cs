@@ -61,6 +61,9 @@ namespace Tests
             Assert.False(entry.tool.activeSelf);
             PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10");
             Assert.False(entry.tool.activeSelf);
+            entry.tool.SetActive(true);
+            PermissionInvoker.InvokeIfPermitted(entry, "DeactivateOptions", null, "10");
+            Assert.False(entry.tool.activeSelf);
             PermissionManager.Instance.SetEntityPermissions("10", new Dictionary<string, bool> { ["D_ALL_BR"] = true });
             Assert.Null(PermissionInvoker.InvokeIfPermitted(entry, "ShowTool", null, "10"));
             Assert.True(entry.tool.activeSelf);
