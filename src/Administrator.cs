@@ -34,11 +34,11 @@ public class Administrator : MonoBehaviour
         ws.CreateRequest("get full json", "");
     }
 
-    public void SaveBrainstormInfo(string brainsormInfo)
+    public void SaveBrainstormInfo(string brainstormInfo)
     {
         // Stored under a fixed key, so each save overwrites the last one. PlayerPrefs.Save writes
         // it now rather than at quit.
-        PlayerPrefs.SetString("brainstorm QUADARIA", brainsormInfo);
+        PlayerPrefs.SetString("brainstorm QUADARIA", brainstormInfo);
         PlayerPrefs.Save();
     }
 

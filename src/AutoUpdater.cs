@@ -61,7 +61,7 @@ public class AutoUpdater : MonoBehaviour
             default:
                 if(isUWP)
                 {
-                    StartCoroutine(CherckForWindowsStoreUpdate());
+                    StartCoroutine(CheckForWindowsStoreUpdate());
                 }
                 else
                 {
@@ -134,7 +134,7 @@ public class AutoUpdater : MonoBehaviour
         }
     }
 
-    IEnumerator CherckForWindowsStoreUpdate()
+    IEnumerator CheckForWindowsStoreUpdate()
     {
         argument.Clear();
         argument.Add("plateform", "UWP");

@@ -317,9 +317,9 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         var comment = UnityEngine.Object.FindObjectsByType<BrainstormCommentObject>(FindObjectsSortMode.None)
             .Where(commentObject => commentObject.properties.idComment == parentId)
-            .Select(commentObject => new { commentObject, tempTab = commentObject.properties.comment.Split(" ") })
-            .Select(a => new { a, commentCrop = " \"" + a.tempTab[0] + " " + a.tempTab.ElementAtOrDefault(1) + " ...\"" })
-            .Select(a => a.a.commentObject.properties.firstname + a.a.commentObject.properties.lastname + a.commentCrop)
+            .Select(commentObject => new { commentObject, words = commentObject.properties.comment.Split(" ") })
+            .Select(split => new { split, commentCrop = " \"" + split.words[0] + " " + split.words.ElementAtOrDefault(1) + " ...\"" })
+            .Select(cropped => cropped.split.commentObject.properties.firstname + cropped.split.commentObject.properties.lastname + cropped.commentCrop)
             .FirstOrDefault();
         return comment;
     }

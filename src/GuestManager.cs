@@ -23,8 +23,8 @@ public class GuestManager : MonoBehaviour
     {
         // The deeplink is read as code-encryptedEntityId. A link without '-' throws
         // IndexOutOfRangeException.
-        string[] temp = ws.gameManager.roomDeeplink.Split('-');
-        var idEntity = ws.gameManager.cryptManager.DecryptString(temp[1]);
+        string[] linkParts = ws.gameManager.roomDeeplink.Split('-');
+        var idEntity = ws.gameManager.cryptManager.DecryptString(linkParts[1]);
         if (idEntity is null)
         {
             Debug.Log("idEntity is null");
@@ -34,9 +34,9 @@ public class GuestManager : MonoBehaviour
         JObject data = new JObject();
         // Stored on GameManager because SendGuestNotification reads them back later.
         ws.gameManager.entityID = idEntity;
-        ws.gameManager.room.code = temp[0];
+        ws.gameManager.room.code = linkParts[0];
         data.Add("idEntity", idEntity);
-        data.Add("code", temp[0]);
+        data.Add("code", linkParts[0]);
         data.Add("name", guestNameTMP.text);
         ws.CreateRequest("new guest", data.ToString());
     }

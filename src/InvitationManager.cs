@@ -65,12 +65,12 @@ public class InvitationManager : MonoBehaviour
     void CallbackDecline(string message,  SerializableDictionary<string, string> argument)
     {
         // Wraps the id in the JObject shape DeleteBrainstormWidget reads.
-        JObject testValues = new JObject
+        JObject brainstorm = new JObject
         {
             ["idBrainstorm"] = argument["idBrainstorm"],
         };
         
-        lobbyManager.DeleteBrainstormWidget(testValues);
+        lobbyManager.DeleteBrainstormWidget(brainstorm);
     }
 
 }

@@ -157,15 +157,15 @@ public class NotificationObject : MonoBehaviour
         }
     }
 
-    public void SetInformation(int id, string data, NotificationOptions toptions, NotificationManager manager)
+    public void SetInformation(int id, string data, NotificationOptions options, NotificationManager manager)
     {
         this.id = id;
         this.data = data;
-        type = toptions.notificationType;
+        type = options.notificationType;
 
         notificationManager = manager;
 
-        SetTitleText(toptions.titleTag);
+        SetTitleText(options.titleTag);
 
         // data must be a JSON object or JObject.Parse throws. "text" takes priority over "name";
         // if neither exists, the text is left as it was.
@@ -180,8 +180,8 @@ public class NotificationObject : MonoBehaviour
             SetNotifText(namePropertyValue.ToString());
         }
 
-        SetImage(toptions.icon);
-        SetColor(toptions.color);
+        SetImage(options.icon);
+        SetColor(options.color);
     }
 
     public void SetTitleText(string title)

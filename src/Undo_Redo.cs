@@ -69,7 +69,7 @@ public class Undo_Redo : MonoBehaviour
 
         if (actualList.Count > 0)
         {
-            UndoRedoProperties unDoProperties = new();
+            UndoRedoProperties inverseProperties = new();
             // With no object on the entry, tempNoteGestion keeps the note from the previous step.
             if (actualList[actualList.Count - 1].gameObject)
             {
@@ -81,7 +81,7 @@ public class Undo_Redo : MonoBehaviour
                 // Inverses: create is undone by destroy, destroy by create, and update by an
                 // update carrying the current state.
                 case "create note":
-                    unDoProperties.action = "destroy note";
+                    inverseProperties.action = "destroy note";
                     noteSystemManager.SetNewNoteProperties(actualList[actualList.Count - 1].noteProperties, true);
                     noteSystemManager.CreateNote(true);
                     // The note comes back as a new object: the entries of the hidden one, its inverse's too, point at it.
@@ -94,11 +94,11 @@ public class Undo_Redo : MonoBehaviour
                     noteSystemManager.SendNote("create note", ToJson(actualList[actualList.Count - 1].noteProperties));
                     break;
                 case "update note":
-                    unDoProperties.action = "update note";
+                    inverseProperties.action = "update note";
 
                     // Snapshot the current state before applying the stored one, so the inverse
                     // can restore it.
-                    unDoProperties.noteProperties = noteSystemManager.GetNewNoteProperties(tempNoteGestion.note);
+                    inverseProperties.noteProperties = noteSystemManager.GetNewNoteProperties(tempNoteGestion.note);
                     // The note keeps the reactions it has now.
                     actualList[actualList.Count - 1].noteProperties.reactionListWrapper = tempNoteGestion.note.reactionListWrapper;
                     noteSystemManager.SetUpdateNote(actualList[actualList.Count - 1].gameObject, tempNoteGestion);
@@ -107,7 +107,7 @@ public class Undo_Redo : MonoBehaviour
 
                     break;
                 case "destroy note":
-                    unDoProperties.action = "create note";
+                    inverseProperties.action = "create note";
                     noteSystemManager.SetUpdateNote(actualList[actualList.Count - 1].gameObject, tempNoteGestion);
                     noteSystemManager.HideNote(false);
 
@@ -120,23 +120,23 @@ public class Undo_Redo : MonoBehaviour
             // The local slot is left reset, as it was found.
             noteSystemManager.ResetNote(false);
 
-            unDoProperties.gameObject = actualList[actualList.Count - 1].gameObject;
+            inverseProperties.gameObject = actualList[actualList.Count - 1].gameObject;
 
             // Create and destroy inverses carry the note data held by the object's NoteGestion.
-            if (unDoProperties.action != "update note" && unDoProperties.action != "")
+            if (inverseProperties.action != "update note" && inverseProperties.action != "")
             {
-                unDoProperties.noteProperties = tempNoteGestion.note;
+                inverseProperties.noteProperties = tempNoteGestion.note;
             }
 
-            if (unDoProperties.action != "")
+            if (inverseProperties.action != "")
             {
                 if (fromUndo)
                 {
-                    SetRedoList(unDoProperties);
+                    SetRedoList(inverseProperties);
                 }
                 else
                 {
-                    SetUndoList(unDoProperties);
+                    SetUndoList(inverseProperties);
                 }
             }
 
