@@ -38,7 +38,7 @@ public class BrainstormCommentReaction : MonoBehaviour
                 break;
             default:
                 Debug.LogWarning("Invalid modification state : " + modificationState);
-                UserLogManager.Instance.AddLog("Invalid modification state : " + modificationState, "NewServerReaction", "C:\\CyleNex\\Cloud Repositories\\CyleNexManagement\\Assets\\Scripts\\Brainstorm\\Comments\\BrainstormCommentReaction.cs", 50);
+                UserLogManager.Instance.AddLog("Invalid modification state : " + modificationState);
                 break;
         }
     }
@@ -160,7 +160,7 @@ public class BrainstormCommentReaction : MonoBehaviour
             var textMesh = ui.GetComponentInChildren<TextMeshProUGUI>();
             
             // A reaction created here always starts with one user.
-            textMesh.text = (" 1").ToString();
+            textMesh.text = " 1";
 
             var reactionProperties = new ReactionProperties();
             reactionProperties.usersId.Add(userId[0]);
@@ -223,9 +223,7 @@ public class BrainstormCommentReaction : MonoBehaviour
         
         if (!client)
         {
-            // The found client must be a WS_ViewBrainstorm, or the cast throws
-            // InvalidCastException.
-            client = (WS_ViewBrainstorm)FindFirstObjectByType<WS_Client>();
+            client = FindFirstObjectByType<WS_Client>();
         }
         
         client.CreateRequest("new comment reaction", dataJson.ToString());

@@ -90,7 +90,7 @@ public class BrainstormCommentsManager : MonoBehaviour
             // reactionListWrapper keeps its default value.
             if(json["reaction"]?.ToString() != "[]")
             {
-                var reactions = JArray.Parse(json["reaction"]!.ToString());
+                var reactions = JArray.Parse(json["reaction"].ToString());
                 var tempReactionsList = new List<ReactionProperties>();
                 foreach (var reactionJson in reactions)
                 {
@@ -509,7 +509,7 @@ public class BrainstormCommentsManager : MonoBehaviour
         foreach (var comment in commentsArray)
         {
             // idComment is cast to int, so it must be numeric.
-            var commentID = (int)((JObject)comment)["idComment"];
+            var commentID = (int)comment["idComment"];
             for (int i = 0; i < brainstormGrid.transform.childCount; i++)
             {
                 if (!brainstormGrid.transform.GetChild(i).GetComponent<BrainstormInfo>()) continue;

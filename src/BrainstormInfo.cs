@@ -227,7 +227,7 @@ public class BrainstormInfo : MonoBehaviour
         // request starts.
         GalleryExampleScript.brainstormAndImageID.Add(new BrainstormAndimageID
         {
-            brainstormInfo = gameObject.GetComponent<BrainstormInfo>(),
+            brainstormInfo = this,
             imageID = imageID
         });
         GalleryExampleScript.brainstormNumber ++;

@@ -1,5 +1,4 @@
 using TMPro;
-using UnityEngine.Localization.Tables;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,11 +24,10 @@ public class MemberSelector : MonoBehaviour
     /// </summary>
     public void UpdateCaptionText()
     {
-            var tmp = new UnityEngine.Localization.LocalizedString((TableReference)"GUI", (TableEntryReference)dropdown.options[dropdown.value].text);
-            tmp.GetLocalizedStringAsync().Completed += handle =>
+            var caption = new UnityEngine.Localization.LocalizedString("GUI", dropdown.options[dropdown.value].text);
+            caption.GetLocalizedStringAsync().Completed += handle =>
             {
-                var newValue = handle.Result;
-                dropdown.captionText.text = newValue;
+                dropdown.captionText.text = handle.Result;
             };
     }
 }

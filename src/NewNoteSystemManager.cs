@@ -535,7 +535,7 @@ public class NewNoteSystemManager : MonoBehaviour
                 localNoteProperties.parentId = parentId.ToString();
                 noteGestion.note.parentId = localNoteProperties.parentId;
                 // An empty parentId means the note is outside any section.
-                noteMovement.noteInSection = (parentId.ToString() != string.Empty) ? true : false;
+                noteMovement.noteInSection = parentId.ToString() != string.Empty;
                 if(noteMovement.noteInSection) CheckIfParentExists(localNoteToUpdate, localNoteProperties.parentId);
                 else localNoteToUpdate.transform.SetParent(notesParent.transform, false);
             }
@@ -620,7 +620,7 @@ public class NewNoteSystemManager : MonoBehaviour
             {
                 receivedNoteProperties.parentId = parentId.ToString();
                 noteGestion.note.parentId = receivedNoteProperties.parentId;
-                noteMovement.noteInSection = (parentId.ToString() != string.Empty) ? true : false;
+                noteMovement.noteInSection = parentId.ToString() != string.Empty;
                 // The note goes into its section, or back among the board's notes, at its place there.
                 if(noteMovement.noteInSection) CheckIfParentExists(receivedNoteToUpdate, receivedNoteProperties.parentId);
                 else receivedNoteToUpdate.transform.SetParent(notesParent.transform, false);

@@ -64,7 +64,7 @@ public class SetCommentMenu : MonoBehaviour
 
         int idReact = (int)jsonData["idReact"] - 1;
         var members = new System.Collections.Generic.List<string>();
-        commentReaction = commentManager.actualComment.gameObject.GetComponent<BrainstormCommentObject>().commentReaction;
+        commentReaction = commentManager.actualComment.GetComponent<BrainstormCommentObject>().commentReaction;
 
         members.Add(commentManager.gameManager.idMember);
         commentReaction.NewReaction(commentManager.commentReactionSprites[idReact], members, false);
@@ -72,7 +72,7 @@ public class SetCommentMenu : MonoBehaviour
 
     public void CommentMenuModificationInteraction()
     {
-        commentManager.commentsInputField.text = commentManager.actualComment.gameObject.GetComponent<BrainstormCommentObject>().properties.comment;
+        commentManager.commentsInputField.text = commentManager.actualComment.GetComponent<BrainstormCommentObject>().properties.comment;
         commentManager.commentsInputField.ActivateInputField();
         
         commentManager.modifyAComment = true;
@@ -88,11 +88,11 @@ public class SetCommentMenu : MonoBehaviour
 
         if (commentManager.actualCommentProperties.answerComment)
         {
-            commentManager.baseCommentForAnswer = commentManager.actualComment.gameObject.GetComponent<BrainstormCommentObject>().answerName.text + message;
+            commentManager.baseCommentForAnswer = commentManager.actualComment.GetComponent<BrainstormCommentObject>().answerName.text + message;
         }
         else
         {
-            commentManager.baseCommentForAnswer = commentManager.actualComment.gameObject.GetComponent<BrainstormCommentObject>().classicName.text + message;
+            commentManager.baseCommentForAnswer = commentManager.actualComment.GetComponent<BrainstormCommentObject>().classicName.text + message;
         }
 
         commentManager.commentsInputField.ActivateInputField();

@@ -53,7 +53,7 @@ public class ViewRotationManager : RotationManager
     [Header("Vote panel")]
     public int voteDuration = 60;
     public string voteTitle = "No title";
-    public System.Collections.Generic.List<string> subjectSelected;
+    public List<string> subjectSelected;
     public VoteType voteType;
     public VoteModelType voteModelType;
 

@@ -193,11 +193,6 @@ public class VotePhase : MonoBehaviour
 
     [Header("Buttons")] public ButtonsVoteManager buttonManager;
 
-    void Start()
-    {
-        var temp = voteManager.gameManager != null;
-    }
-
     public void SetVoteTime(VoteTime vt)
     {
         voteTime = vt;
