@@ -80,7 +80,7 @@ public class GuestManager : MonoBehaviour
 
         var notification = new JObject
         {
-            ["type"] = 1,
+            ["type"] = (int)NotificationType.JoinBrainstorm,
             ["data"] = data.ToString()
         };
         ws.CreateRequest("new notification", notification.ToString());

@@ -161,7 +161,7 @@ public class NewNoteSystemManager : MonoBehaviour
                     // Anonymous notes go out as a "new notification" of type 0. Its "data" field
                     // is the note JSON stored as a string, not a nested object.
                     JObject jsonObject = new();
-                    jsonObject["type"] = 0;
+                    jsonObject["type"] = (int)NotificationType.AnonymeNote;
                     jsonObject["data"] = JsonUtility.ToJson(localNoteProperties);
                     SendNote("new notification", jsonObject.ToString());
                 }

@@ -378,8 +378,8 @@ public class ViewRotationManager : RotationManager
         // keeps the dropdown listeners from firing, and RefreshShownValue updates the caption.
         voteManager.modelPicker.TimerDd.SetValueWithoutNotify(voteDuration == 60 ? 0 : 1);
         voteManager.modelPicker.TimerDd.RefreshShownValue();
-        // Enum value 0 selects option 0, and every other value selects option 1.
-        voteManager.modelPicker.TypeDd.SetValueWithoutNotify((int) voteType == 0 ? 0 : 1);
+        // OBO selects option 0, and every other type selects option 1.
+        voteManager.modelPicker.TypeDd.SetValueWithoutNotify(voteType == VoteType.OBO ? 0 : 1);
         voteManager.modelPicker.TypeDd.RefreshShownValue();
 
         voteManager.votePhase.ShowModelPicker();
