@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 16 to 23 and 26 to 28: the board.</summary>
+    /// <summary>The board: notes, sections, reviews, notifications, camera, turns and theme.</summary>
     public class BoardTests : World
     {
         NewNoteSystemManager Notes => Find<NewNoteSystemManager>();
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job16_ConfirmingTheCreatorMakesTheNoteObject()
+        public void ConfirmingTheCreatorMakesTheNoteObject()
         {
             JoinBoard();
             var note = CreateNote("Hello board");
@@ -57,7 +57,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job17_EditingANoteSendsOnlyWhatChanged()
+        public void EditingANoteSendsOnlyWhatChanged()
         {
             var (bob, note) = BoardWithBobAndANote();
             using (bob)
@@ -104,7 +104,7 @@ namespace Tests
         [Theory]
         [InlineData("alice", true)]
         [InlineData("bob", false)]
-        public void Job18_AHiddenNoteStaysListedOnlyForItsCreatorAndTheOrganiser(string login, bool kept)
+        public void AHiddenNoteStaysListedOnlyForItsCreatorAndTheOrganiser(string login, bool kept)
         {
             server = new Server();
             JoinBoard(Settings(login, login));
@@ -133,7 +133,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job19_NoteReactionsFromTheUserAndFromTheServer()
+        public void NoteReactionsFromTheUserAndFromTheServer()
         {
             var (bob, note) = BoardWithBobAndANote();
             using (bob)
@@ -162,7 +162,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job20_TheMembersCreationEditAndHideAreUndoneAndRedone()
+        public void TheMembersCreationEditAndHideAreUndoneAndRedone()
         {
             var (bob, note) = BoardWithBobAndANote();
             using (bob)
@@ -211,7 +211,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job21_NotesJoinTheirSectionWhichIsRenamedAndRecoloured()
+        public void NotesJoinTheirSectionWhichIsRenamedAndRecoloured()
         {
             var (bob, _) = BoardWithBobAndANote();
             using (bob)
@@ -256,7 +256,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job22_AnOrganiserPublishesAnAnonymousNoteAfterReview()
+        public void AnOrganiserPublishesAnAnonymousNoteAfterReview()
         {
             JoinBoard();
             Click("Canvas/NewNote");
@@ -277,7 +277,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job23_AJoinRequestIsShownAndAnswered()
+        public void AJoinRequestIsShownAndAnswered()
         {
             JoinBoard();
             using var guest = new Peer(server, "");
@@ -298,7 +298,7 @@ namespace Tests
         static extern void SetLastInput(int device, int gesture, float deltaX, float deltaY, float zoomDelta);
 
         [Fact]
-        public void Job26_TouchAndTouchpadMoveAndZoomTheCameraWithinLimits()
+        public void TouchAndTouchpadMoveAndZoomTheCameraWithinLimits()
         {
             JoinBoard();
             var camera = Camera.main;
@@ -327,7 +327,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job27_TurningTheScreenRestoresTheBoardInTheOtherScene()
+        public void TurningTheScreenRestoresTheBoardInTheOtherScene()
         {
             JoinBoard();
             CreateNote("Kept");
@@ -388,7 +388,7 @@ namespace Tests
         [Theory]
         [InlineData("Adwaita:dark", 1)]
         [InlineData("Adwaita", 0)]
-        public void Job28_TheThemeFollowsTheSavedModeSeededFromTheSystem(string gtkTheme, int mode)
+        public void TheThemeFollowsTheSavedModeSeededFromTheSystem(string gtkTheme, int mode)
         {
             // The system's mode, as GTK_THEME tells it.
             var theme = System.Environment.GetEnvironmentVariable("GTK_THEME");

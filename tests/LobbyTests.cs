@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 8 to 15: the lobby.</summary>
+    /// <summary>The lobby.</summary>
     public class LobbyTests : World
     {
         BrainstormInfo Entry(string name) => Object.FindObjectsOfType<BrainstormInfo>().First(b => b.properties.name == name);
@@ -36,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job08_SessionListShowsTheMembersSessionsWithTheirToolsAndPhoto()
+        public void SessionListShowsTheMembersSessionsWithTheirToolsAndPhoto()
         {
             StartProgram(Settings("bob", "Bob Durand"));
             var kickoff = Entry("Kick-off");
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job09_SelectingASessionOpensTheRightPanelOnItsParticipants()
+        public void SelectingASessionOpensTheRightPanelOnItsParticipants()
         {
             StartProgram();
             Click("Sessions/Brainstorm(Clone)");
@@ -113,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_CommentsAreListedSentEditedAndDeleted()
+        public void CommentsAreListedSentEditedAndDeleted()
         {
             var comments = OpenComments();
             using var bob = new Peer(server, "bob");
@@ -184,7 +184,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_ReactingToACommentSendsTheWholeReactionSet()
+        public void ReactingToACommentSendsTheWholeReactionSet()
         {
             var comments = OpenComments();
             using var bob = new Peer(server, "bob");
@@ -233,7 +233,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_InvitationsAreAcceptedOrDeclinedAfterConfirmation()
+        public void InvitationsAreAcceptedOrDeclinedAfterConfirmation()
         {
             StartProgram();
             Click("Invitations/Brainstorm(Clone)");
@@ -254,7 +254,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_TheSessionFormMakesChangesAndDeletesASessionWithItsMembers()
+        public void TheSessionFormMakesChangesAndDeletesASessionWithItsMembers()
         {
             StartProgram();
             var members = Find<MemberSelectorManager>();
@@ -316,7 +316,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_JoiningOpensTheBoardWithItsNotes()
+        public void JoiningOpensTheBoardWithItsNotes()
         {
             server = new Server();
             using var bob = new Peer(server, "bob");
@@ -335,7 +335,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_BackgroundsWrapAndPlansFillTheirRows()
+        public void BackgroundsWrapAndPlansFillTheirRows()
         {
             StartProgram();
             Click("Canvas/NewBrainstorm");

@@ -11,11 +11,11 @@ using ZXing;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 to 7: launch, connection, guests, join link, log, loading screen, export.</summary>
+    /// <summary>Launch, connection, guests, join link, log, loading screen, export.</summary>
     public class SessionTests : World
     {
         [Fact]
-        public void Job01_LaunchOnLinuxGoesStraightToTheConnectionScene()
+        public void LaunchOnLinuxGoesStraightToTheConnectionScene()
         {
             Scenes.Register(Settings());
             SceneManager.LoadScene(Scenes.Launch);
@@ -42,7 +42,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job02_ConnectSetsTheMemberIdAndOpensTheDashboardForThePlatform()
+        public void ConnectSetsTheMemberIdAndOpensTheDashboardForThePlatform()
         {
             Screen.width = 1080; Screen.height = 1920;
             StartProgram();
@@ -69,7 +69,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job03_GuestJoinsByLinkOnceTheOrganiserAccepts()
+        public void GuestJoinsByLinkOnceTheOrganiserAccepts()
         {
             using var organiser = GuestWaiting(null);
             Find<GuestManager>().guestNameTMP.text = "Gina";
@@ -91,7 +91,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job04_JoinLinkQrCodeReadsBackToTheRoomAndEntity()
+        public void JoinLinkQrCodeReadsBackToTheRoomAndEntity()
         {
             JoinBoard();
             var texture = (Texture2D)Obj("Share/QrCode").GetComponent<RawImage>().texture;
@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job05_UserLogKeepsEntriesAndOpensThePopUpOnErrors()
+        public void UserLogKeepsEntriesAndOpensThePopUpOnErrors()
         {
             // No server answers the launch scene's version request, and no GameManager exists yet.
             var settings = Settings();
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_LoadingScreenHoldsTheSceneASecondThenLoadsIt()
+        public void LoadingScreenHoldsTheSceneASecondThenLoadsIt()
         {
             StartProgram();
             Click("Sessions/Brainstorm(Clone)");
@@ -162,7 +162,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job07_ExportSavesTheBoardsNotes()
+        public void ExportSavesTheBoardsNotes()
         {
             JoinBoard();
             var notes = Find<NewNoteSystemManager>();

@@ -8,11 +8,11 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 29: the small UI parts.</summary>
+    /// <summary>The small UI parts.</summary>
     public class UiTests : World
     {
         [Fact]
-        public void Job29_LinksFontsCountsAndCardsBehaveOnTheBoard()
+        public void LinksFontsCountsAndCardsBehaveOnTheBoard()
         {
             JoinBoard();
             var credits = Obj("Canvas/Credits").GetComponent<TextMeshProUGUI>();

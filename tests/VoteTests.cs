@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 24 and 25: votes and vote viewers.</summary>
+    /// <summary>Votes and vote viewers.</summary>
     public class VoteTests : World
     {
         VoteManager Votes => Find<VoteManager>();
@@ -32,7 +32,7 @@ namespace Tests
         };
 
         [Fact]
-        public void Job24_AnOrganiserRunsASwotVoteThroughEveryPhase()
+        public void AnOrganiserRunsASwotVoteThroughEveryPhase()
         {
             JoinBoard();
             using var bob = Bob();
@@ -146,7 +146,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job25_FinishedVotesAreKeptReplayedMovedAndRemoved()
+        public void FinishedVotesAreKeptReplayedMovedAndRemoved()
         {
             JoinBoard();
             using var bob = Bob();
