@@ -57,7 +57,7 @@ namespace Host
 
         /// <summary>The touchpad plug-in stand-in's input (stubs/InputSourceWin).</summary>
         [DllImport("InputSourceWin")]
-        static extern void SetLastInput(int device, int gesture, float deltaX, float deltaY, float zoomDelta);
+        static extern void SetLastInput(InputSourceWin.DeviceKind device, InputSourceWin.GestureKind gesture, float deltaX, float deltaY, float zoomDelta);
 
         /// <summary>What to print, and how many frames to wait before the next line.</summary>
         public static (string output, int frames) Run(string line)
@@ -99,9 +99,9 @@ namespace Host
                     case "touchpad":
                         var gesture = rest.Split(' ');
                         var pinch = gesture[0] == "pinch";
-                        SetLastInput(2, pinch ? 2 : 1, pinch ? 0 : float.Parse(gesture[1]), pinch ? 0 : float.Parse(gesture[2]), pinch ? float.Parse(gesture[1]) : 0);
+                        SetLastInput(InputSourceWin.DeviceKind.Touchpad, pinch ? InputSourceWin.GestureKind.Pinch : InputSourceWin.GestureKind.Pan, pinch ? 0 : float.Parse(gesture[1]), pinch ? 0 : float.Parse(gesture[2]), pinch ? float.Parse(gesture[1]) : 0);
                         Engine.Frame();
-                        SetLastInput(0, 0, 0, 0, 0);
+                        SetLastInput(InputSourceWin.DeviceKind.Unknown, InputSourceWin.GestureKind.None, 0, 0, 0);
                         return ("", 0);
                     case "screen":
                         var size = rest.Split(' ');

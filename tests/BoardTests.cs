@@ -295,7 +295,7 @@ namespace Tests
         }
 
         [DllImport("InputSourceWin")]
-        static extern void SetLastInput(int device, int gesture, float deltaX, float deltaY, float zoomDelta);
+        static extern void SetLastInput(InputSourceWin.DeviceKind device, InputSourceWin.GestureKind gesture, float deltaX, float deltaY, float zoomDelta);
 
         [Fact]
         public void TouchAndTouchpadMoveAndZoomTheCameraWithinLimits()
@@ -312,13 +312,13 @@ namespace Tests
             Assert.Equal(camera.transform.position, Find<ViewRotationManager>().cameraPosition);
             InputAction.Enabled("Move/PrimaryTouchContact").Single().Press(false);
 
-            SetLastInput(2, 2, 0, 0, 100);
+            SetLastInput(InputSourceWin.DeviceKind.Touchpad, InputSourceWin.GestureKind.Pinch, 0, 0, 100);
             Frames(1);
             Assert.Equal(Find<CameraController>().minZoom, camera.orthographicSize);
-            SetLastInput(2, 1, -100000, 0, 0);
+            SetLastInput(InputSourceWin.DeviceKind.Touchpad, InputSourceWin.GestureKind.Pan, -100000, 0, 0);
             Frames(1);
             Assert.Equal(-100 + camera.orthographicSize * Screen.width / Screen.height, camera.transform.position.x, 3);
-            SetLastInput(0, 0, 0, 0, 0);
+            SetLastInput(InputSourceWin.DeviceKind.Unknown, InputSourceWin.GestureKind.None, 0, 0, 0);
 
             Click("Canvas/Settings");
             Frames(4);
